@@ -1,0 +1,10 @@
+using System.IO;
+
+internal sealed class EncodingWriter
+	: AsnWriter
+{
+	public EncodingWriter(Stream os)
+		:base(os)
+	{
+	}
+}

@@ -1,0 +1,759 @@
+using System;
+using System.Net;
+using System.IO;
+using System.Collections.Generic;
+using System.Linq;
+using log4net;
+using System.Threading;
+using System.Xml.Linq;
+using Ixledor.ui.FileTransfer;
+using System.Net.Sockets;
+
+/// <summary>
+/// Provides functions that relate to the sent transfer cache and the received transfer cache
+/// </summary>
+internal sealed partial class FileTransferManager
+{
+    protected static readonly ILog Logger;
+
+    /// <summary>
+    /// open file transfer dialogs by transfer id
+    /// </summary>
+    private static Dictionary<Guid, FileTransferDialog> _transferDialogs;
+
+    /// <summary>
+    /// tracks the transfers the local instance is offering to remotes
+    /// </summary>
+    private static SentTransferStore _recentTransferCache;
+
+    /// <summary>
+    /// tracks the transfers remotes are offering to the local instance
+    /// </summary>
+    private static ReceivedTransferStore _recentTransferRequestCache;
+
+    /// <summary>
+    /// values stored per remote IP
+    /// </summary>
+    private static Dictionary<string, string> _shortNameTracker;
+
+    /// <summary>
+    /// holds the method that updates the firewall rules
+    /// </summary>
+    private static TransferCallback _updateFirewallCallback;
+
+    /// <summary>
+    /// The monitor thread starts as soon as the type is first touched, so the stores must be
+    /// created before it.
+    /// </summary>
+    static FileTransferManager()
+    {
+        Logger = LogManager.GetLogger(typeof(FileTransferManager));
+        _transferDialogs = new Dictionary<Guid, FileTransferDialog>();
+        _recentTransferCache = new SentTransferStore();
+        _recentTransferRequestCache = new ReceivedTransferStore();
+        _shortNameTracker = new Dictionary<string, string>();
+
+        Thread t = new Thread(new ThreadStart(MonitorTransfers));
+        t.Name = StringTable.amz(411609516);
+        // Background so the endless monitor loop never keeps the process alive at exit.
+        t.IsBackground = true;
+        t.Start();
+    }
+
+    #region per-remote settings
+    /// <summary>
+    /// Overwrites any earlier value for the same IP.
+    /// </summary>
+    public static void SetSetting(string ip, string shortName)
+    {
+        try
+        {
+            _shortNameTracker[ip] = shortName;
+        }
+        catch (Exception err)
+        {
+            Logger.Error(StringTable.amz(411609421), err);
+        }
+    }
+    public static void RemoveSetting(string ip)
+    {
+        if (_shortNameTracker.ContainsKey(ip))
+        {
+            _shortNameTracker.Remove(ip);
+        }
+    }
+    public static string GetSetting(string ip)
+    {
+        if (_shortNameTracker.ContainsKey(ip))
+            return _shortNameTracker[ip];
+        return null;
+    }
+    #endregion
+    #region "Client Only Functions: what the remote offers, ask remote to send one, etc."
+    /// <summary>
+    /// Gets a list of FileTransfer information that the remote is offering to the client.
+    /// </summary>
+    /// <param name="remoteIP">the remote</param>
+    /// <returns>the list of file transfer information that the remote is offering to the client</returns>
+    public static List<FT_TransferInformation> GetReceivedTransfers(string remoteIP)
+    {
+        List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.aok(remoteIP);
+
+        return ftInfoList;
+    }
+    /// <summary>
+    /// Gets a list of the file transfers that the local instance is offering to send to the remote
+    /// </summary>
+    /// <param name="remoteIP">the remote</param>
+    /// <returns>a list of file transfer information</returns>
+    public static List<FT_TransferInformation> GetSentTransfers(string remoteIP)
+    {
+        // The looked-up value is not used by the rest of this method.
+        string shortName = null;
+        if (_shortNameTracker.ContainsKey(remoteIP))
+            shortName = _shortNameTracker[remoteIP];
+
+        List<FT_TransferInformation> ftInfoList = _recentTransferCache.aok(remoteIP);
+
+        return ftInfoList;
+    }
+    /// <summary>
+    /// Gets a list of all file transfers that the local instance is offering
+    /// </summary>
+    /// <returns>a list of file transfers</returns>
+    public static List<FT_TransferInformation> GetAllSentTransfers()
+    {
+        List<FT_TransferInformation> ftInfoList = _recentTransferCache.aok();
+
+        return ftInfoList;
+    }
+    /// <summary>
+    /// Gets a list of all file transfers that remotes are offering to the local instance
+    /// </summary>
+    /// <returns>a list of file transfers</returns>
+    public static List<FT_TransferInformation> GetAllReceivedTransfers()
+    {
+        List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.aok();
+
+        return ftInfoList;
+    }
+    /// <summary>
+    /// Passes the id so the remote is asked for just that transfer; returns null if the remote does
+    /// not list it.
+    /// </summary>
+    private static FT_TransferInformation getLocalOffer(string remoteIP, Guid transferId)
+    {
+        Dictionary<Guid, FT_TransferInformation> dictTransferInfo = getLocalOffers(remoteIP, transferId.ToString());
+        FT_TransferInformation ftinfo = null;
+        dictTransferInfo.TryGetValue(transferId, out ftinfo);
+        return ftinfo;
+    }
+    private static Dictionary<Guid, FT_TransferInformation> getLocalOffers(string remoteIP)
+    {
+        return getLocalOffers(remoteIP, null);
+    }
+    /// <summary>
+    /// Returns an empty dictionary, never null, when the remote cannot be reached, answers nothing
+    /// or sends entries that do not parse.
+    /// </summary>
+    private static Dictionary<Guid, FT_TransferInformation> getLocalOffers(string remoteIP, string transferId)
+    {
+        Dictionary<Guid, FT_TransferInformation> transferInfo = new Dictionary<Guid, FT_TransferInformation>();
+
+        int port = FileTransferService.sl;
+        string responseData = string.Empty;
+        try
+        {
+            WebRequest req;
+            WebResponse response = null;
+            Stream receiveStream = null;
+            StreamReader readStream = null;
+            //create the request
+            //set the timeout
+            //read the response from the remote
+            //everything is in a try catch cause we create WebRequests, WebResponses, Streams, and StreamReaders that require closing
+            try
+            {
+                req = WebRequest.Create(StringTable.amz(411625821) + remoteIP + StringTable.amz(411619042) + port + StringTable.amz(411615664) + (transferId == null ? string.Empty : StringTable.amz(411625838) + transferId));
+                req.Proxy = null;
+                // Timeout only applies to synchronous calls; the explicit WaitOne below bounds the
+                // asynchronous one to the same 2000 ms.
+                req.Timeout = 2000;
+
+                IAsyncResult asynch = req.BeginGetResponse(null, null);
+                // If the wait expires, EndGetResponse still blocks until the request completes or
+                // fails.
+                asynch.AsyncWaitHandle.WaitOne(2000, true);
+                response = req.EndGetResponse(asynch);
+
+                receiveStream = response.GetResponseStream();
+                readStream = new StreamReader(receiveStream);
+                responseData = readStream.ReadToEnd();
+            }
+            catch (Exception) { }
+            finally
+            {
+                try { if (readStream != null) readStream.Close(); }
+                catch (Exception) { }
+                try { if (receiveStream != null) receiveStream.Close(); }
+                catch (Exception) { }
+                try { if (response != null) response.Close(); }
+                catch (Exception) { }
+            }
+
+            //if the response data isnt null or empty
+            //then we have a successful response
+            if (!string.IsNullOrEmpty(responseData))
+            {
+                //parse the XML list of offered transfers
+                XElement vit = XElement.Parse(responseData);
+                foreach (XElement el in vit.Elements(StringTable.amz(411609454)))
+                {
+                    try
+                    {
+                        FT_TransferInformation ftInfo = new FT_TransferInformation();
+                        ftInfo.TransferId = new Guid(el.Element(StringTable.amz(411609375)).Value.ToString());
+                        ftInfo.FileShortName = el.Element(StringTable.amz(411609350)).Value.ToString();
+                        ftInfo.FileSize = ulong.Parse(el.Element(StringTable.amz(411609398)).Value.ToString());
+                        ftInfo.RecipientIP = el.Element(StringTable.amz(411609383)).Value.ToString();
+                        ftInfo.SenderIP = remoteIP;
+                        // Add throws on a duplicate id; the per-element catch then skips just that
+                        // entry.
+                        transferInfo.Add(ftInfo.TransferId, ftInfo);
+                    }
+                    catch (Exception err) { Logger.Debug(StringTable.amz(411609297), err); }
+                }
+            }
+        }
+        catch (Exception err) { Logger.Error(StringTable.amz(411609316), err); }
+        return transferInfo;
+    }
+    /// <summary>
+    /// Asks a remote for its reply and reads it from key=value lines
+    /// </summary>
+    /// <param name="remoteIP">the remote</param>
+    /// <returns>the reply on success or null on failure</returns>
+    public static StatusRecord FetchTransferReply(string remoteIP)
+    {
+        int port = FileTransferService.sl;
+        string responseData = string.Empty;
+        try
+        {
+            WebRequest req;
+            WebResponse response = null;
+            Stream receiveStream = null;
+            StreamReader readStream = null;
+            //create the web request
+            //set the timeout
+            //read the response from the remote
+            //everything is in a try catch cause we create WebRequests, WebResponses, Streams, and StreamReaders that require closing
+            try 
+            {
+                req = WebRequest.Create(StringTable.amz(411625821) + remoteIP + StringTable.amz(411619042) + port + StringTable.amz(411615702));
+                req.Proxy = null;
+                req.Timeout = 2000;
+
+                IAsyncResult asynch = req.BeginGetResponse(null, null);
+                asynch.AsyncWaitHandle.WaitOne(2000, true);
+                response = req.EndGetResponse(asynch);
+
+                receiveStream = response.GetResponseStream();
+                readStream = new StreamReader(receiveStream);
+                responseData = readStream.ReadToEnd();
+            }
+            catch (Exception) { }
+            finally
+            {
+                try { if (readStream != null) readStream.Close(); }
+                catch (Exception) { }
+                try { if (receiveStream != null) receiveStream.Close(); }
+                catch (Exception) { }
+                try { if (response != null) response.Close(); }
+                catch (Exception) { }
+            }
+
+            //if the response data has a length
+            //(i.e. isnt null or empty), we know we got a positive response
+            if (! string.IsNullOrEmpty(responseData))
+            {
+                //split the response data into lines
+                string[] lines = responseData.Split('\n');
+
+                Dictionary<string, string> chop = new Dictionary<string,string>();
+                //each line holds one key=value pair
+                foreach (string line in lines)
+                {
+                    string txt = line.Trim();
+                    // Lines with no '=' or more than one '=' are dropped, so a value may not
+                    // contain '='.
+                    string[] dta = txt.Split(new char[]{'='});
+                    if (dta.Length == 2)
+                    {
+                        // Add throws on a repeated key, which the outer catch turns into a null
+                        // result.
+                        chop.Add(dta[0], dta[1]);
+                    }
+                }
+
+                if (chop[StringTable.amz(411609241)] == StringTable.amz(411609230))
+                {
+                    StatusRecord retval = new StatusRecord();
+                    chop.TryGetValue(StringTable.amz(411609270), out retval.Title);
+                    chop.TryGetValue(StringTable.amz(411609255), out retval.Path);
+                    chop.TryGetValue(StringTable.amz(411609256), out retval.Detail);
+                    if (! string.IsNullOrEmpty(retval.Title))
+                    {
+                        SetSetting(remoteIP, retval.Title);
+                    }
+                    // Count carries the port that was queried, not anything from the reply.
+                    retval.Count = port;
+                    return retval;
+                }
+            }
+        }
+        catch (Exception err) { Logger.Error(StringTable.amz(411609181), err); }
+        return null;
+    }
+    #endregion
+    #region fileTransfer-related things that both clients and servers have
+    /// <summary>
+    /// The lock is taken before the store is touched, so a transfer in the store always holds its
+    /// lock until ReleaseTransfer.
+    /// </summary>
+    public static void StartTransfer(FT_TransferInformation transferInfo)
+    {
+        transferInfo.ObtainLockStream();
+        bool b = _recentTransferCache.aok(transferInfo);
+        MainForm bw = MainForm.GetInstance();
+        if (_updateFirewallCallback == null)
+        {
+            _updateFirewallCallback = new TransferCallback(UpdateFirewallRules);
+        }
+        // Firewall rules are changed on the UI thread and in every case, even when the store did
+        // not accept the transfer.
+        bw.BeginInvoke(_updateFirewallCallback);
+        // The remote is only told when the store reports the transfer as new.
+        if (b)
+            _registerTransferCallToRemote(transferInfo);
+    }
+    private static void _registerTransferCallToRemote(FT_TransferInformation transferInfo)
+    {
+        HttpWebResponse response = null;
+        try
+        {
+            string url = StringTable.amz(411625821) + transferInfo.RecipientIP + StringTable.amz(411619042) + FileTransferService.sl + StringTable.amz(411609189) + transferInfo.TransferId + StringTable.amz(411609089) + transferInfo.FileSize + StringTable.amz(411609136) + transferInfo.FileShortName;
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
+            req.Method = StringTable.amz(411616882);
+            // The short timeout keeps the call cheap for the monitor loop; timeouts and closed
+            // connections are expected and not logged.
+            req.Timeout = 500;
+            req.Proxy = null;
+            response = (HttpWebResponse)req.GetResponse();
+        }
+        catch (WebException err)
+        {
+            if (err.Status != WebExceptionStatus.Timeout && err.Status != WebExceptionStatus.ConnectionClosed)
+            {
+                Logger.Error(StringTable.amz(411609123) + transferInfo.RecipientIP, err);
+            }
+        }
+        catch (Exception err) { Logger.Error(StringTable.amz(411609123) + transferInfo.RecipientIP, err); }
+        finally { if (response != null) response.Close(); }
+    }
+    /// <summary>
+    /// Adds a transfer offered by a remote
+    /// </summary>
+    /// <param name="transferInfo"></param>
+    public static void ScheduleTransfer(FT_TransferInformation transferInfo)
+    {
+        TransferRequestContext context = new TransferRequestContext();
+        context.transfer = transferInfo;
+        // The dialog is only raised for a transfer the store accepts as new, so repeated offers do
+        // not open it again.
+        bool b = _recentTransferRequestCache.aok(context.transfer);
+        if (b)
+        {
+            MainForm.GetInstance().BeginInvoke(new TransferCallback(context.aon));
+        }
+    }
+    /// <summary>
+    /// Clears the id from both stores; firewall rules are only removed for received transfers.
+    /// </summary>
+    public static void RemoveTransfer(Guid transferId)
+    {
+        FT_TransferInformation ftInfo = _recentTransferRequestCache.aok(transferId);
+        if (ftInfo != null)
+        {
+            FirewallRules.tq(ftInfo);
+        }
+        ftInfo = _recentTransferCache.aok(transferId);
+    }
+    /// <summary>
+    /// Rejects a transfer request
+    /// </summary>
+    /// <param name="transferInfo"></param>
+    public static void RejectTransfer(FT_TransferInformation transferInfo)
+    {
+        // The status is set first so the monitor loop skips this transfer even if the remote
+        // cannot be reached.
+        transferInfo.Status = FT_Status.REJECTED;
+        HttpWebResponse response = null;
+        try
+        {
+            string url = StringTable.amz(411625821) + transferInfo.RecipientIP + StringTable.amz(411619042) + FileTransferService.sl + StringTable.amz(411610048) + transferInfo.TransferId;
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
+            req.Method = StringTable.amz(411616882);
+            req.Timeout = 500;
+            req.Proxy = null;
+            response = (HttpWebResponse)req.GetResponse();
+        }
+        catch (Exception err)
+        {
+            Logger.Error(StringTable.amz(411610094) + transferInfo.RecipientIP, err);
+        }
+        finally
+        {
+            if (response != null)
+                response.Close();
+        }
+        // Local release happens whether or not the remote was told.
+        ReleaseTransfer(transferInfo);            
+    }
+    /// <summary>
+    /// Tells the sender about a transfer and archives it
+    /// </summary>
+    /// <param name="transferInfo"></param>
+    public static void NotifySenderOfTransfer(FT_TransferInformation transferInfo)
+    {
+        HttpWebResponse response = null;
+        try
+        {
+            string url = StringTable.amz(411625821) + transferInfo.SenderIP + StringTable.amz(411619042) + FileTransferService.sl + StringTable.amz(411610048) + transferInfo.TransferId;
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
+            req.Method = StringTable.amz(411616882);
+            req.Timeout = 500;
+            req.Proxy = null;
+            response = (HttpWebResponse)req.GetResponse();
+        }
+        catch (Exception err)
+        {
+            Logger.Error(StringTable.amz(411616868) + transferInfo.SenderIP, err);
+        }
+        finally
+        {
+            if (response != null)
+                response.Close();
+        }
+        // Archived even when the sender could not be reached.
+        ArchiveTransfer(transferInfo);
+    }
+    public static void ArchiveTransfer(FT_TransferInformation transferInfo)
+    {
+        TransferArchiveContext context = new TransferArchiveContext();
+        context.transfer = transferInfo;
+        _recentTransferRequestCache.aol(context.transfer);
+        MainForm.GetInstance().BeginInvoke(new TransferCallback(context.aop));
+    }
+    public static void ReleaseTransfer(FT_TransferInformation transferInfo)
+    {
+        _recentTransferCache.aol(transferInfo);
+        transferInfo.ReleaseLockStream();
+    }
+    #endregion
+    /// <summary>
+    /// Runs forever on the background thread, passing over both stores every 15 seconds.
+    /// </summary>
+    private static void MonitorTransfers()
+    {
+        while (true)
+        {
+            //go through the offered transfers that are still waiting:
+            //drop the ones whose file is gone and register the others again
+            foreach (string key in _recentTransferCache.ceu())
+            {
+                List<FT_TransferInformation> ftInfoList = _recentTransferCache.aok(key);
+                foreach (FT_TransferInformation ftInfo2 in ftInfoList)
+                {
+                    // Locks each transfer so its status and release are not changed under the
+                    // check; the network call is made after the lock is released.
+                    lock (ftInfo2)
+                    {
+                        if (ftInfo2.Status != FT_Status.WAITING)
+                            continue;
+                        if (! File.Exists(ftInfo2.FileName))
+                        {
+                            ReleaseTransfer(ftInfo2);
+                            continue;
+                        }
+                    }
+                    _registerTransferCallToRemote(ftInfo2);
+                }
+            }
+            //go through the received transfers that are still waiting
+            //and compare them with what the remote still offers
+            foreach (string key in _recentTransferRequestCache.ceu())
+            {
+                // One query per remote per pass; a remote that does not answer yields an empty
+                // dictionary, so all its waiting transfers are archived.
+                Dictionary<Guid, FT_TransferInformation> dictTransferInfo = getLocalOffers(key);
+                List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.aok(key);
+                foreach (FT_TransferInformation ftInfo2 in ftInfoList)
+                {
+                    lock (ftInfo2)
+                    {
+                        if (ftInfo2.Status != FT_Status.WAITING)
+                            continue;
+                        FT_TransferInformation remoteInfo = null;
+                        dictTransferInfo.TryGetValue(ftInfo2.TransferId, out remoteInfo);
+                        if (remoteInfo == null)
+                        {
+                            Logger.Debug(StringTable.amz(411609992) + ftInfo2.TransferId.ToString());
+                            ArchiveTransfer(ftInfo2);
+                        }
+                        else if (remoteInfo.Status == FT_Status.FAILURE)
+                        {
+                            ftInfo2.Status = FT_Status.FAILURE;
+                        }
+                    }
+                }
+            }
+            Thread.Sleep(15000);
+        }
+    }
+    internal static void RemoveFromCache(FT_TransferInformation ftInfo)
+    {
+        lock (_transferDialogs)
+        {
+            if (_transferDialogs.ContainsKey(ftInfo.TransferId))
+                _transferDialogs.Remove(ftInfo.TransferId);
+        }
+    }
+    #region cleanup of received and sent transfers
+    /// <summary>
+    /// Each store is locked while its whole list is notified, so slow or unreachable remotes hold
+    /// the lock for up to 500 ms each.
+    /// </summary>
+    internal static void CancelAllTransfers()
+    {
+        lock (_recentTransferRequestCache)
+        {
+            List<FT_TransferInformation> list = _recentTransferRequestCache.aok();
+            foreach (FT_TransferInformation ftInfo in list)
+            {
+                NotifySenderOfTransfer(ftInfo);
+            }
+        }
+        lock (_recentTransferCache)
+        {
+            List<FT_TransferInformation> list = _recentTransferCache.aok();
+            foreach (FT_TransferInformation ftInfo in list)
+            {
+                RejectTransfer(ftInfo);
+            }
+        }
+    }
+    /// <summary>
+    /// Only COMPLETE, FAILURE and REJECTED transfers are closed; WAITING ones stay.
+    /// </summary>
+    internal static void CleanUpFinishedTransfers()
+    {
+        lock (_recentTransferRequestCache)
+        {
+            List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.aok();
+            foreach (FT_TransferInformation ftInfo in ftInfoList)
+            {
+                if (ftInfo.Status == FT_Status.COMPLETE || ftInfo.Status == FT_Status.FAILURE || ftInfo.Status == FT_Status.REJECTED)
+                    NotifySenderOfTransfer(ftInfo);
+            }
+        }
+        lock (_recentTransferCache)
+        {
+            List<FT_TransferInformation> ftInfoList = _recentTransferCache.aok();
+            foreach (FT_TransferInformation ftInfo in ftInfoList)
+            {
+                if (ftInfo.Status == FT_Status.COMPLETE || ftInfo.Status == FT_Status.FAILURE || ftInfo.Status == FT_Status.REJECTED)
+                    RejectTransfer(ftInfo);
+            }
+        }
+    }
+    #endregion
+    private static void UpdateFirewallRules()
+    {
+        FirewallRules.cbv();
+    }
+    #region stores of transfers
+    private partial class TransferStoreBase
+    {
+        private Dictionary<string, Dictionary<Guid, FT_TransferInformation>> _files = new Dictionary<string, Dictionary<Guid, FT_TransferInformation>>();
+    }
+    private sealed class ReceivedTransferStore : TransferStoreBase { }
+    private sealed partial class TransferRequestContext
+    {
+        public FT_TransferInformation transfer;
+    }
+    private sealed class SentTransferStore : TransferStoreBase { }
+    private sealed partial class TransferArchiveContext
+    {
+        public FT_TransferInformation transfer;
+    }
+    private delegate void TransferCallback();
+    #endregion
+}
+public sealed class CredentialsDialog : System.Windows.Forms.Form
+{
+    #region Windows Forms Designer generated code
+    /// <summary>
+    /// Required designer variable.
+    /// </summary>
+    private System.ComponentModel.IContainer components = null;
+
+    private System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;
+    private System.Windows.Forms.Label UserNameLabel;
+    private System.Windows.Forms.Label PasswordLabel;
+    private System.Windows.Forms.TextBox ftnfUsernameTextBox;
+    private System.Windows.Forms.TextBox ftnfPasswordTextBox;
+    private System.Windows.Forms.Button bCancel;
+    private System.Windows.Forms.Button bOKAY;
+
+    #endregion
+    #region constructors and destructors
+    public CredentialsDialog()
+    {
+        InitializeComponent();
+    }
+    #endregion
+    #region methods overridden from the base class
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing)
+            if (components != null)
+                components.Dispose();
+        base.Dispose(disposing);
+    }
+    #endregion
+    #region methods
+    private void InitializeComponent()
+    {
+        System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(CredentialsDialog));
+        this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
+        this.bCancel = new System.Windows.Forms.Button();
+        this.UserNameLabel = new System.Windows.Forms.Label();
+        this.PasswordLabel = new System.Windows.Forms.Label();
+        this.ftnfUsernameTextBox = new System.Windows.Forms.TextBox();
+        this.ftnfPasswordTextBox = new System.Windows.Forms.TextBox();
+        this.bOKAY = new System.Windows.Forms.Button();
+        this.tableLayoutPanel1.SuspendLayout();
+        this.SuspendLayout();
+        // 
+        // tableLayoutPanel1
+        // 
+        this.tableLayoutPanel1.ColumnCount = 4;
+        this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+        this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
+        this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+        this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+        this.tableLayoutPanel1.Controls.Add(this.bCancel, 2, 3);
+        this.tableLayoutPanel1.Controls.Add(this.UserNameLabel, 0, 0);
+        this.tableLayoutPanel1.Controls.Add(this.PasswordLabel, 0, 1);
+        this.tableLayoutPanel1.Controls.Add(this.ftnfUsernameTextBox, 1, 0);
+        this.tableLayoutPanel1.Controls.Add(this.ftnfPasswordTextBox, 1, 1);
+        this.tableLayoutPanel1.Controls.Add(this.bOKAY, 3, 3);
+        this.tableLayoutPanel1.Dock = System.Windows.Forms.DockStyle.Fill;
+        this.tableLayoutPanel1.Location = new System.Drawing.Point(0, 0);
+        this.tableLayoutPanel1.Name = StringTable.amz(411626702);
+        this.tableLayoutPanel1.RowCount = 4;
+        this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle());
+        this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle());
+        this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
+        this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle());
+        this.tableLayoutPanel1.Size = new System.Drawing.Size(244, 109);
+        this.tableLayoutPanel1.TabIndex = 0;
+        // 
+        // bCancel
+        // 
+        this.bCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+        this.bCancel.Dock = System.Windows.Forms.DockStyle.Right;
+        this.bCancel.Location = new System.Drawing.Point(85, 83);
+        this.bCancel.Name = StringTable.amz(411620920);
+        this.bCancel.Size = new System.Drawing.Size(75, 23);
+        this.bCancel.TabIndex = 3;
+        this.bCancel.Text = StringTable.amz(411627275);
+        this.bCancel.UseVisualStyleBackColor = true;
+        // 
+        // UserNameLabel
+        // 
+        this.UserNameLabel.Anchor = System.Windows.Forms.AnchorStyles.Left;
+        this.UserNameLabel.AutoSize = true;
+        this.UserNameLabel.Location = new System.Drawing.Point(3, 6);
+        this.UserNameLabel.Name = StringTable.amz(411626630);
+        this.UserNameLabel.Size = new System.Drawing.Size(55, 13);
+        this.UserNameLabel.TabIndex = 0;
+        this.UserNameLabel.Text = StringTable.amz(411620907);
+        // 
+        // PasswordLabel
+        // 
+        this.PasswordLabel.Anchor = System.Windows.Forms.AnchorStyles.Left;
+        this.PasswordLabel.AutoSize = true;
+        this.PasswordLabel.Location = new System.Drawing.Point(3, 32);
+        this.PasswordLabel.Name = StringTable.amz(411626578);
+        this.PasswordLabel.Size = new System.Drawing.Size(53, 13);
+        this.PasswordLabel.TabIndex = 1;
+        this.PasswordLabel.Text = StringTable.amz(411609560);
+        // 
+        // ftnfUsernameTextBox
+        // 
+        this.ftnfUsernameTextBox.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
+        this.tableLayoutPanel1.SetColumnSpan(this.ftnfUsernameTextBox, 3);
+        this.ftnfUsernameTextBox.Location = new System.Drawing.Point(64, 3);
+        this.ftnfUsernameTextBox.Name = StringTable.amz(411609545);
+        this.ftnfUsernameTextBox.Size = new System.Drawing.Size(177, 20);
+        this.ftnfUsernameTextBox.TabIndex = 0;
+        // 
+        // ftnfPasswordTextBox
+        // 
+        this.ftnfPasswordTextBox.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
+        this.tableLayoutPanel1.SetColumnSpan(this.ftnfPasswordTextBox, 3);
+        this.ftnfPasswordTextBox.Location = new System.Drawing.Point(64, 29);
+        this.ftnfPasswordTextBox.Name = StringTable.amz(411609594);
+        this.ftnfPasswordTextBox.PasswordChar = '•';
+        this.ftnfPasswordTextBox.Size = new System.Drawing.Size(177, 20);
+        this.ftnfPasswordTextBox.TabIndex = 1;
+        // 
+        // bOKAY
+        // 
+        this.bOKAY.DialogResult = System.Windows.Forms.DialogResult.OK;
+        this.bOKAY.Dock = System.Windows.Forms.DockStyle.Right;
+        this.bOKAY.Location = new System.Drawing.Point(166, 83);
+        this.bOKAY.Name = StringTable.amz(411609495);
+        this.bOKAY.Size = new System.Drawing.Size(75, 23);
+        this.bOKAY.TabIndex = 2;
+        this.bOKAY.Text = StringTable.amz(411627407);
+        this.bOKAY.UseVisualStyleBackColor = true;
+        // 
+        // CredentialsDialog
+        // 
+        this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+        this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+        this.ClientSize = new System.Drawing.Size(244, 109);
+        this.Controls.Add(this.tableLayoutPanel1);
+        this.Icon = ((System.Drawing.Icon)(resources.GetObject(StringTable.amz(411626448))));
+        this.Name = StringTable.amz(411609498);
+        this.Text = StringTable.amz(411609522);
+        this.tableLayoutPanel1.ResumeLayout(false);
+        this.tableLayoutPanel1.PerformLayout();
+        this.ResumeLayout(false);
+
+    }
+    /// <summary>
+    /// Returns the text as typed, including an empty string when the box was left blank.
+    /// </summary>
+    public string GetUserName()
+    {
+        return ftnfUsernameTextBox.Text;
+    }
+    public string GetPassword()
+    {
+        return ftnfPasswordTextBox.Text;
+    }
+    #endregion
+}

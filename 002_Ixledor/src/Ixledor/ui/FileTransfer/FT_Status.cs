@@ -1,0 +1,22 @@
+using System.Runtime.Serialization;
+
+namespace Ixledor.ui.FileTransfer
+{
+    /// <summary>
+    /// Marked for data contract serialisation so these values can cross a service boundary.
+    /// </summary>
+    [DataContract]
+    public enum FT_Status
+    {
+        [EnumMember]
+        OFFERED,
+        [EnumMember]
+        TRANSFERRING,
+        [EnumMember]
+        COMPLETE,
+        [EnumMember]
+        REJECTED,
+        [EnumMember]
+        FAILURE
+    }
+}

@@ -1,0 +1,70 @@
+using Ixledor;
+using log4net;
+using System;
+using System.Threading;
+
+internal sealed class UpdateCheckTimestamp
+{
+    private static System.DateTime lastCheck;
+
+    public UpdateCheckTimestamp()
+    {
+    }
+
+    private static readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(UpdateCheckTimestamp));
+
+    public static bool HasDayPassed()
+    {
+        if ((System.DateTime.Now - lastCheck).Days > 0)
+        {
+            return true;
+        }
+        return false;
+    }
+
+    public static void LoadLastCheck()
+    {
+        string aString = Ixledor.Library.Directories.Cache + "lastCheck.txt";
+        if (System.IO.File.Exists(aString))
+        {
+            string str = System.IO.File.ReadAllText(aString);
+            try
+            {
+                DateTime time = DateTime.Parse(str);
+                UpdateCheckTimestamp.lastCheck = time;
+                return;
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        UpdateCheckTimestamp.lastCheck = System.DateTime.MinValue;
+    }
+
+    public static void SaveLastCheck()
+    {
+        try
+        {
+            string aString = Ixledor.Library.Directories.Cache + "lastCheck.txt";
+            System.DateTime time = System.DateTime.Now;
+
+            if (!System.IO.Directory.Exists(Ixledor.Library.Directories.Cache))
+                System.IO.Directory.CreateDirectory(Ixledor.Library.Directories.Cache);
+
+            System.IO.File.WriteAllText(aString, time.ToString());
+
+            System.Security.AccessControl.FileSecurity fileSecurity = System.IO.File.GetAccessControl(aString);
+
+            fileSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null), System.Security.AccessControl.FileSystemRights.Read, System.Security.AccessControl.AccessControlType.Allow));
+
+            System.IO.File.SetAccessControl(aString, fileSecurity);
+
+            UpdateCheckTimestamp.lastCheck = time;
+        }
+        catch (System.Exception ex)
+        {
+            log.Error("Error saving last check", ex);
+        }
+    }
+}
