@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using BuildProps;
+using static Ixledor.BuildProps;
 
 
 using System.Reflection;
@@ -10,7 +10,7 @@ using System.Text;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 
-using LibraryFunctions;
+using Ixledor.Library;
 using log4net;
 
 namespace Ixledor.UiElements.web

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Resources;
 
-internal static class StringTable
+internal static partial class StringTable
 {
     private static BinaryReader reader;
     private static byte[] data;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 
 using System.Threading;
-using System.Reflection;
 
 using ZalveLix.Framework.Core;
 

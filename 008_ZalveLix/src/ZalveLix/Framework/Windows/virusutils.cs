@@ -14,12 +14,8 @@ namespace ZalveLix.Framework.Windows
 {
     public class VirusFoundException : ApplicationException
     {
-        /// <summary>
-        /// The text goes through string.Format with no arguments, so braces in a file name make it
-        /// throw FormatException.
-        /// </summary>
         public VirusFoundException(string what, Exception inner)
-            : base(string.Format(what), inner)
+            : base(what, inner)
         {
 
         }
@@ -50,6 +46,8 @@ namespace ZalveLix.Framework.Windows
                     var qasstuff = (IAttachmentExecute)new global::ZalveLix.Framework.Windows.LowLevel.ShObjIdl.AttachmentServices();
                     try
                     {
+                        try
+                        {
                         var fsecurity = File.GetAccessControl(filename);
                         // Drops inherited rules and grants only the current user full control, so
                         // the scan and later checks run against a file no other account reaches
@@ -61,6 +59,11 @@ namespace ZalveLix.Framework.Windows
                                 FileSystemRights.FullControl,
                                 AccessControlType.Allow));
                         File.SetAccessControl(filename, fsecurity);
+                        }
+                        catch (PlatformNotSupportedException)
+                        {
+                            RestrictToOwner(filename);
+                        }
                         var guid = typeof(VirusUtils).GUID;
                         qasstuff.SetClientGuid(ref guid);
                         qasstuff.SetSource(filename);
@@ -101,6 +104,16 @@ namespace ZalveLix.Framework.Windows
                 });
         }
 
+        /// <summary>
+        /// Where there are no NTFS ACLs (Mono on Unix), the file's mode is set to owner read and
+        /// write only, which fails as GetAccessControl does for a missing file.
+        /// </summary>
+        private static void RestrictToOwner(string filename)
+        {
+            new Mono.Unix.UnixFileInfo(filename).FileAccessPermissions =
+                Mono.Unix.FileAccessPermissions.UserRead | Mono.Unix.FileAccessPermissions.UserWrite;
+        }
+
         public static void Check(byte[] contents, string what)
         {
             if (contents == null)
@@ -117,6 +130,8 @@ namespace ZalveLix.Framework.Windows
             FileStream fs = null;
             try
             {
+                try
+                {
                 var fsecurity = File.GetAccessControl(tempFile);
                 fsecurity.SetAccessRuleProtection(true, false);
                 fsecurity.AddAccessRule(
@@ -125,6 +140,11 @@ namespace ZalveLix.Framework.Windows
                         FileSystemRights.FullControl,
                         AccessControlType.Allow));
                 File.SetAccessControl(tempFile, fsecurity);
+                }
+                catch (PlatformNotSupportedException)
+                {
+                    RestrictToOwner(tempFile);
+                }
                 fs = File.OpenWrite(tempFile);
                 // A denied write here is treated as the antivirus blocking the data on write.
                 try
