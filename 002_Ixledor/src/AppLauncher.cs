@@ -64,8 +64,8 @@ internal sealed class AppLauncher : Form
         enterLicenseButton.BackColor = theme.ColorButton;
         this.Text = theme.NameLong;
 
-        storeButton.Text = "I Agree To Activate A " + Ixledor.Branding.ThemeFactory.GetNewTheme(Ixledor.BuildProps.Props.beta ? StringTable.amz(411610409) : String.Empty, "24-Hour Free Trial ").NameLong;
-        skipButton.Text = "I Want To Make A Purchase " + Ixledor.Branding.ThemeFactory.GetNewTheme(Ixledor.BuildProps.Props.beta ? StringTable.amz(411610409) : String.Empty, String.Empty).NameLong;
+        storeButton.Text = "I Agree To Activate A " + Ixledor.Branding.ThemeFactory.GetNewTheme(Ixledor.BuildProps.Props.beta ? StringTable.GetString(411610409) : String.Empty, "24-Hour Free Trial ").NameLong;
+        skipButton.Text = "I Want To Make A Purchase " + Ixledor.Branding.ThemeFactory.GetNewTheme(Ixledor.BuildProps.Props.beta ? StringTable.GetString(411610409) : String.Empty, String.Empty).NameLong;
     }
 
     public static void ShowSlides(string launchSource, bool showUsageSlides)
@@ -294,7 +294,7 @@ internal sealed class AppLauncher : Form
         this.layoutPanel.Controls.Add(this.slidePicture, 0, 0);
         this.layoutPanel.Dock = DockStyle.Fill;
         this.layoutPanel.Location = new Point(0, 0);
-        this.layoutPanel.Name = StringTable.amz(411626702);
+        this.layoutPanel.Name = StringTable.GetString(411626702);
         this.layoutPanel.RowCount = 3;
         this.layoutPanel.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
         this.layoutPanel.RowStyles.Add(new RowStyle());
@@ -310,28 +310,28 @@ internal sealed class AppLauncher : Form
         this.primaryButtonsPanel.FlowDirection = FlowDirection.RightToLeft;
         this.primaryButtonsPanel.Location = new Point(83, 360);
         this.primaryButtonsPanel.Margin = new Padding(0);
-        this.primaryButtonsPanel.Name = StringTable.amz(411610313);
+        this.primaryButtonsPanel.Name = StringTable.GetString(411610313);
         this.primaryButtonsPanel.Size = new Size(320, 41);
         this.primaryButtonsPanel.TabIndex = 3;
 
         this.storeButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
         this.storeButton.AutoSize = true;
-        this.storeButton.Font = new Font(StringTable.amz(411627081), 9F, FontStyle.Bold, GraphicsUnit.Point, 0);
+        this.storeButton.Font = new Font(StringTable.GetString(411627081), 9F, FontStyle.Bold, GraphicsUnit.Point, 0);
         this.storeButton.Location = new Point(144, 8);
         this.storeButton.Margin = new Padding(3, 8, 3, 8);
-        this.storeButton.Name = StringTable.amz(411629194);
+        this.storeButton.Name = StringTable.GetString(411629194);
         this.storeButton.Size = new Size(173, 25);
         this.storeButton.TabIndex = 5;
-        this.storeButton.Text = StringTable.amz(411610342);
+        this.storeButton.Text = StringTable.GetString(411610342);
         this.storeButton.UseVisualStyleBackColor = true;
         this.storeButton.Click += new EventHandler(this.OnStoreClicked);
 
         this.nextButton.AutoSize = true;
         this.nextButton.Dock = DockStyle.Bottom;
-        this.nextButton.Font = new Font(StringTable.amz(411627081), 9F, FontStyle.Bold, GraphicsUnit.Point, 0);
+        this.nextButton.Font = new Font(StringTable.GetString(411627081), 9F, FontStyle.Bold, GraphicsUnit.Point, 0);
         this.nextButton.Location = new Point(12, 8);
         this.nextButton.Margin = new Padding(12, 8, 12, 8);
-        this.nextButton.Name = StringTable.amz(411610244);
+        this.nextButton.Name = StringTable.GetString(411610244);
         this.nextButton.Size = new Size(117, 25);
         this.nextButton.TabIndex = 7;
         this.nextButton.Text = "Next";
@@ -345,37 +345,37 @@ internal sealed class AppLauncher : Form
         this.secondaryButtonsPanel.FlowDirection = FlowDirection.RightToLeft;
         this.secondaryButtonsPanel.Location = new Point(107, 401);
         this.secondaryButtonsPanel.Margin = new Padding(0);
-        this.secondaryButtonsPanel.Name = StringTable.amz(411631379);
+        this.secondaryButtonsPanel.Name = StringTable.GetString(411631379);
         this.secondaryButtonsPanel.Size = new Size(271, 33);
         this.secondaryButtonsPanel.TabIndex = 1;
 
         this.enterLicenseButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
         this.enterLicenseButton.AutoSize = true;
-        this.enterLicenseButton.Font = new Font(StringTable.amz(411627081), 9F, FontStyle.Bold, GraphicsUnit.Point, 0);
+        this.enterLicenseButton.Font = new Font(StringTable.GetString(411627081), 9F, FontStyle.Bold, GraphicsUnit.Point, 0);
         this.enterLicenseButton.Location = new Point(130, 0);
         this.enterLicenseButton.Margin = new Padding(3, 0, 9, 8);
-        this.enterLicenseButton.Name = StringTable.amz(411610293);
+        this.enterLicenseButton.Name = StringTable.GetString(411610293);
         this.enterLicenseButton.Size = new Size(132, 25);
         this.enterLicenseButton.TabIndex = 6;
-        this.enterLicenseButton.Text = StringTable.amz(411610273);
+        this.enterLicenseButton.Text = StringTable.GetString(411610273);
         this.enterLicenseButton.UseVisualStyleBackColor = true;
         this.enterLicenseButton.Click += new EventHandler(this.OnEnterLicenseClicked);
 
         this.skipButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
         this.skipButton.AutoSize = true;
-        this.skipButton.Font = new Font(StringTable.amz(411627081), 9F, FontStyle.Bold, GraphicsUnit.Point, 0);
+        this.skipButton.Font = new Font(StringTable.GetString(411627081), 9F, FontStyle.Bold, GraphicsUnit.Point, 0);
         this.skipButton.Location = new Point(3, 0);
         this.skipButton.Margin = new Padding(3, 0, 3, 8);
-        this.skipButton.Name = StringTable.amz(411610201);
+        this.skipButton.Name = StringTable.GetString(411610201);
         this.skipButton.Size = new Size(121, 25);
         this.skipButton.TabIndex = 4;
-        this.skipButton.Text = StringTable.amz(411610185);
+        this.skipButton.Text = StringTable.GetString(411610185);
         this.skipButton.UseVisualStyleBackColor = true;
         this.skipButton.Click += new EventHandler(this.OnSkipClicked);
 
         this.slidePicture.Dock = DockStyle.Fill;
         this.slidePicture.Location = new Point(3, 3);
-        this.slidePicture.Name = StringTable.amz(411625623);
+        this.slidePicture.Name = StringTable.GetString(411625623);
         this.slidePicture.Size = new Size(480, 354);
         this.slidePicture.TabIndex = 2;
         this.slidePicture.TabStop = false;
@@ -385,15 +385,15 @@ internal sealed class AppLauncher : Form
         this.ClientSize = new Size(486, 434);
         this.Controls.Add(this.layoutPanel);
         this.FormBorderStyle = FormBorderStyle.None;
-        this.Icon = (Icon)resources.GetObject(StringTable.amz(411626448));
+        this.Icon = (Icon)resources.GetObject(StringTable.GetString(411626448));
         this.MaximizeBox = false;
         this.MaximumSize = new Size(486, 434);
         this.MinimizeBox = false;
         this.MinimumSize = new Size(486, 434);
-        this.Name = StringTable.amz(411610211);
+        this.Name = StringTable.GetString(411610211);
         this.SizeGripStyle = SizeGripStyle.Hide;
         this.StartPosition = FormStartPosition.CenterScreen;
-        this.Text = StringTable.amz(411610211);
+        this.Text = StringTable.GetString(411610211);
         this.TopMost = true;
         this.FormClosed += new FormClosedEventHandler(this.OnFormClosed);
         this.layoutPanel.ResumeLayout(false);

@@ -16,7 +16,7 @@ public sealed class DateLimit : IStateItem
 
     public string getName()
     {
-        return StringTable.Get(411627854);
+        return StringTable.GetString(411627854);
     }
 
     public bool isOver()
@@ -55,7 +55,7 @@ public sealed class DateLimit : IStateItem
             expiryDate = DateTime.FromBinary(expiryLong);
         }
         else
-            throw new Exception(StringTable.Get(411627888));
+            throw new Exception(StringTable.GetString(411627888));
     }
 
     public string GetTypeKey()
@@ -68,8 +68,8 @@ public sealed class DateLimit : IStateItem
         }
         if (days == 1)
         {
-            return days + StringTable.Get(411627788);
+            return days + StringTable.GetString(411627788);
         }
-        return days + StringTable.Get(411627835);
+        return days + StringTable.GetString(411627835);
     }
 }

@@ -61,12 +61,12 @@ internal partial class DeviceDiscoveryController : StateChanges
             if (status == SharingStatus.Sharing)
             {
                 IxledorInfo info = client.GetInfo();
-                excluded.Add(new NetworkSegmentAddress(info.ip, StringTable.Get(411619862)));
+                excluded.Add(new NetworkSegmentAddress(info.ip, StringTable.GetString(411619862)));
             }
         }
         catch (Exception ex)
         {
-            log.Error(StringTable.Get(411619842), ex);
+            log.Error(StringTable.GetString(411619842), ex);
         }
         finally
         {
@@ -123,7 +123,7 @@ internal partial class DeviceDiscoveryController : StateChanges
     {
         MachineFoundContext context = new MachineFoundContext();
         context.serviceData = serviceData;
-        log.Debug(StringTable.Get(411620817) + producer + StringTable.Get(411620812) + context.serviceData.getIdentifier() + StringTable.Get(411620812) + verified + StringTable.Get(411622728));
+        log.Debug(StringTable.GetString(411620817) + producer + StringTable.GetString(411620812) + context.serviceData.getIdentifier() + StringTable.GetString(411620812) + verified + StringTable.GetString(411622728));
 
         lock (listDictionary) { listDictionary.TryGetValue(producer, out context.item); }
         if (context.item != null)
@@ -136,7 +136,7 @@ internal partial class DeviceDiscoveryController : StateChanges
                 }
                 catch (Exception ex)
                 {
-                    log.Error(StringTable.Get(411620852), ex);
+                    log.Error(StringTable.GetString(411620852), ex);
                 }
             }
         }
@@ -146,7 +146,7 @@ internal partial class DeviceDiscoveryController : StateChanges
     {
         MachineChangedContext context = new MachineChangedContext();
         context.serviceData = serviceData;
-        log.Debug(StringTable.Get(411620757) + producer + StringTable.Get(411620812) + context.serviceData.getIdentifier() + StringTable.Get(411620812) + verified + StringTable.Get(411622728));
+        log.Debug(StringTable.GetString(411620757) + producer + StringTable.GetString(411620812) + context.serviceData.getIdentifier() + StringTable.GetString(411620812) + verified + StringTable.GetString(411622728));
 
         lock (listDictionary) { listDictionary.TryGetValue(producer, out context.item); }
         if (context.item != null)
@@ -159,7 +159,7 @@ internal partial class DeviceDiscoveryController : StateChanges
                 }
                 catch (Exception ex)
                 {
-                    log.Error(StringTable.Get(411620736), ex);
+                    log.Error(StringTable.GetString(411620736), ex);
                 }
             }
         }
@@ -169,7 +169,7 @@ internal partial class DeviceDiscoveryController : StateChanges
     {
         ServiceFoundContext context = new ServiceFoundContext();
         context.serviceData = serviceData;
-        log.Debug(StringTable.Get(411620769) + ip + StringTable.Get(411620812) + context.serviceData.getIdentifier() + StringTable.Get(411620812) + verified + StringTable.Get(411622728));
+        log.Debug(StringTable.GetString(411620769) + ip + StringTable.GetString(411620812) + context.serviceData.getIdentifier() + StringTable.GetString(411620812) + verified + StringTable.GetString(411622728));
 
         lock (listDictionary) { listDictionary.TryGetValue(ip, out context.item); }
         if (context.item != null)
@@ -182,7 +182,7 @@ internal partial class DeviceDiscoveryController : StateChanges
                 }
                 catch (Exception ex)
                 {
-                    log.Error(StringTable.Get(411620701), ex);
+                    log.Error(StringTable.GetString(411620701), ex);
                 }
             }
         }
@@ -193,7 +193,7 @@ internal partial class DeviceDiscoveryController : StateChanges
         MachineRemovedArgs args = new MachineRemovedArgs();
         args.ip = ip;
         args.owner = this;
-        log.Debug(StringTable.Get(411620720) + args.ip + StringTable.Get(411620812) + MacString + StringTable.Get(411622728));
+        log.Debug(StringTable.GetString(411620720) + args.ip + StringTable.GetString(411620812) + MacString + StringTable.GetString(411622728));
 
         lock (listDictionary)
         {
@@ -208,7 +208,7 @@ internal partial class DeviceDiscoveryController : StateChanges
                 }
                 catch (Exception ex)
                 {
-                    log.Error(StringTable.Get(411620719), ex);
+                    log.Error(StringTable.GetString(411620719), ex);
                 }
             }
         }
@@ -216,7 +216,7 @@ internal partial class DeviceDiscoveryController : StateChanges
 
     private void OnMachineChanged(string producer, string MacString)
     {
-        log.Debug(StringTable.Get(411620620) + producer + StringTable.Get(411620812) + MacString + StringTable.Get(411622728));
+        log.Debug(StringTable.GetString(411620620) + producer + StringTable.GetString(411620812) + MacString + StringTable.GetString(411622728));
 
         ListItem target = null;
         lock (listDictionary) { listDictionary.TryGetValue(producer, out target); }
@@ -283,7 +283,7 @@ internal partial class DeviceDiscoveryController : StateChanges
         context.mac = MacString;
         context.hostname = hostname;
         context.owner = this;
-        log.Debug(StringTable.Get(411620591) + context.ip + StringTable.Get(411620812) + context.mac + StringTable.Get(411622728));
+        log.Debug(StringTable.GetString(411620591) + context.ip + StringTable.GetString(411620812) + context.mac + StringTable.GetString(411622728));
 
         lock (listDictionary)
         {
@@ -297,7 +297,7 @@ internal partial class DeviceDiscoveryController : StateChanges
                 }
                 catch (Exception ex)
                 {
-                    log.Error(StringTable.Get(411620507), ex);
+                    log.Error(StringTable.GetString(411620507), ex);
                 }
             }
         }

@@ -270,7 +270,7 @@ internal sealed class FileTransferDialog : Form
         panelMain.Controls.Add(tableLayoutMain);
         panelMain.Dock = DockStyle.Fill;
         panelMain.Location = new Point(0, 0);
-        panelMain.Name = StringTable.Get(411627093);
+        panelMain.Name = StringTable.GetString(411627093);
         panelMain.Size = new Size(298, 176);
         panelMain.TabIndex = 0;
         //
@@ -282,7 +282,7 @@ internal sealed class FileTransferDialog : Form
         tableLayoutMain.Controls.Add(lblFrom, 0, 0);
         tableLayoutMain.Dock = DockStyle.Fill;
         tableLayoutMain.Location = new Point(0, 0);
-        tableLayoutMain.Name = StringTable.Get(411628820);
+        tableLayoutMain.Name = StringTable.GetString(411628820);
         tableLayoutMain.RowCount = 3;
         tableLayoutMain.RowStyles.Add(new RowStyle());
         tableLayoutMain.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
@@ -300,40 +300,40 @@ internal sealed class FileTransferDialog : Form
         flowButtons.FlowDirection = FlowDirection.RightToLeft;
         flowButtons.Location = new Point(0, 147);
         flowButtons.Margin = new Padding(0);
-        flowButtons.Name = StringTable.Get(411631379);
+        flowButtons.Name = StringTable.GetString(411631379);
         flowButtons.Size = new Size(298, 29);
         flowButtons.TabIndex = 0;
         //
         // btnOpen
         //
-        btnOpen.Font = new Font(StringTable.Get(411627081), 12F, FontStyle.Regular, GraphicsUnit.Pixel);
+        btnOpen.Font = new Font(StringTable.GetString(411627081), 12F, FontStyle.Regular, GraphicsUnit.Pixel);
         btnOpen.Location = new Point(170, 3);
-        btnOpen.Name = StringTable.Get(411628800);
+        btnOpen.Name = StringTable.GetString(411628800);
         btnOpen.Size = new Size(125, 23);
         btnOpen.TabIndex = 2;
-        btnOpen.Text = StringTable.Get(411628862);
+        btnOpen.Text = StringTable.GetString(411628862);
         btnOpen.UseVisualStyleBackColor = true;
         btnOpen.Click += new EventHandler(btnOpen_Click);
         //
         // btnBrowse
         //
-        btnBrowse.Font = new Font(StringTable.Get(411627081), 12F, FontStyle.Regular, GraphicsUnit.Pixel);
+        btnBrowse.Font = new Font(StringTable.GetString(411627081), 12F, FontStyle.Regular, GraphicsUnit.Pixel);
         btnBrowse.Location = new Point(89, 3);
-        btnBrowse.Name = StringTable.Get(411628756);
+        btnBrowse.Name = StringTable.GetString(411628756);
         btnBrowse.Size = new Size(75, 23);
         btnBrowse.TabIndex = 0;
-        btnBrowse.Text = StringTable.Get(411628741);
+        btnBrowse.Text = StringTable.GetString(411628741);
         btnBrowse.UseVisualStyleBackColor = true;
         btnBrowse.Click += new EventHandler(FileTransferDefaultAction);
         //
         // btnSaveAs
         //
-        btnSaveAs.Font = new Font(StringTable.Get(411627081), 12F, FontStyle.Regular, GraphicsUnit.Pixel);
+        btnSaveAs.Font = new Font(StringTable.GetString(411627081), 12F, FontStyle.Regular, GraphicsUnit.Pixel);
         btnSaveAs.Location = new Point(8, 3);
-        btnSaveAs.Name = StringTable.Get(411628747);
+        btnSaveAs.Name = StringTable.GetString(411628747);
         btnSaveAs.Size = new Size(75, 23);
         btnSaveAs.TabIndex = 1;
-        btnSaveAs.Text = StringTable.Get(411628773);
+        btnSaveAs.Text = StringTable.GetString(411628773);
         btnSaveAs.UseVisualStyleBackColor = true;
         btnSaveAs.Click += new EventHandler(btnSaveAs_Click);
         //
@@ -341,9 +341,9 @@ internal sealed class FileTransferDialog : Form
         //
         lblFrom.AutoSize = true;
         lblFrom.Dock = DockStyle.Top;
-        lblFrom.Font = new Font(StringTable.Get(411627081), 12F, FontStyle.Regular, GraphicsUnit.Pixel);
+        lblFrom.Font = new Font(StringTable.GetString(411627081), 12F, FontStyle.Regular, GraphicsUnit.Pixel);
         lblFrom.Location = new Point(3, 0);
-        lblFrom.Name = StringTable.Get(411628779);
+        lblFrom.Name = StringTable.GetString(411628779);
         lblFrom.Size = new Size(292, 15);
         lblFrom.TabIndex = 1;
         //
@@ -355,14 +355,14 @@ internal sealed class FileTransferDialog : Form
         this.ControlBox = false;
         this.Controls.Add(panelMain);
         this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
-        this.Icon = (Icon)resources.GetObject(StringTable.Get(411626448));
+        this.Icon = (Icon)resources.GetObject(StringTable.GetString(411626448));
         this.MaximizeBox = false;
         this.MinimizeBox = false;
         this.MinimumSize = new Size(300, 22);
-        this.Name = StringTable.Get(411628679);
+        this.Name = StringTable.GetString(411628679);
         this.SizeGripStyle = SizeGripStyle.Show;
         this.StartPosition = FormStartPosition.CenterScreen;
-        this.Text = StringTable.Get(411628734);
+        this.Text = StringTable.GetString(411628734);
         this.TopMost = true;
         this.Load += new EventHandler(FT_FormReceiveComplete_Load);
         this.FormClosed += new FormClosedEventHandler(FT_FormReceiveComplete_FormClosed);

@@ -54,7 +54,7 @@ internal sealed partial class FileTransferManager
         _shortNameTracker = new Dictionary<string, string>();
 
         Thread t = new Thread(new ThreadStart(MonitorTransfers));
-        t.Name = StringTable.amz(411609516);
+        t.Name = StringTable.GetString(411609516);
         // Background so the endless monitor loop never keeps the process alive at exit.
         t.IsBackground = true;
         t.Start();
@@ -72,7 +72,7 @@ internal sealed partial class FileTransferManager
         }
         catch (Exception err)
         {
-            Logger.Error(StringTable.amz(411609421), err);
+            Logger.Error(StringTable.GetString(411609421), err);
         }
     }
     public static void RemoveSetting(string ip)
@@ -174,7 +174,7 @@ internal sealed partial class FileTransferManager
             //everything is in a try catch cause we create WebRequests, WebResponses, Streams, and StreamReaders that require closing
             try
             {
-                req = WebRequest.Create(StringTable.amz(411625821) + remoteIP + StringTable.amz(411619042) + port + StringTable.amz(411615664) + (transferId == null ? string.Empty : StringTable.amz(411625838) + transferId));
+                req = WebRequest.Create(StringTable.GetString(411625821) + remoteIP + StringTable.GetString(411619042) + port + StringTable.GetString(411615664) + (transferId == null ? string.Empty : StringTable.GetString(411625838) + transferId));
                 req.Proxy = null;
                 // Timeout only applies to synchronous calls; the explicit WaitOne below bounds the
                 // asynchronous one to the same 2000 ms.
@@ -207,25 +207,25 @@ internal sealed partial class FileTransferManager
             {
                 //parse the XML list of offered transfers
                 XElement vit = XElement.Parse(responseData);
-                foreach (XElement el in vit.Elements(StringTable.amz(411609454)))
+                foreach (XElement el in vit.Elements(StringTable.GetString(411609454)))
                 {
                     try
                     {
                         FT_TransferInformation ftInfo = new FT_TransferInformation();
-                        ftInfo.TransferId = new Guid(el.Element(StringTable.amz(411609375)).Value.ToString());
-                        ftInfo.FileShortName = el.Element(StringTable.amz(411609350)).Value.ToString();
-                        ftInfo.FileSize = ulong.Parse(el.Element(StringTable.amz(411609398)).Value.ToString());
-                        ftInfo.RecipientIP = el.Element(StringTable.amz(411609383)).Value.ToString();
+                        ftInfo.TransferId = new Guid(el.Element(StringTable.GetString(411609375)).Value.ToString());
+                        ftInfo.FileShortName = el.Element(StringTable.GetString(411609350)).Value.ToString();
+                        ftInfo.FileSize = ulong.Parse(el.Element(StringTable.GetString(411609398)).Value.ToString());
+                        ftInfo.RecipientIP = el.Element(StringTable.GetString(411609383)).Value.ToString();
                         ftInfo.SenderIP = remoteIP;
                         // Add throws on a duplicate id; the per-element catch then skips just that
                         // entry.
                         transferInfo.Add(ftInfo.TransferId, ftInfo);
                     }
-                    catch (Exception err) { Logger.Debug(StringTable.amz(411609297), err); }
+                    catch (Exception err) { Logger.Debug(StringTable.GetString(411609297), err); }
                 }
             }
         }
-        catch (Exception err) { Logger.Error(StringTable.amz(411609316), err); }
+        catch (Exception err) { Logger.Error(StringTable.GetString(411609316), err); }
         return transferInfo;
     }
     /// <summary>
@@ -249,7 +249,7 @@ internal sealed partial class FileTransferManager
             //everything is in a try catch cause we create WebRequests, WebResponses, Streams, and StreamReaders that require closing
             try 
             {
-                req = WebRequest.Create(StringTable.amz(411625821) + remoteIP + StringTable.amz(411619042) + port + StringTable.amz(411615702));
+                req = WebRequest.Create(StringTable.GetString(411625821) + remoteIP + StringTable.GetString(411619042) + port + StringTable.GetString(411615702));
                 req.Proxy = null;
                 req.Timeout = 2000;
 
@@ -295,12 +295,12 @@ internal sealed partial class FileTransferManager
                     }
                 }
 
-                if (chop[StringTable.amz(411609241)] == StringTable.amz(411609230))
+                if (chop[StringTable.GetString(411609241)] == StringTable.GetString(411609230))
                 {
                     StatusRecord retval = new StatusRecord();
-                    chop.TryGetValue(StringTable.amz(411609270), out retval.Title);
-                    chop.TryGetValue(StringTable.amz(411609255), out retval.Path);
-                    chop.TryGetValue(StringTable.amz(411609256), out retval.Detail);
+                    chop.TryGetValue(StringTable.GetString(411609270), out retval.Title);
+                    chop.TryGetValue(StringTable.GetString(411609255), out retval.Path);
+                    chop.TryGetValue(StringTable.GetString(411609256), out retval.Detail);
                     if (! string.IsNullOrEmpty(retval.Title))
                     {
                         SetSetting(remoteIP, retval.Title);
@@ -311,7 +311,7 @@ internal sealed partial class FileTransferManager
                 }
             }
         }
-        catch (Exception err) { Logger.Error(StringTable.amz(411609181), err); }
+        catch (Exception err) { Logger.Error(StringTable.GetString(411609181), err); }
         return null;
     }
     #endregion
@@ -341,9 +341,9 @@ internal sealed partial class FileTransferManager
         HttpWebResponse response = null;
         try
         {
-            string url = StringTable.amz(411625821) + transferInfo.RecipientIP + StringTable.amz(411619042) + FileTransferService.sl + StringTable.amz(411609189) + transferInfo.TransferId + StringTable.amz(411609089) + transferInfo.FileSize + StringTable.amz(411609136) + transferInfo.FileShortName;
+            string url = StringTable.GetString(411625821) + transferInfo.RecipientIP + StringTable.GetString(411619042) + FileTransferService.sl + StringTable.GetString(411609189) + transferInfo.TransferId + StringTable.GetString(411609089) + transferInfo.FileSize + StringTable.GetString(411609136) + transferInfo.FileShortName;
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
-            req.Method = StringTable.amz(411616882);
+            req.Method = StringTable.GetString(411616882);
             // The short timeout keeps the call cheap for the monitor loop; timeouts and closed
             // connections are expected and not logged.
             req.Timeout = 500;
@@ -354,10 +354,10 @@ internal sealed partial class FileTransferManager
         {
             if (err.Status != WebExceptionStatus.Timeout && err.Status != WebExceptionStatus.ConnectionClosed)
             {
-                Logger.Error(StringTable.amz(411609123) + transferInfo.RecipientIP, err);
+                Logger.Error(StringTable.GetString(411609123) + transferInfo.RecipientIP, err);
             }
         }
-        catch (Exception err) { Logger.Error(StringTable.amz(411609123) + transferInfo.RecipientIP, err); }
+        catch (Exception err) { Logger.Error(StringTable.GetString(411609123) + transferInfo.RecipientIP, err); }
         finally { if (response != null) response.Close(); }
     }
     /// <summary>
@@ -400,16 +400,16 @@ internal sealed partial class FileTransferManager
         HttpWebResponse response = null;
         try
         {
-            string url = StringTable.amz(411625821) + transferInfo.RecipientIP + StringTable.amz(411619042) + FileTransferService.sl + StringTable.amz(411610048) + transferInfo.TransferId;
+            string url = StringTable.GetString(411625821) + transferInfo.RecipientIP + StringTable.GetString(411619042) + FileTransferService.sl + StringTable.GetString(411610048) + transferInfo.TransferId;
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
-            req.Method = StringTable.amz(411616882);
+            req.Method = StringTable.GetString(411616882);
             req.Timeout = 500;
             req.Proxy = null;
             response = (HttpWebResponse)req.GetResponse();
         }
         catch (Exception err)
         {
-            Logger.Error(StringTable.amz(411610094) + transferInfo.RecipientIP, err);
+            Logger.Error(StringTable.GetString(411610094) + transferInfo.RecipientIP, err);
         }
         finally
         {
@@ -428,16 +428,16 @@ internal sealed partial class FileTransferManager
         HttpWebResponse response = null;
         try
         {
-            string url = StringTable.amz(411625821) + transferInfo.SenderIP + StringTable.amz(411619042) + FileTransferService.sl + StringTable.amz(411610048) + transferInfo.TransferId;
+            string url = StringTable.GetString(411625821) + transferInfo.SenderIP + StringTable.GetString(411619042) + FileTransferService.sl + StringTable.GetString(411610048) + transferInfo.TransferId;
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
-            req.Method = StringTable.amz(411616882);
+            req.Method = StringTable.GetString(411616882);
             req.Timeout = 500;
             req.Proxy = null;
             response = (HttpWebResponse)req.GetResponse();
         }
         catch (Exception err)
         {
-            Logger.Error(StringTable.amz(411616868) + transferInfo.SenderIP, err);
+            Logger.Error(StringTable.GetString(411616868) + transferInfo.SenderIP, err);
         }
         finally
         {
@@ -507,7 +507,7 @@ internal sealed partial class FileTransferManager
                         dictTransferInfo.TryGetValue(ftInfo2.TransferId, out remoteInfo);
                         if (remoteInfo == null)
                         {
-                            Logger.Debug(StringTable.amz(411609992) + ftInfo2.TransferId.ToString());
+                            Logger.Debug(StringTable.GetString(411609992) + ftInfo2.TransferId.ToString());
                             ArchiveTransfer(ftInfo2);
                         }
                         else if (remoteInfo.Status == FT_Status.FAILURE)
@@ -660,7 +660,7 @@ public sealed class CredentialsDialog : System.Windows.Forms.Form
         this.tableLayoutPanel1.Controls.Add(this.bOKAY, 3, 3);
         this.tableLayoutPanel1.Dock = System.Windows.Forms.DockStyle.Fill;
         this.tableLayoutPanel1.Location = new System.Drawing.Point(0, 0);
-        this.tableLayoutPanel1.Name = StringTable.amz(411626702);
+        this.tableLayoutPanel1.Name = StringTable.GetString(411626702);
         this.tableLayoutPanel1.RowCount = 4;
         this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle());
         this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle());
@@ -674,10 +674,10 @@ public sealed class CredentialsDialog : System.Windows.Forms.Form
         this.bCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
         this.bCancel.Dock = System.Windows.Forms.DockStyle.Right;
         this.bCancel.Location = new System.Drawing.Point(85, 83);
-        this.bCancel.Name = StringTable.amz(411620920);
+        this.bCancel.Name = StringTable.GetString(411620920);
         this.bCancel.Size = new System.Drawing.Size(75, 23);
         this.bCancel.TabIndex = 3;
-        this.bCancel.Text = StringTable.amz(411627275);
+        this.bCancel.Text = StringTable.GetString(411627275);
         this.bCancel.UseVisualStyleBackColor = true;
         // 
         // UserNameLabel
@@ -685,27 +685,27 @@ public sealed class CredentialsDialog : System.Windows.Forms.Form
         this.UserNameLabel.Anchor = System.Windows.Forms.AnchorStyles.Left;
         this.UserNameLabel.AutoSize = true;
         this.UserNameLabel.Location = new System.Drawing.Point(3, 6);
-        this.UserNameLabel.Name = StringTable.amz(411626630);
+        this.UserNameLabel.Name = StringTable.GetString(411626630);
         this.UserNameLabel.Size = new System.Drawing.Size(55, 13);
         this.UserNameLabel.TabIndex = 0;
-        this.UserNameLabel.Text = StringTable.amz(411620907);
+        this.UserNameLabel.Text = StringTable.GetString(411620907);
         // 
         // PasswordLabel
         // 
         this.PasswordLabel.Anchor = System.Windows.Forms.AnchorStyles.Left;
         this.PasswordLabel.AutoSize = true;
         this.PasswordLabel.Location = new System.Drawing.Point(3, 32);
-        this.PasswordLabel.Name = StringTable.amz(411626578);
+        this.PasswordLabel.Name = StringTable.GetString(411626578);
         this.PasswordLabel.Size = new System.Drawing.Size(53, 13);
         this.PasswordLabel.TabIndex = 1;
-        this.PasswordLabel.Text = StringTable.amz(411609560);
+        this.PasswordLabel.Text = StringTable.GetString(411609560);
         // 
         // ftnfUsernameTextBox
         // 
         this.ftnfUsernameTextBox.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
         this.tableLayoutPanel1.SetColumnSpan(this.ftnfUsernameTextBox, 3);
         this.ftnfUsernameTextBox.Location = new System.Drawing.Point(64, 3);
-        this.ftnfUsernameTextBox.Name = StringTable.amz(411609545);
+        this.ftnfUsernameTextBox.Name = StringTable.GetString(411609545);
         this.ftnfUsernameTextBox.Size = new System.Drawing.Size(177, 20);
         this.ftnfUsernameTextBox.TabIndex = 0;
         // 
@@ -714,7 +714,7 @@ public sealed class CredentialsDialog : System.Windows.Forms.Form
         this.ftnfPasswordTextBox.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
         this.tableLayoutPanel1.SetColumnSpan(this.ftnfPasswordTextBox, 3);
         this.ftnfPasswordTextBox.Location = new System.Drawing.Point(64, 29);
-        this.ftnfPasswordTextBox.Name = StringTable.amz(411609594);
+        this.ftnfPasswordTextBox.Name = StringTable.GetString(411609594);
         this.ftnfPasswordTextBox.PasswordChar = '•';
         this.ftnfPasswordTextBox.Size = new System.Drawing.Size(177, 20);
         this.ftnfPasswordTextBox.TabIndex = 1;
@@ -724,10 +724,10 @@ public sealed class CredentialsDialog : System.Windows.Forms.Form
         this.bOKAY.DialogResult = System.Windows.Forms.DialogResult.OK;
         this.bOKAY.Dock = System.Windows.Forms.DockStyle.Right;
         this.bOKAY.Location = new System.Drawing.Point(166, 83);
-        this.bOKAY.Name = StringTable.amz(411609495);
+        this.bOKAY.Name = StringTable.GetString(411609495);
         this.bOKAY.Size = new System.Drawing.Size(75, 23);
         this.bOKAY.TabIndex = 2;
-        this.bOKAY.Text = StringTable.amz(411627407);
+        this.bOKAY.Text = StringTable.GetString(411627407);
         this.bOKAY.UseVisualStyleBackColor = true;
         // 
         // CredentialsDialog
@@ -736,9 +736,9 @@ public sealed class CredentialsDialog : System.Windows.Forms.Form
         this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
         this.ClientSize = new System.Drawing.Size(244, 109);
         this.Controls.Add(this.tableLayoutPanel1);
-        this.Icon = ((System.Drawing.Icon)(resources.GetObject(StringTable.amz(411626448))));
-        this.Name = StringTable.amz(411609498);
-        this.Text = StringTable.amz(411609522);
+        this.Icon = ((System.Drawing.Icon)(resources.GetObject(StringTable.GetString(411626448))));
+        this.Name = StringTable.GetString(411609498);
+        this.Text = StringTable.GetString(411609522);
         this.tableLayoutPanel1.ResumeLayout(false);
         this.tableLayoutPanel1.PerformLayout();
         this.ResumeLayout(false);

@@ -7,7 +7,7 @@ internal sealed class FilteredDeviceDiscoveryController : DeviceDiscoveryControl
     public FilteredDeviceDiscoveryController(NetworkScanManager manager)
         : base(manager, true, new RealtimeScanner.MachineFilterHandler(IsKnownDevice))
     {
-        label = StringTable.Get(411626257);
+        label = StringTable.GetString(411626257);
     }
 
     private static readonly log4net.ILog log = LogManager.GetLogger(typeof(FilteredDeviceDiscoveryController));
@@ -36,7 +36,7 @@ internal sealed class FilteredDeviceDiscoveryController : DeviceDiscoveryControl
         }
         catch (Exception ex)
         {
-            log.Error(StringTable.Get(411620542), ex);
+            log.Error(StringTable.GetString(411620542), ex);
         }
         return false;
     }

@@ -187,20 +187,20 @@ internal sealed class HtmlMessageForm : Form
         this.closeButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
         this.closeButton.BackColor = SystemColors.Control;
         this.closeButton.Location = new Point(407, 87);
-        this.closeButton.Name = StringTable.amz(411625762);
+        this.closeButton.Name = StringTable.GetString(411625762);
         this.closeButton.Size = new Size(75, 23);
         this.closeButton.TabIndex = 5;
-        this.closeButton.Text = StringTable.amz(411627407);
+        this.closeButton.Text = StringTable.GetString(411627407);
         this.closeButton.UseVisualStyleBackColor = false;
         this.closeButton.Click += new EventHandler(this.OnCloseClicked);
 
         this.purchaseButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
         this.purchaseButton.BackColor = SystemColors.Control;
         this.purchaseButton.Location = new Point(245, 87);
-        this.purchaseButton.Name = StringTable.amz(411629194);
+        this.purchaseButton.Name = StringTable.GetString(411629194);
         this.purchaseButton.Size = new Size(156, 23);
         this.purchaseButton.TabIndex = 15;
-        this.purchaseButton.Text = StringTable.amz(411629217);
+        this.purchaseButton.Text = StringTable.GetString(411629217);
         this.purchaseButton.UseVisualStyleBackColor = false;
         this.purchaseButton.Click += new EventHandler(this.OnPurchaseClicked);
 
@@ -209,11 +209,11 @@ internal sealed class HtmlMessageForm : Form
         this.browser.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
         this.browser.Location = new Point(1, 1);
         this.browser.MinimumSize = new Size(20, 20);
-        this.browser.Name = StringTable.amz(411629151);
+        this.browser.Name = StringTable.GetString(411629151);
         this.browser.ScrollBarsEnabled = false;
         this.browser.Size = new Size(491, 65);
         this.browser.TabIndex = 16;
-        this.browser.Url = new Uri(StringTable.amz(411629129), UriKind.Absolute);
+        this.browser.Url = new Uri(StringTable.GetString(411629129), UriKind.Absolute);
         this.browser.Navigating += new WebBrowserNavigatingEventHandler(this.OnBrowserNavigating);
 
         this.AutoScaleDimensions = new SizeF(6F, 13F);
@@ -226,14 +226,14 @@ internal sealed class HtmlMessageForm : Form
         this.Controls.Add(this.purchaseButton);
         this.Controls.Add(this.closeButton);
         this.FormBorderStyle = FormBorderStyle.FixedDialog;
-        this.Icon = (Icon)resources.GetObject(StringTable.amz(411626448));
+        this.Icon = (Icon)resources.GetObject(StringTable.GetString(411626448));
         this.MaximizeBox = false;
         this.MaximumSize = new Size(500, 500);
         this.MinimizeBox = false;
         this.MinimumSize = new Size(500, 150);
-        this.Name = StringTable.amz(411629179);
+        this.Name = StringTable.GetString(411629179);
         this.StartPosition = FormStartPosition.CenterParent;
-        this.Text = StringTable.amz(411629074);
+        this.Text = StringTable.GetString(411629074);
         this.TopMost = true;
         this.FormClosed += new FormClosedEventHandler(this.OnFormClosed);
         this.FormClosing += new FormClosingEventHandler(this.OnFormClosing);

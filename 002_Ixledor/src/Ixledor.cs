@@ -79,27 +79,27 @@ internal abstract class Oids
     {
     }
 
-    public static readonly OidValue ObjectIdentifier01 = new OidValue(StringTable.Get(411591322));
-    public static readonly OidValue ObjectIdentifier02 = new OidValue(StringTable.Get(411591347));
-    public static readonly OidValue ObjectIdentifier03 = new OidValue(StringTable.Get(411591336));
-    public static readonly OidValue ObjectIdentifier04 = new OidValue(StringTable.Get(411591239));
-    public static readonly OidValue ObjectIdentifier05 = new OidValue(StringTable.Get(411591282));
-    public static readonly OidValue ObjectIdentifier06 = new OidValue(StringTable.Get(411591275));
-    public static readonly OidValue ObjectIdentifier07 = new OidValue(StringTable.Get(411591168));
-    public static readonly OidValue ObjectIdentifier08 = new OidValue(StringTable.Get(411591322));
-    public static readonly OidValue ObjectIdentifier09 = new OidValue(StringTable.Get(411591347));
-    public static readonly OidValue ObjectIdentifier10 = new OidValue(StringTable.Get(411591225));
-    public static readonly OidValue ObjectIdentifier11 = new OidValue(StringTable.Get(411592148));
-    public static readonly OidValue ObjectIdentifier12 = new OidValue(StringTable.Get(411592141));
-    public static readonly OidValue ObjectIdentifier13 = new OidValue(StringTable.Get(411592186));
-    public static readonly OidValue ObjectIdentifier14 = new OidValue(StringTable.Get(411592083));
-    public static readonly OidValue ObjectIdentifier15 = new OidValue(StringTable.Get(411592072));
-    public static readonly OidValue ObjectIdentifier16 = new OidValue(StringTable.Get(411592097));
-    public static readonly OidValue ObjectIdentifier17 = new OidValue(StringTable.Get(411592030));
-    public static readonly OidValue ObjectIdentifier18 = new OidValue(StringTable.Get(411592055));
-    public static readonly OidValue ObjectIdentifier19 = new OidValue(StringTable.Get(411592035));
-    public static readonly OidValue ObjectIdentifier20 = new OidValue(StringTable.Get(411591960));
-    public static readonly OidValue ObjectIdentifier21 = new OidValue(StringTable.Get(411591988));
+    public static readonly OidValue ObjectIdentifier01 = new OidValue(StringTable.GetString(411591322));
+    public static readonly OidValue ObjectIdentifier02 = new OidValue(StringTable.GetString(411591347));
+    public static readonly OidValue ObjectIdentifier03 = new OidValue(StringTable.GetString(411591336));
+    public static readonly OidValue ObjectIdentifier04 = new OidValue(StringTable.GetString(411591239));
+    public static readonly OidValue ObjectIdentifier05 = new OidValue(StringTable.GetString(411591282));
+    public static readonly OidValue ObjectIdentifier06 = new OidValue(StringTable.GetString(411591275));
+    public static readonly OidValue ObjectIdentifier07 = new OidValue(StringTable.GetString(411591168));
+    public static readonly OidValue ObjectIdentifier08 = new OidValue(StringTable.GetString(411591322));
+    public static readonly OidValue ObjectIdentifier09 = new OidValue(StringTable.GetString(411591347));
+    public static readonly OidValue ObjectIdentifier10 = new OidValue(StringTable.GetString(411591225));
+    public static readonly OidValue ObjectIdentifier11 = new OidValue(StringTable.GetString(411592148));
+    public static readonly OidValue ObjectIdentifier12 = new OidValue(StringTable.GetString(411592141));
+    public static readonly OidValue ObjectIdentifier13 = new OidValue(StringTable.GetString(411592186));
+    public static readonly OidValue ObjectIdentifier14 = new OidValue(StringTable.GetString(411592083));
+    public static readonly OidValue ObjectIdentifier15 = new OidValue(StringTable.GetString(411592072));
+    public static readonly OidValue ObjectIdentifier16 = new OidValue(StringTable.GetString(411592097));
+    public static readonly OidValue ObjectIdentifier17 = new OidValue(StringTable.GetString(411592030));
+    public static readonly OidValue ObjectIdentifier18 = new OidValue(StringTable.GetString(411592055));
+    public static readonly OidValue ObjectIdentifier19 = new OidValue(StringTable.GetString(411592035));
+    public static readonly OidValue ObjectIdentifier20 = new OidValue(StringTable.GetString(411591960));
+    public static readonly OidValue ObjectIdentifier21 = new OidValue(StringTable.GetString(411591988));
 }
 
 internal sealed class AlgorithmRegistry
@@ -120,25 +120,25 @@ internal sealed class AlgorithmRegistry
         EntryByOid[Oids.ObjectIdentifier09] = CreateSource(411592227, 411597215, 411597131, 411597095, BigNumber.First, 411597099);
         EntryByOid[Oids.ObjectIdentifier07] = CreateSource(411592227, 411597215, 411597131, 411597095, BigNumber.First, 411597099);
 
-        OidByName[StringTable.Get(411596935)] = Oids.ObjectIdentifier05;
-        OidByName[StringTable.Get(411596966)] = Oids.ObjectIdentifier06;
-        OidByName[StringTable.Get(411596865)] = Oids.ObjectIdentifier07;
-        OidByName[StringTable.Get(411596896)] = Oids.ObjectIdentifier08;
-        OidByName[StringTable.Get(411596812)] = Oids.ObjectIdentifier09;
+        OidByName[StringTable.GetString(411596935)] = Oids.ObjectIdentifier05;
+        OidByName[StringTable.GetString(411596966)] = Oids.ObjectIdentifier06;
+        OidByName[StringTable.GetString(411596865)] = Oids.ObjectIdentifier07;
+        OidByName[StringTable.GetString(411596896)] = Oids.ObjectIdentifier08;
+        OidByName[StringTable.GetString(411596812)] = Oids.ObjectIdentifier09;
 
-        NameByOid[Oids.ObjectIdentifier05] = StringTable.Get(411596935);
-        NameByOid[Oids.ObjectIdentifier06] = StringTable.Get(411596966);
-        NameByOid[Oids.ObjectIdentifier07] = StringTable.Get(411596865);
-        NameByOid[Oids.ObjectIdentifier08] = StringTable.Get(411596896);
-        NameByOid[Oids.ObjectIdentifier09] = StringTable.Get(411596812);
+        NameByOid[Oids.ObjectIdentifier05] = StringTable.GetString(411596935);
+        NameByOid[Oids.ObjectIdentifier06] = StringTable.GetString(411596966);
+        NameByOid[Oids.ObjectIdentifier07] = StringTable.GetString(411596865);
+        NameByOid[Oids.ObjectIdentifier08] = StringTable.GetString(411596896);
+        NameByOid[Oids.ObjectIdentifier09] = StringTable.GetString(411596812);
     }
 
     private static ConnectionSource CreateSource(int fieldId, int orderId, int firstCoefficientId, int secondCoefficientId, BigNumber pointX, int pointYId)
     {
-        BigNumber field = new BigNumber(StringTable.Get(fieldId));
-        BigNumber order = new BigNumber(StringTable.Get(orderId));
-        PrimeCurve curve = new PrimeCurve(field, new BigNumber(StringTable.Get(firstCoefficientId)), new BigNumber(StringTable.Get(secondCoefficientId)));
-        return new ConnectionSource(curve, curve.CreatePoint(pointX, new BigNumber(StringTable.Get(pointYId)), false), order);
+        BigNumber field = new BigNumber(StringTable.GetString(fieldId));
+        BigNumber order = new BigNumber(StringTable.GetString(orderId));
+        PrimeCurve curve = new PrimeCurve(field, new BigNumber(StringTable.GetString(firstCoefficientId)), new BigNumber(StringTable.GetString(secondCoefficientId)));
+        return new ConnectionSource(curve, curve.CreatePoint(pointX, new BigNumber(StringTable.GetString(pointYId)), false), order);
     }
 
     public static ConnectionSource GetEntry(OidValue oid)

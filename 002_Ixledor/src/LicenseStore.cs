@@ -151,7 +151,7 @@ internal sealed class LicenseStore : System.ComponentModel.Component
             throw new SerialsException("Private key invalid, request private key first");
         }
 
-        BigNumber totalBits = new BigNumber(StringTable.Get(411576393));
+        BigNumber totalBits = new BigNumber(StringTable.GetString(411576393));
 
         BigNumber bigSerial = new BigNumber(idx.ToString(), 10);
         totalBits = totalBits.Xor(bigSerial);
@@ -501,35 +501,35 @@ internal sealed class LicenseStore : System.ComponentModel.Component
 
         try
         {
-            bigSerial = new BigNumber(StringTable.Get(411576393));
-			udpMessage += StringTable.Get(411577733);
+            bigSerial = new BigNumber(StringTable.GetString(411576393));
+			udpMessage += StringTable.GetString(411577733);
 			serialBytes = KeyCodec.Decode(serialString);
-			udpMessage += StringTable.Get(411577761);
+			udpMessage += StringTable.GetString(411577761);
 			serialNumber = new BigNumber(serialBytes);
-			udpMessage += StringTable.Get(411577695);
+			udpMessage += StringTable.GetString(411577695);
 			bigSerial = bigSerial.Xor(serialNumber);
-            udpMessage += StringTable.Get(411577717);
-            udpMessage += string.Format(StringTable.Get(411577706), bigSerial);
+            udpMessage += StringTable.GetString(411577717);
+            udpMessage += string.Format(StringTable.GetString(411577706), bigSerial);
 
             if (pathToPublicKey != null)
             {
 				udpMessage += "\r     pathToPublicKey != null";
 				expoBytes = KeyCodec.Decode(pathToPublicKey);
-                udpMessage += StringTable.Get(411577637);
+                udpMessage += StringTable.GetString(411577637);
 
                 foreach (byte expoByte in expoBytes)
                 {
                     udpMessage += string.Format("\r             foreach (byte _expoByte in _expoBytes): {0}", expoByte);
                 }
 
-                udpMessage += StringTable.Get(411577563);
+                udpMessage += StringTable.GetString(411577563);
                 bigExpo = new BigNumber(expoBytes);
                 udpMessage += string.Format("\r         bigExpo: {0}", bigExpo);
                 bigSerial = bigSerial.Xor(bigExpo);
                 udpMessage += "\r         bigSerial.Xor(bigExpo)";
             }
 
-            udpMessage += string.Format(StringTable.Get(411577499), bigSerial);
+            udpMessage += string.Format(StringTable.GetString(411577499), bigSerial);
 
             if (serialExpiration != System.DateTime.MaxValue)
             {
@@ -541,17 +541,17 @@ internal sealed class LicenseStore : System.ComponentModel.Component
                 udpMessage += string.Format("\r         (licenseExpiration.Value - MinValidExpiration()).Days: {0}", (serialExpiration - GetMinDate()).Days);
 
                 bigSerial = bigSerial.Xor(new BigNumber((serialExpiration - GetMinDate()).Days.ToString(CultureInfo.CurrentCulture)));
-                udpMessage += StringTable.Get(411577384);
+                udpMessage += StringTable.GetString(411577384);
             }
 
-            udpMessage += string.Format(StringTable.Get(411578314), bigSerial);
+            udpMessage += string.Format(StringTable.GetString(411578314), bigSerial);
             hashBytes = _rsaHelper.ComputeSha1(bigSerial.ToByteArray());
-            udpMessage += StringTable.Get(411578349);
+            udpMessage += StringTable.GetString(411578349);
 
             bValid = _rsaHelper.SignAndVerify(_publicKey, hashBytes, signature, out detail);
 
             udpMessage += string.Format("\r Sig success pubkey: {0}", bValid);
-            udpMessage += StringTable.Get(411578277) + detail;
+            udpMessage += StringTable.GetString(411578277) + detail;
             if (bValid == true)
             {
                 result = true;
@@ -560,7 +560,7 @@ internal sealed class LicenseStore : System.ComponentModel.Component
             {
                 bValid2 = _rsaHelper.SignAndVerify(_publicKey, bigSerial.ToByteArray(), signature, out detail);
                 udpMessage += string.Format("\r CheckSig success (privkey) {0}", bValid2);
-                udpMessage += StringTable.Get(411578186) + detail;
+                udpMessage += StringTable.GetString(411578186) + detail;
                 result = bValid2;
             }
         }

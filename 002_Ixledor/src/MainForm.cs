@@ -19,7 +19,7 @@ internal sealed partial class MainForm : Form
     private static readonly ILog log = LogManager.GetLogger(typeof(MainForm));
 
     private System.Windows.Forms.NotifyIcon trayIcon;
-    private System.Drawing.Icon defaultIcon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.Get(411570292)));
+    private System.Drawing.Icon defaultIcon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.GetString(411570292)));
     private System.ComponentModel.IContainer components;
     public static AsyncAction dashboard = null;
     private SharingStatus lastStatus;
@@ -64,14 +64,14 @@ internal sealed partial class MainForm : Form
                 {
                     // Rewrites the stored email only when it differs from the value in the
                     // registry, so unchanged values cause no writes.
-                    if (UiOptionsStore.GetOptions().email != null && !UiOptionsStore.GetOptions().email.Equals(Library.Registry.ReadString(Microsoft.Win32.Registry.CurrentUser, StringTable.Get(411601463), StringTable.Get(411570205))))
+                    if (UiOptionsStore.GetOptions().email != null && !UiOptionsStore.GetOptions().email.Equals(Library.Registry.ReadString(Microsoft.Win32.Registry.CurrentUser, StringTable.GetString(411601463), StringTable.GetString(411570205))))
                     {
-                        Library.Registry.WriteString(Microsoft.Win32.Registry.CurrentUser, StringTable.Get(411601463), StringTable.Get(411570205), UiOptionsStore.GetOptions().email);
+                        Library.Registry.WriteString(Microsoft.Win32.Registry.CurrentUser, StringTable.GetString(411601463), StringTable.GetString(411570205), UiOptionsStore.GetOptions().email);
                     }
                 }
                 catch (Exception e)
                 {
-                    log.Debug(StringTable.Get(411570190) + e.ToString());
+                    log.Debug(StringTable.GetString(411570190) + e.ToString());
                 }
 
             }
@@ -82,27 +82,27 @@ internal sealed partial class MainForm : Form
 
         AccessIconSettings.SetAlwaysShow(UiOptionsStore.GetOptions().alwaysShowAccessIcons);
 
-        log.Debug(StringTable.Get(411571156));
+        log.Debug(StringTable.GetString(411571156));
 
 
 
         //build the context menu
         InitializeComponent();
-        log.Debug(StringTable.Get(411571195));
+        log.Debug(StringTable.GetString(411571195));
 
         //create the launchpad form
         dashboard = new AsyncAction(this, bFirstLaunch, this.licensing);
-        log.Debug(StringTable.Get(411571125));
+        log.Debug(StringTable.GetString(411571125));
 
         //hide the form until the tray icon is clicked
         this.Hide();
 
-        log.Debug(StringTable.Get(411571117));
+        log.Debug(StringTable.GetString(411571117));
 
         //set the icon in the system tray
         SetupTrayIcon(bFirstLaunch);
 
-        log.Debug(StringTable.Get(411571056));
+        log.Debug(StringTable.GetString(411571056));
 
         UpdateChecker.StartCheck(false);
 
@@ -117,7 +117,7 @@ internal sealed partial class MainForm : Form
                 if (AppInfo.GetSettings().LicenseDialogStartup)
                     try
                     {
-                        AppLauncher.Launch(StringTable.Get(411570946), true, true);
+                        AppLauncher.Launch(StringTable.GetString(411570946), true, true);
                     }
                     catch (Exception) { }
             }
@@ -128,7 +128,7 @@ internal sealed partial class MainForm : Form
                 //we need to show the dashboad if there is no license
                 if (string.IsNullOrEmpty(LicenseManager.GetInstance().GetLicenseKey()))
                 {
-                    Reporter.Report(StringTable.Get(411575048));
+                    Reporter.Report(StringTable.GetString(411575048));
                 }
 
             }
@@ -138,28 +138,28 @@ internal sealed partial class MainForm : Form
         if (!UiOptionsStore.GetOptions().license.Equals(string.Empty))
         {
             //make sure we have some interface
-            bool bInterface = !(string.IsNullOrEmpty(Library.Network.Adapter.Information.GetBestIntefaceGuidForRoute(StringTable.Get(411581336))));
+            bool bInterface = !(string.IsNullOrEmpty(Library.Network.Adapter.Information.GetBestIntefaceGuidForRoute(StringTable.GetString(411581336))));
 
-            string registrationUrl = StringTable.Get(411625821) + Props.webSub + StringTable.Get(411625795) + Props.baseUrl + StringTable.Get(411571005);
+            string registrationUrl = StringTable.GetString(411625821) + Props.webSub + StringTable.GetString(411625795) + Props.baseUrl + StringTable.GetString(411571005);
 
             string modURL = AppInfo.GetSettings().URLModifier;
             TimeSpan tsSinceInstall = new TimeSpan(0);
 
             try
             {
-                string installDate = Library.Registry.ReadString(Microsoft.Win32.Registry.LocalMachine, StringTable.Get(411601463), StringTable.Get(411601449));
+                string installDate = Library.Registry.ReadString(Microsoft.Win32.Registry.LocalMachine, StringTable.GetString(411601463), StringTable.GetString(411601449));
                 // If the install date is missing or cannot be parsed, days since install stay 0.
                 tsSinceInstall = DateTime.Now - DateTime.Parse(installDate);
 
             }
             catch (Exception) { }
 
-            string vestaModLicenseLoc = Library.Registry.ReadString(Microsoft.Win32.Registry.LocalMachine, StringTable.Get(411601463), StringTable.Get(411602395));
+            string vestaModLicenseLoc = Library.Registry.ReadString(Microsoft.Win32.Registry.LocalMachine, StringTable.GetString(411601463), StringTable.GetString(411602395));
 
-            string url = registrationUrl + StringTable.Get(411602382) + licensing.GetEdition() + StringTable.Get(411602416) + kd.Status.ToString()
-                            + (string.IsNullOrEmpty(modURL) ? string.Empty : StringTable.Get(411602405) + modURL)
-                            + StringTable.Get(411602411) + tsSinceInstall.Days
-                            + (string.IsNullOrEmpty(vestaModLicenseLoc) ? string.Empty : StringTable.Get(411602333) + vestaModLicenseLoc);
+            string url = registrationUrl + StringTable.GetString(411602382) + licensing.GetEdition() + StringTable.GetString(411602416) + kd.Status.ToString()
+                            + (string.IsNullOrEmpty(modURL) ? string.Empty : StringTable.GetString(411602405) + modURL)
+                            + StringTable.GetString(411602411) + tsSinceInstall.Days
+                            + (string.IsNullOrEmpty(vestaModLicenseLoc) ? string.Empty : StringTable.GetString(411602333) + vestaModLicenseLoc);
 
             //if the license is not valid, we should let the user know
             if (!kd.IsValid)
@@ -199,7 +199,7 @@ internal sealed partial class MainForm : Form
             Reporter.ReportLicense(LicenseManager.GetInstance().GetLicenseKey());
         }
 
-        Reporter.ReportEvent(StringTable.Get(411570991));
+        Reporter.ReportEvent(StringTable.GetString(411570991));
 
         IdleMonitor.SetTimeout(UiOptionsStore.GetOptions().idleTimeoutMinutes);
         IdleMonitor.Start();
@@ -226,11 +226,11 @@ internal sealed partial class MainForm : Form
         // notifyicon1
         // 
         this.trayIcon.ContextMenuStrip = this.trayMenu;
-        this.trayIcon.Icon = ((System.Drawing.Icon)(resources.GetObject(StringTable.Get(411570899))));
-        this.trayIcon.Text = AppInfo.GetSettings().NameShort + StringTable.Get(411570891);
+        this.trayIcon.Icon = ((System.Drawing.Icon)(resources.GetObject(StringTable.GetString(411570899))));
+        this.trayIcon.Text = AppInfo.GetSettings().NameShort + StringTable.GetString(411570891);
         this.trayIcon.Visible = true;
 
-        this.trayMenu.Name = StringTable.Get(411570833);
+        this.trayMenu.Name = StringTable.GetString(411570833);
         this.trayMenu.Size = new System.Drawing.Size(61, 4);
         // 
         // ui
@@ -244,7 +244,7 @@ internal sealed partial class MainForm : Form
         this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
         this.MaximizeBox = false;
         this.MinimizeBox = false;
-        this.Name = StringTable.Get(411570825);
+        this.Name = StringTable.GetString(411570825);
         this.Opacity = 0;
         this.ShowIcon = false;
         this.ShowInTaskbar = false;
@@ -259,13 +259,13 @@ internal sealed partial class MainForm : Form
     [STAThread]
     public static void Main(string[] sArgs)
     {
-        Thread.CurrentThread.Name = StringTable.Get(411570879);
-        int status = Library.Commands.ExecuteCommand(StringTable.Get(411570848));
+        Thread.CurrentThread.Name = StringTable.GetString(411570879);
+        int status = Library.Commands.ExecuteCommand(StringTable.GetString(411570848));
 
         // Status 2 from this command stops startup before the mutex or any IPC channel is created.
         if (status == 2)
         {
-            MessageBox.Show(StringTable.Get(411570805) + AppInfo.GetSettings().NameShort + StringTable.Get(411625795));
+            MessageBox.Show(StringTable.GetString(411570805) + AppInfo.GetSettings().NameShort + StringTable.GetString(411625795));
             Application.Exit();
             return;
         }
@@ -273,7 +273,7 @@ internal sealed partial class MainForm : Form
         bool bFirstLaunch = false;
         bool bRunning = false;
 
-        log.Info(StringTable.Get(411570726) + Props.FullVersionStr + StringTable.Get(411592941) + System.DateTime.Now.ToLongDateString());
+        log.Info(StringTable.GetString(411570726) + Props.FullVersionStr + StringTable.GetString(411592941) + System.DateTime.Now.ToLongDateString());
 
         //determine who we are
         string sWho = WindowsIdentity.GetCurrent().Name;
@@ -282,11 +282,11 @@ internal sealed partial class MainForm : Form
         userName = sTokens[1];
 
         // bRunning is true only when this process created and now owns the named mutex.
-        instanceMutex = new Mutex(true, StringTable.Get(411571653), out bRunning);
+        instanceMutex = new Mutex(true, StringTable.GetString(411571653), out bRunning);
 
         if (!bRunning)
         {
-            log.Debug(StringTable.Get(411571696));
+            log.Debug(StringTable.GetString(411571696));
 
             // First tries to pass the arguments to the running instance. If Show succeeds, this
             // process exits without showing any UI.
@@ -295,17 +295,17 @@ internal sealed partial class MainForm : Form
             try
             {
                 //connect applet to first instance
-                string sPipeName = userName + StringTable.Get(411571598);
+                string sPipeName = userName + StringTable.GetString(411571598);
 
                 IpcChannel ipcClientChannel = new IpcChannel(sPipeName);
 
                 ChannelServices.RegisterChannel(ipcClientChannel, true);
                 Type requiredType = typeof(MyRemotableObject);
 
-                string serverName = userName + StringTable.Get(411571645);
+                string serverName = userName + StringTable.GetString(411571645);
 
-                string host = StringTable.Get(411592759) + serverName + StringTable.Get(411571617);
-                log.Debug(StringTable.Get(411571539) + host);
+                string host = StringTable.GetString(411592759) + serverName + StringTable.GetString(411571617);
+                log.Debug(StringTable.GetString(411571539) + host);
 
                 MyRemotableObject myHandle =
                     (MyRemotableObject)
@@ -317,7 +317,7 @@ internal sealed partial class MainForm : Form
             }
             catch (Exception)
             {
-                log.Debug(StringTable.Get(411571523));
+                log.Debug(StringTable.GetString(411571523));
             }
 
             if (bHandedOver)
@@ -331,16 +331,16 @@ internal sealed partial class MainForm : Form
 
             if (!bRunning)
             {
-                log.Debug(StringTable.Get(411571696));
+                log.Debug(StringTable.GetString(411571696));
                 try
                 {
                     //connect applet to first instance
                     Type requiredType = typeof(MyRemotableObject);
 
-                    string serverName = userName + StringTable.Get(411571645);
+                    string serverName = userName + StringTable.GetString(411571645);
 
-                    string host = StringTable.Get(411592759) + serverName + StringTable.Get(411571617);
-                    log.Debug(StringTable.Get(411571539) + host);
+                    string host = StringTable.GetString(411592759) + serverName + StringTable.GetString(411571617);
+                    log.Debug(StringTable.GetString(411571539) + host);
 
                     MyRemotableObject myHandle =
                         (MyRemotableObject)
@@ -351,7 +351,7 @@ internal sealed partial class MainForm : Form
                 }
                 catch (Exception e)
                 {
-                    log.Error(StringTable.Get(411571460), e);
+                    log.Error(StringTable.GetString(411571460), e);
                 }
 
                 return;
@@ -361,7 +361,7 @@ internal sealed partial class MainForm : Form
 
         Application.EnableVisualStyles();
 
-        log.Debug(StringTable.Get(411571421));
+        log.Debug(StringTable.GetString(411571421));
 
         try
         {
@@ -370,20 +370,20 @@ internal sealed partial class MainForm : Form
             // instance cannot reach it.
             remoteObject = new MyRemotableObject();
             //remoting setup work
-            string serverName = userName + StringTable.Get(411571645);
+            string serverName = userName + StringTable.GetString(411571645);
 
             //create the server Pipe
             serverChannel = new IpcChannel(serverName);
             ChannelServices.RegisterChannel(serverChannel, true);
-            Type requiredType = Type.GetType(StringTable.Get(411571429));
-            RemotingConfiguration.RegisterWellKnownServiceType(requiredType, StringTable.Get(411626257), WellKnownObjectMode.Singleton);
+            Type requiredType = Type.GetType(StringTable.GetString(411571429));
+            RemotingConfiguration.RegisterWellKnownServiceType(requiredType, StringTable.GetString(411626257), WellKnownObjectMode.Singleton);
         }
         catch (Exception e)
         {
-            log.Error(StringTable.Get(411570879), e);
+            log.Error(StringTable.GetString(411570879), e);
         }
 
-        if (sArgs.Length > 0 && sArgs[0].Equals(StringTable.Get(411571331)))
+        if (sArgs.Length > 0 && sArgs[0].Equals(StringTable.GetString(411571331)))
         {
             bFirstLaunch = true;
         }
@@ -398,7 +398,7 @@ internal sealed partial class MainForm : Form
         {
             // The control file is deleted before the watcher starts, so a leftover file does not
             // trigger an immediate exit. Only a newly created file triggers OnControlFileCreated.
-            System.IO.File.Delete(Library.Directories.Control + StringTable.Get(411571383));
+            System.IO.File.Delete(Library.Directories.Control + StringTable.GetString(411571383));
         }
         catch (Exception) { }
 
@@ -413,7 +413,7 @@ internal sealed partial class MainForm : Form
 
             watcher.Path = Library.Directories.Control;
 
-            watcher.Filter = StringTable.Get(411571364);
+            watcher.Filter = StringTable.GetString(411571364);
 
             watcher.Created += new FileSystemEventHandler(OnControlFileCreated);
 
@@ -432,7 +432,7 @@ internal sealed partial class MainForm : Form
         }
         catch (Exception) { }
 
-        log.Info(StringTable.Get(411571370) + Props.FullVersionStr + StringTable.Get(411592941) + System.DateTime.Now.ToLongDateString());
+        log.Info(StringTable.GetString(411571370) + Props.FullVersionStr + StringTable.GetString(411592941) + System.DateTime.Now.ToLongDateString());
     }
 
     /// <summary>
@@ -445,7 +445,7 @@ internal sealed partial class MainForm : Form
         starter.delay = delay;
         starter.owner = this;
         Thread thread = new Thread(new ThreadStart(starter.Run));
-        thread.Name = StringTable.Get(411571276);
+        thread.Name = StringTable.GetString(411571276);
         thread.Start();
     }
 
@@ -467,12 +467,12 @@ internal sealed partial class MainForm : Form
             //delete liscense from HKCU as well if it exists
             try
             {
-                Console.WriteLine(StringTable.Get(411571320));
+                Console.WriteLine(StringTable.GetString(411571320));
 
-                Library.Registry.DeleteKey(Microsoft.Win32.Registry.CurrentUser, StringTable.Get(411571209), StringTable.Get(411571235));
-                Library.Registry.DeleteKey(Microsoft.Win32.Registry.CurrentUser, StringTable.Get(411571209), StringTable.Get(411572191));
+                Library.Registry.DeleteKey(Microsoft.Win32.Registry.CurrentUser, StringTable.GetString(411571209), StringTable.GetString(411571235));
+                Library.Registry.DeleteKey(Microsoft.Win32.Registry.CurrentUser, StringTable.GetString(411571209), StringTable.GetString(411572191));
             }
-            catch (Exception e) { log.Debug(StringTable.Get(411572214) + e.ToString()); }
+            catch (Exception e) { log.Debug(StringTable.GetString(411572214) + e.ToString()); }
 
             // In edition 1 the client is closed only when the call throws. If Close itself fails,
             // Abort is used instead.
@@ -509,15 +509,15 @@ internal sealed partial class MainForm : Form
         {
             try
             {
-                Library.Registry.WriteString(Microsoft.Win32.Registry.CurrentUser, StringTable.Get(411601463), StringTable.Get(411571235), StringTable.Get(411609230));
+                Library.Registry.WriteString(Microsoft.Win32.Registry.CurrentUser, StringTable.GetString(411601463), StringTable.GetString(411571235), StringTable.GetString(411609230));
             }
-            catch (Exception e) { log.Debug(StringTable.Get(411570190) + e.ToString()); }
+            catch (Exception e) { log.Debug(StringTable.GetString(411570190) + e.ToString()); }
 
             try
             {
-                Library.Registry.WriteString(Microsoft.Win32.Registry.CurrentUser, StringTable.Get(411601463), StringTable.Get(411570205), newEmail);
+                Library.Registry.WriteString(Microsoft.Win32.Registry.CurrentUser, StringTable.GetString(411601463), StringTable.GetString(411570205), newEmail);
             }
-            catch (Exception e) { log.Debug(StringTable.Get(411570190) + e.ToString()); }
+            catch (Exception e) { log.Debug(StringTable.GetString(411570190) + e.ToString()); }
 
 
         }
@@ -591,11 +591,11 @@ internal sealed partial class MainForm : Form
 
     public void Exit(bool bSaveConfig)
     {
-        log.Debug(StringTable.Get(411572124) + bSaveConfig.ToString());
+        log.Debug(StringTable.GetString(411572124) + bSaveConfig.ToString());
 
         this.Shutdown(bSaveConfig);
 
-        log.Debug(StringTable.Get(411572147));
+        log.Debug(StringTable.GetString(411572147));
 
         Application.Exit();
     }
@@ -614,11 +614,11 @@ internal sealed partial class MainForm : Form
         }
         else
         {
-            log.Debug(StringTable.Get(411572062) + bFirstLaunch.ToString());
+            log.Debug(StringTable.GetString(411572062) + bFirstLaunch.ToString());
 
             this.Shutdown(false);
 
-            log.Debug(StringTable.Get(411572094));
+            log.Debug(StringTable.GetString(411572094));
 
             // Shutdown(false) releases the mutex first, so the restarted process can become the
             // main instance.
@@ -653,7 +653,7 @@ internal sealed partial class MainForm : Form
 
         if (sdi == null)
         {
-            sdi = ((System.Drawing.Icon)(resources.GetObject(StringTable.Get(411570899))));
+            sdi = ((System.Drawing.Icon)(resources.GetObject(StringTable.GetString(411570899))));
         }
 
         trayIcon.Visible = false;
@@ -683,11 +683,11 @@ internal sealed partial class MainForm : Form
         // This only logs; a null icon still throws on the next line.
         if (trayIcon == null)
         {
-            log.Debug(StringTable.Get(411571992));
+            log.Debug(StringTable.GetString(411571992));
         }
 
         trayIcon.Icon = defaultIcon;
-        trayIcon.Text = AppInfo.GetSettings().NameShort + StringTable.Get(411572026);
+        trayIcon.Text = AppInfo.GetSettings().NameShort + StringTable.GetString(411572026);
         trayIcon.Visible = true;
         trayIcon.BalloonTipClicked += new EventHandler(TrayContextMenu.Instance().OnWindowToggleClick);
         AttachClickHandler();
@@ -720,7 +720,7 @@ internal sealed partial class MainForm : Form
         }
         catch (Exception e)
         {
-            log.Error(StringTable.Get(411571934), e);
+            log.Error(StringTable.GetString(411571934), e);
         }
     }
 
@@ -743,7 +743,7 @@ internal sealed partial class MainForm : Form
         }
 
         if (trayIconRecreated)
-            tipText = StringTable.Get(411571952);
+            tipText = StringTable.GetString(411571952);
 
         bool bIsRouter = false;
 
@@ -756,57 +756,57 @@ internal sealed partial class MainForm : Form
         switch (ss)
         {
             case SharingStatus.HOTSPOT_DRIVER_ERROR:
-                tipTitle = StringTable.Get(411571963);
+                tipTitle = StringTable.GetString(411571963);
                 if (trayIcon != null)
                 {
-                    trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.Get(411570292)));
-                    forceTooltip(trayIcon, AppInfo.GetSettings().NameShort + StringTable.Get(411571852) + tipText);
+                    trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.GetString(411570292)));
+                    forceTooltip(trayIcon, AppInfo.GetSettings().NameShort + StringTable.GetString(411571852) + tipText);
                 }
                 this.showClientBalloon = true;
                 TrayContextMenu.Instance().SetDropDownEnabled(false);
                 break;
             case SharingStatus.DRIVER_ERROR:
-                tipTitle = StringTable.Get(411571827);
+                tipTitle = StringTable.GetString(411571827);
                 if (trayIcon != null)
                 {
-                    trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.Get(411570292)));
-                    forceTooltip(trayIcon, AppInfo.GetSettings().NameShort + StringTable.Get(411571817) + tipText);
+                    trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.GetString(411570292)));
+                    forceTooltip(trayIcon, AppInfo.GetSettings().NameShort + StringTable.GetString(411571817) + tipText);
                 }
                 this.showClientBalloon = true;
                 TrayContextMenu.Instance().SetDropDownEnabled(false);
                 break;
             case SharingStatus.ERROR:
-                tipTitle = StringTable.Get(411571772);
+                tipTitle = StringTable.GetString(411571772);
                 if (trayIcon != null)
                 {
-                    trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.Get(411570292)));
-                    forceTooltip(trayIcon, AppInfo.GetSettings().NameShort + StringTable.Get(411691477) + tipText);
+                    trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.GetString(411570292)));
+                    forceTooltip(trayIcon, AppInfo.GetSettings().NameShort + StringTable.GetString(411691477) + tipText);
                 }
                 this.showClientBalloon = true;
                 TrayContextMenu.Instance().SetDropDownEnabled(false);
                 break;
             case SharingStatus.SHARING_PAUSED:
-                tipTitle = StringTable.Get(411691471);
+                tipTitle = StringTable.GetString(411691471);
                 if (trayIcon != null)
                 {
-                    trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.Get(411570292)));
-                    forceTooltip(trayIcon, AppInfo.GetSettings().NameShort + StringTable.Get(411691492) + tipText);
+                    trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.GetString(411570292)));
+                    forceTooltip(trayIcon, AppInfo.GetSettings().NameShort + StringTable.GetString(411691492) + tipText);
                 }
                 this.showClientBalloon = true;
                 TrayContextMenu.Instance().SetDropDownEnabled(false);
                 break;
             case SharingStatus.SETUP_CHALLENGE:
-                tipTitle = StringTable.Get(411691422);
+                tipTitle = StringTable.GetString(411691422);
                 if (trayIcon != null)
                 {
-                    trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.Get(411570292)));
-                    forceTooltip(trayIcon, AppInfo.GetSettings().NameShort + StringTable.Get(411691441) + tipText);
+                    trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.GetString(411570292)));
+                    forceTooltip(trayIcon, AppInfo.GetSettings().NameShort + StringTable.GetString(411691441) + tipText);
                 }
                 this.showClientBalloon = true;
                 TrayContextMenu.Instance().SetDropDownEnabled(false);
                 break;
             case SharingStatus.SHARING_ACTIVE:
-                tipTitle = StringTable.Get(411691349);
+                tipTitle = StringTable.GetString(411691349);
                 string tipStr = BuildTooltipText() + tipText;
                 if (trayIcon != null)
                 {
@@ -815,19 +815,19 @@ internal sealed partial class MainForm : Form
                     // the current icon.
                     if (unprotected && clientCount > 0)
                     {
-                        trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.Get(411691331)));
+                        trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.GetString(411691331)));
                     }
                     else if (unprotected && clientCount == 0)
                     {
-                        trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.Get(411691288)));
+                        trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.GetString(411691288)));
                     }
                     else if (!unprotected && clientCount > 0)
                     {
-                        trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.Get(411691218)));
+                        trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.GetString(411691218)));
                     }
                     else if (!unprotected && clientCount == 0)
                     {
-                        trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.Get(411691156)));
+                        trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.GetString(411691156)));
                     }
 
                     forceTooltip(trayIcon, tipStr);
@@ -865,11 +865,11 @@ internal sealed partial class MainForm : Form
                     {
                         if (clientCount == 1)
                         {
-                            trayIcon.ShowBalloonTip(1000, StringTable.Get(411691179), BuildStatusText(false) + tipText, ToolTipIcon.Info);
+                            trayIcon.ShowBalloonTip(1000, StringTable.GetString(411691179), BuildStatusText(false) + tipText, ToolTipIcon.Info);
                         }
                         else
                         {
-                            trayIcon.ShowBalloonTip(1000, clientCount + StringTable.Get(411691125), BuildStatusText(false) + tipText, ToolTipIcon.Info);
+                            trayIcon.ShowBalloonTip(1000, clientCount + StringTable.GetString(411691125), BuildStatusText(false) + tipText, ToolTipIcon.Info);
                         }
                     }
                     showClientBalloon = false;
@@ -884,7 +884,7 @@ internal sealed partial class MainForm : Form
                 }
                 else
                 {
-                    trayIcon.ShowBalloonTip(1000, tipTitle, StringTable.Get(411691025) + AppInfo.GetSettings().NameShort, ToolTipIcon.Info);
+                    trayIcon.ShowBalloonTip(1000, tipTitle, StringTable.GetString(411691025) + AppInfo.GetSettings().NameShort, ToolTipIcon.Info);
                 }
                 showWelcomeTip = false;
             }
@@ -896,11 +896,11 @@ internal sealed partial class MainForm : Form
                 {
                     if (unAckWarningCount == 1)
                     {
-                        trayIcon.ShowBalloonTip(1000, AppInfo.GetSettings().NameShort + StringTable.Get(411691020), StringTable.Get(411691045), ToolTipIcon.Info);
+                        trayIcon.ShowBalloonTip(1000, AppInfo.GetSettings().NameShort + StringTable.GetString(411691020), StringTable.GetString(411691045), ToolTipIcon.Info);
                     }
                     else
                     {
-                        trayIcon.ShowBalloonTip(1000, unAckWarningCount + StringTable.Get(411625803) + AppInfo.GetSettings().NameShort + StringTable.Get(411691020), StringTable.Get(411691045), ToolTipIcon.Info);
+                        trayIcon.ShowBalloonTip(1000, unAckWarningCount + StringTable.GetString(411625803) + AppInfo.GetSettings().NameShort + StringTable.GetString(411691020), StringTable.GetString(411691045), ToolTipIcon.Info);
                     }
                 }
                 showWarningBalloon = false;
@@ -929,7 +929,7 @@ internal sealed partial class MainForm : Form
             // yet.
             if (bt == null || bt.Equals(string.Empty))
             {
-                this.ShowBalloon(1000, AppInfo.GetSettings().NameShort + StringTable.Get(411691975), StringTable.Get(411692003), ToolTipIcon.Info);
+                this.ShowBalloon(1000, AppInfo.GetSettings().NameShort + StringTable.GetString(411691975), StringTable.GetString(411692003), ToolTipIcon.Info);
                 showWelcomeTip = false;
             }
         }
@@ -950,17 +950,17 @@ internal sealed partial class MainForm : Form
     {
         if (dashboard.GetHotspotInfo() == null)
         {
-            return AppInfo.GetSettings().NameShort + StringTable.Get(411691964);
+            return AppInfo.GetSettings().NameShort + StringTable.GetString(411691964);
         }
 
         int strLength = 127;
 
-        string empty = AppInfo.GetSettings().NameShort + StringTable.Get(411691949);
-        string name = StringTable.Get(411621056);
-        string ip = StringTable.Get(411691869);
+        string empty = AppInfo.GetSettings().NameShort + StringTable.GetString(411691949);
+        string name = StringTable.GetString(411621056);
+        string ip = StringTable.GetString(411691869);
 
         string clients = string.Empty;
-        string upTimeTxt = StringTable.Get(411691853);
+        string upTimeTxt = StringTable.GetString(411691853);
 
         // Budget starts at 127, the tooltip length this method aims to fit, minus the fixed label
         // texts; each label that ends a line counts one extra character for its newline.
@@ -973,7 +973,7 @@ internal sealed partial class MainForm : Form
         // initialized.
         if (ts.TotalMinutes > 20 && ts.TotalMinutes < 20.3 && LicenseManager.GetInstance().GetEdition() != 1 && !LicenseStore.IsInitialized)
         {
-            Reporter.Report(StringTable.Get(411575048));
+            Reporter.Report(StringTable.GetString(411575048));
         }
 
 
@@ -984,11 +984,11 @@ internal sealed partial class MainForm : Form
             int totalHours = ts.Days * 24 + ts.Hours;
             if (totalHours < 100)
             {
-                upTime = string.Format(StringTable.Get(411624894), totalHours, ts.Minutes, ts.Seconds);
+                upTime = string.Format(StringTable.GetString(411624894), totalHours, ts.Minutes, ts.Seconds);
             }
             else
             {
-                upTime = string.Format(StringTable.Get(411691890), totalHours, ts.Minutes, ts.Seconds);
+                upTime = string.Format(StringTable.GetString(411691890), totalHours, ts.Minutes, ts.Seconds);
             }
         }
         else if (ts.Hours < 10)
@@ -1001,31 +1001,31 @@ internal sealed partial class MainForm : Form
                     {
                         if (ts.Seconds < 10)
                         {
-                            upTime = string.Format(StringTable.Get(411691792), ts.Seconds);
+                            upTime = string.Format(StringTable.GetString(411691792), ts.Seconds);
                         }
                         else
                         {
-                            upTime = string.Format(StringTable.Get(411691782), ts.Seconds);
+                            upTime = string.Format(StringTable.GetString(411691782), ts.Seconds);
                         }
                     }
                     else
                     {
-                        upTime = string.Format(StringTable.Get(411691828), ts.Minutes, ts.Seconds);
+                        upTime = string.Format(StringTable.GetString(411691828), ts.Minutes, ts.Seconds);
                     }
                 }
                 else
                 {
-                    upTime = string.Format(StringTable.Get(411691810), ts.Minutes, ts.Seconds);
+                    upTime = string.Format(StringTable.GetString(411691810), ts.Minutes, ts.Seconds);
                 }
             }
             else
             {
-                upTime = string.Format(StringTable.Get(411691736), ts.Hours, ts.Minutes, ts.Seconds);
+                upTime = string.Format(StringTable.GetString(411691736), ts.Hours, ts.Minutes, ts.Seconds);
             }
         }
         else
         {
-            upTime = string.Format(StringTable.Get(411624894), ts.Hours, ts.Minutes, ts.Seconds);
+            upTime = string.Format(StringTable.GetString(411624894), ts.Hours, ts.Minutes, ts.Seconds);
         }
         // The remaining budget shrinks by each variable part as it is built, so whatever is left
         // over is what the upstream interface name may use.
@@ -1035,11 +1035,11 @@ internal sealed partial class MainForm : Form
         int stations = dashboard.GetClientCount();
         if (stations != 1)
         {
-            clients = stations + StringTable.Get(411691774);
+            clients = stations + StringTable.GetString(411691774);
         }
         else
         {
-            clients = stations + StringTable.Get(411691664);
+            clients = stations + StringTable.GetString(411691664);
         }
         strLength = strLength - clients.Length;
 
@@ -1048,7 +1048,7 @@ internal sealed partial class MainForm : Form
         // example, a 20-character name becomes 12 characters plus the marker.
         if (dashboard.GetHotspotInfo().hostName.Length > 15)
         {
-            cutName = dashboard.GetHotspotInfo().hostName.Substring(0, 12) + StringTable.Get(411625442);
+            cutName = dashboard.GetHotspotInfo().hostName.Substring(0, 12) + StringTable.GetString(411625442);
         }
         else
         {
@@ -1058,7 +1058,7 @@ internal sealed partial class MainForm : Form
         name = cutName + name;
 
         strLength = strLength - dashboard.GetHotspotInfo().ip.Length;
-        name = name + dashboard.GetHotspotInfo().ip + StringTable.Get(411617244);
+        name = name + dashboard.GetHotspotInfo().ip + StringTable.GetString(411617244);
 
         if (dashboard.GetHotspotInfo().upstreamInterface != null && dashboard.GetHotspotInfo().upstreamInterface.Name != null)
         {
@@ -1068,7 +1068,7 @@ internal sealed partial class MainForm : Form
                 // The name is cut to strLength - 3 characters and a marker is appended, so the
                 // result is no longer than the remaining budget. If earlier parts used up the
                 // budget and strLength drops below 3, Substring throws.
-                sourceDescription = dashboard.GetHotspotInfo().upstreamInterface.Name.Substring(0, strLength - 3) + StringTable.Get(411625442);
+                sourceDescription = dashboard.GetHotspotInfo().upstreamInterface.Name.Substring(0, strLength - 3) + StringTable.GetString(411625442);
             }
             else
             {
@@ -1094,7 +1094,7 @@ internal sealed partial class MainForm : Form
         // value
         if (tt.Length >= 128)
         {
-            tt = tt.Substring(0, 124) + StringTable.Get(411625442);
+            tt = tt.Substring(0, 124) + StringTable.GetString(411625442);
         }
 
         Type ni_type = typeof(NotifyIcon);
@@ -1102,19 +1102,19 @@ internal sealed partial class MainForm : Form
         BindingFlags nonPublicInstance = BindingFlags.Instance | BindingFlags.NonPublic;
         // These reflection lookups depend on private member names of the framework's NotifyIcon.
         // If a name is not found, GetField returns null and the next call throws.
-        FieldInfo toolTipText = ni_type.GetField(StringTable.Get(411615320), nonPublicInstance);
+        FieldInfo toolTipText = ni_type.GetField(StringTable.GetString(411615320), nonPublicInstance);
 
         // SET the value
         toolTipText.SetValue(ni, tt);
 
         // repopulate the tooltip text on the targeted instance.
-        FieldInfo added = ni_type.GetField(StringTable.Get(411691659), nonPublicInstance);
+        FieldInfo added = ni_type.GetField(StringTable.GetString(411691659), nonPublicInstance);
         // Read the value.
         bool tipAdded = (bool)added.GetValue(ni);
         // Call a nonpublic instance method signature
         if (tipAdded)
         {
-            ni_type.GetMethod(StringTable.Get(411691711), nonPublicInstance).Invoke(ni, new object[] { true });
+            ni_type.GetMethod(StringTable.GetString(411691711), nonPublicInstance).Invoke(ni, new object[] { true });
         }
     }
 
@@ -1140,7 +1140,7 @@ internal sealed partial class MainForm : Form
     /// </summary>
     public static void OnControlFileCreated(object sender, FileSystemEventArgs ea)
     {
-        log.Debug(StringTable.Get(411691694));
+        log.Debug(StringTable.GetString(411691694));
 
         try
         {
@@ -1149,7 +1149,7 @@ internal sealed partial class MainForm : Form
             {
                 try
                 {
-                    System.IO.File.Delete(Library.Directories.Control + StringTable.Get(411571383));
+                    System.IO.File.Delete(Library.Directories.Control + StringTable.GetString(411571383));
                     break;
                 }
                 catch (Exception)

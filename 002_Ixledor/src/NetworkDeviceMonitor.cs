@@ -529,7 +529,7 @@ internal sealed class NetworkDeviceMonitor : MoveableComponent
                 }
                 catch (Exception e)
                 {
-                    logger.Error(StringTable.Get(411610383), e);
+                    logger.Error(StringTable.GetString(411610383), e);
                 }
             }
         }

@@ -36,9 +36,9 @@ public sealed class FeatureLimitManager
 
     public static IStateItem CreateLimit(string identifier)
     {
-        if (identifier == StringTable.Get(411631105))
+        if (identifier == StringTable.GetString(411631105))
             return new Feature();
-        else if (identifier == StringTable.Get(411627854))
+        else if (identifier == StringTable.GetString(411627854))
             return new DateLimit();
         else if (identifier == "TimeLimit")
             return new TimeSpanLimit();

@@ -56,49 +56,49 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
         this.Opening += new System.ComponentModel.CancelEventHandler(this.OnMenuOpening);
 
-        item_window = new ToolStripMenuItem(StringTable.amz(411610161) + AppInfo.ws().NameShort, null, new EventHandler(this.OnWindowToggleClick));
+        item_window = new ToolStripMenuItem(StringTable.GetString(411610161) + AppInfo.ws().NameShort, null, new EventHandler(this.OnWindowToggleClick));
         this.Items.Add(item_window);
 
         this.Items.Add(new ToolStripSeparator());
 
-        ToolStripMenuItem settings_menu = new ToolStripMenuItem(StringTable.amz(411610149));
+        ToolStripMenuItem settings_menu = new ToolStripMenuItem(StringTable.GetString(411610149));
         this.Items.Add(settings_menu);
 
-        ToolStripMenuItem hostapd_comms = new ToolStripMenuItem(StringTable.amz(411611091));
+        ToolStripMenuItem hostapd_comms = new ToolStripMenuItem(StringTable.GetString(411611091));
         this.Items.Add(hostapd_comms);
 
-        item_show_popups = new ToolStripMenuItem(StringTable.amz(411611083), null, new EventHandler(OnShowPopupsClick));
+        item_show_popups = new ToolStripMenuItem(StringTable.GetString(411611083), null, new EventHandler(OnShowPopupsClick));
         RefreshShowPopupsState();
         settings_menu.DropDownItems.Add(item_show_popups);
 
-        item_active = new ToolStripMenuItem(StringTable.amz(411611112), null, new EventHandler(OnPauseClick));
+        item_active = new ToolStripMenuItem(StringTable.GetString(411611112), null, new EventHandler(OnPauseClick));
         settings_menu.DropDownItems.Add(item_active);
         RefreshPausedState();
 
-        item_access_icons = new ToolStripMenuItem(StringTable.amz(411611020), null, new EventHandler(OnAccessIconsClick));
+        item_access_icons = new ToolStripMenuItem(StringTable.GetString(411611020), null, new EventHandler(OnAccessIconsClick));
         settings_menu.DropDownItems.Add(item_access_icons);
         RefreshAccessIconsState();
 
-        item_file_sharing = new ToolStripMenuItem(StringTable.amz(411611053), null, new EventHandler(OnFileTransferClick));
+        item_file_sharing = new ToolStripMenuItem(StringTable.GetString(411611053), null, new EventHandler(OnFileTransferClick));
         RefreshFileTransferState();
         hostapd_comms.DropDownItems.Add(item_file_sharing);
 
-        item_network_scans = new ToolStripMenuItem(StringTable.amz(411610950), null, new EventHandler(OnNetworkScanClick));
+        item_network_scans = new ToolStripMenuItem(StringTable.GetString(411610950), null, new EventHandler(OnNetworkScanClick));
         RefreshNetworkScanState();
         hostapd_comms.DropDownItems.Add(item_network_scans);
 
         hostapd_comms.DropDownItems.Add(new ToolStripSeparator());
 
-        item_domains = new ToolStripMenuItem(StringTable.amz(411611002), null, new EventHandler(OnDnsFilterClick));
+        item_domains = new ToolStripMenuItem(StringTable.GetString(411611002), null, new EventHandler(OnDnsFilterClick));
         RefreshDnsFilterState();
         hostapd_comms.DropDownItems.Add(item_domains);
 
         hostapd_comms.DropDownItems.Add(new ToolStripSeparator());
 
-        item_service_enabled = new ToolStripMenuItem(StringTable.amz(411610898), null, new EventHandler(OnServiceEnabledClick));
+        item_service_enabled = new ToolStripMenuItem(StringTable.GetString(411610898), null, new EventHandler(OnServiceEnabledClick));
         hostapd_comms.DropDownItems.Add(item_service_enabled);
 
-        item_service_auto = new ToolStripMenuItem(StringTable.amz(411610892), null, new EventHandler(OnServiceAutoClick));
+        item_service_auto = new ToolStripMenuItem(StringTable.GetString(411610892), null, new EventHandler(OnServiceAutoClick));
         hostapd_comms.DropDownItems.Add(item_service_auto);
 
         // The enabled state is refreshed last because it also sets whether the auto item can be
@@ -112,25 +112,25 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             hostapd_comms.DropDownItems.Add(new ToolStripSeparator());
 
-            ToolStripMenuItem idle_menu = new ToolStripMenuItem(StringTable.amz(411610938));
+            ToolStripMenuItem idle_menu = new ToolStripMenuItem(StringTable.GetString(411610938));
 
-            item_idle_1_min = new ToolStripMenuItem(StringTable.amz(411610834), null, new EventHandler(OnIdle1MinClick));
+            item_idle_1_min = new ToolStripMenuItem(StringTable.GetString(411610834), null, new EventHandler(OnIdle1MinClick));
             idle_menu.DropDownItems.Add(item_idle_1_min);
-            item_idle_3_min = new ToolStripMenuItem(StringTable.amz(411610819), null, new EventHandler(OnIdle3MinClick));
+            item_idle_3_min = new ToolStripMenuItem(StringTable.GetString(411610819), null, new EventHandler(OnIdle3MinClick));
             idle_menu.DropDownItems.Add(item_idle_3_min);
-            item_idle_5_min = new ToolStripMenuItem(StringTable.amz(411610864), null, new EventHandler(OnIdle5MinClick));
+            item_idle_5_min = new ToolStripMenuItem(StringTable.GetString(411610864), null, new EventHandler(OnIdle5MinClick));
             idle_menu.DropDownItems.Add(item_idle_5_min);
-            item_idle_never = new ToolStripMenuItem(StringTable.amz(411610849), null, new EventHandler(OnIdleNeverClick));
+            item_idle_never = new ToolStripMenuItem(StringTable.GetString(411610849), null, new EventHandler(OnIdleNeverClick));
             idle_menu.DropDownItems.Add(item_idle_never);
 
             hostapd_comms.DropDownItems.Add(idle_menu);
             RefreshIdleTimeoutState();
         }
 
-        hostapd_comms.DropDownItems.Add(StringTable.amz(411610768), null, new EventHandler(OnFeedbackClick));
+        hostapd_comms.DropDownItems.Add(StringTable.GetString(411610768), null, new EventHandler(OnFeedbackClick));
 
         /* Third Party Items */
-        ToolStripMenuItem third_party_apps = new ToolStripMenuItem(StringTable.amz(411610761));
+        ToolStripMenuItem third_party_apps = new ToolStripMenuItem(StringTable.GetString(411610761));
         this.Items.Add(third_party_apps);
         try
         {
@@ -147,7 +147,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
                 }
                 catch (Exception e)
                 {
-                    log.Error(StringTable.amz(411610808) + plugin.Instance.Name, e);
+                    log.Error(StringTable.GetString(411610808) + plugin.Instance.Name, e);
                 }
             }
         }
@@ -155,21 +155,21 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             // A failure to list the plugins leaves the submenu empty but still builds the rest of
             // the menu.
-            log.Error(StringTable.amz(411610689), e);
+            log.Error(StringTable.GetString(411610689), e);
         }
 
         /* Other Menu Items */
-        ToolStripMenuItem restart_item = new ToolStripMenuItem(StringTable.amz(411610720), null, new EventHandler(OnRestartServiceClick));
+        ToolStripMenuItem restart_item = new ToolStripMenuItem(StringTable.GetString(411610720), null, new EventHandler(OnRestartServiceClick));
         // Without licence feature 6 the restart item is still shown, greyed out with a suffix on
         // its text.
         if (!LicenseManager.GetInstance().IsFeatureEnabled(6))
         {
             restart_item.Enabled = false;
-            restart_item.Text += StringTable.amz(411610629);
+            restart_item.Text += StringTable.GetString(411610629);
         }
         third_party_apps.DropDownItems.Add(restart_item);
 
-        item_drives = new ToolStripMenuItem(StringTable.amz(411610672));
+        item_drives = new ToolStripMenuItem(StringTable.GetString(411610672));
         item_drives.DropDownOpening += new EventHandler(OnDriveMenuOpening);
         item_drives.DropDownItemClicked += new ToolStripItemClickedEventHandler(this.OnDriveItemClicked);
         third_party_apps.DropDownItems.Add(item_drives);
@@ -178,48 +178,48 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
         if (AppInfo.ws().ShowUpdateCheck)
         {
-            this.Items.Add(StringTable.amz(411607506), null, new EventHandler(OnCheckUpdatesClick));
+            this.Items.Add(StringTable.GetString(411607506), null, new EventHandler(OnCheckUpdatesClick));
         }
-        this.Items.Add(StringTable.amz(411607498), null, new EventHandler(OnSupportClick));
+        this.Items.Add(StringTable.GetString(411607498), null, new EventHandler(OnSupportClick));
 
         // The store entry is shown only when licence feature 11 is absent.
         if (!LicenseManager.GetInstance().IsFeatureEnabled(11))
         {
-            this.Items.Add(StringTable.amz(411607526), null, new EventHandler(OnStoreClick));
+            this.Items.Add(StringTable.GetString(411607526), null, new EventHandler(OnStoreClick));
         }
 
-        ToolStripMenuItem tool_help = new ToolStripMenuItem(StringTable.amz(411607453));
+        ToolStripMenuItem tool_help = new ToolStripMenuItem(StringTable.GetString(411607453));
         this.Items.Add(tool_help);
 
         if (Ixledor.Library.OS.IsAtLeastVista())
         {
-            tool_help.DropDownItems.Add(StringTable.amz(411607433), null, new System.EventHandler(OnOpenSystemToolAltClick));
+            tool_help.DropDownItems.Add(StringTable.GetString(411607433), null, new System.EventHandler(OnOpenSystemToolAltClick));
         }
 
         if (Ixledor.Library.OS.IsAtLeastVista())
         {
-            tool_help.DropDownItems.Add(StringTable.amz(411607458), null, new System.EventHandler(OnOpenSystemToolClick));
+            tool_help.DropDownItems.Add(StringTable.GetString(411607458), null, new System.EventHandler(OnOpenSystemToolClick));
         }
 
-        tool_help.DropDownItems.Add(StringTable.amz(411607386), null, new System.EventHandler(OnOpenUrlClick));
+        tool_help.DropDownItems.Add(StringTable.GetString(411607386), null, new System.EventHandler(OnOpenUrlClick));
 
-        ToolStripMenuItem help_items = new ToolStripMenuItem(StringTable.amz(411607420));
+        ToolStripMenuItem help_items = new ToolStripMenuItem(StringTable.GetString(411607420));
         this.Items.Add(help_items);
 
         if (AppInfo.ws().ShowHelp)
         {
-            help_items.DropDownItems.Add(StringTable.amz(411607393), null, new System.EventHandler(OnHelpClick));
+            help_items.DropDownItems.Add(StringTable.GetString(411607393), null, new System.EventHandler(OnHelpClick));
         }
 
-        help_items.DropDownItems.Add(StringTable.amz(411607345) + AppInfo.ws().NameShort, null, new System.EventHandler(OnOpenWebPageClick));
-        help_items.DropDownItems.Add(StringTable.amz(411607253), null, new System.EventHandler(OnLaunchWithOptionsClick));
+        help_items.DropDownItems.Add(StringTable.GetString(411607345) + AppInfo.ws().NameShort, null, new System.EventHandler(OnOpenWebPageClick));
+        help_items.DropDownItems.Add(StringTable.GetString(411607253), null, new System.EventHandler(OnLaunchWithOptionsClick));
 
-        this.Items.Add(StringTable.amz(411607293) + AppInfo.ws().NameShort, null, new System.EventHandler(OnShowOptionsClick));
-        this.Items.Add(StringTable.amz(411607264), null, new System.EventHandler(OnShowDeviceListClick));
-        this.Items.Add(StringTable.amz(411607186) + AppInfo.ws().NameShort, null, new System.EventHandler(OnShowAboutClick));
+        this.Items.Add(StringTable.GetString(411607293) + AppInfo.ws().NameShort, null, new System.EventHandler(OnShowOptionsClick));
+        this.Items.Add(StringTable.GetString(411607264), null, new System.EventHandler(OnShowDeviceListClick));
+        this.Items.Add(StringTable.GetString(411607186) + AppInfo.ws().NameShort, null, new System.EventHandler(OnShowAboutClick));
         this.Items.Add(new ToolStripSeparator());
 
-        this.Items.Add(StringTable.amz(411607169), null, new EventHandler(this.ConfirmAndToggleSharing));
+        this.Items.Add(StringTable.GetString(411607169), null, new EventHandler(this.ConfirmAndToggleSharing));
     }
 
     /// <summary>
@@ -243,7 +243,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
         if (t)
         {
-            DialogResult result = MessageBox.Show(StringTable.amz(411607178), StringTable.amz(411607178), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
+            DialogResult result = MessageBox.Show(StringTable.GetString(411607178), StringTable.GetString(411607178), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
 
             t = (result == DialogResult.Yes);
         }
@@ -260,11 +260,11 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         // the menu opens.
         if (AsyncAction.cfj().Visible)
         {
-            item_window.Text = StringTable.amz(411607214) + AppInfo.ws().NameShort;
+            item_window.Text = StringTable.GetString(411607214) + AppInfo.ws().NameShort;
         }
         else
         {
-            item_window.Text = StringTable.amz(411607122) + AppInfo.ws().NameShort;
+            item_window.Text = StringTable.GetString(411607122) + AppInfo.ws().NameShort;
         }
     }
 
@@ -583,9 +583,9 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         catch (Exception ex)
         {
             Ixledor.Errors error = new Ixledor.Errors();
-            error.errorText = StringTable.amz(411631182);
+            error.errorText = StringTable.GetString(411631182);
             error.errorCode = 3473956865u;
-            ErrorDialogs.avi(error, StringTable.amz(411631202), log, ex);
+            ErrorDialogs.avi(error, StringTable.GetString(411631202), log, ex);
         }
     }
 
@@ -621,9 +621,9 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         catch (Exception ex)
         {
             Ixledor.Errors error = new Ixledor.Errors();
-            error.errorText = StringTable.amz(411607110);
+            error.errorText = StringTable.GetString(411607110);
             error.errorCode = 3473944579u;
-            ErrorDialogs.avi(error, StringTable.amz(411607141), log, ex);
+            ErrorDialogs.avi(error, StringTable.GetString(411607141), log, ex);
         }
     }
 
@@ -636,29 +636,29 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         catch (Exception ex)
         {
             Ixledor.Errors error = new Ixledor.Errors();
-            error.errorText = StringTable.amz(411607071);
+            error.errorText = StringTable.GetString(411607071);
             error.errorCode = 3473977345u;
-            ErrorDialogs.avi(error, StringTable.amz(411607073), log, ex);
+            ErrorDialogs.avi(error, StringTable.GetString(411607073), log, ex);
         }
     }
 
     public void OnLaunchWithArgsClick(object sender, EventArgs e)
     {
         string installDir = Ixledor.Library.Directories.Install;
-        string path = installDir + StringTable.amz(411619730);
+        string path = installDir + StringTable.GetString(411619730);
         ProcessStartInfo info = new ProcessStartInfo();
         info.FileName = path;
-        info.Arguments = StringTable.amz(411608029);
+        info.Arguments = StringTable.GetString(411608029);
         Process.Start(info);
     }
 
     public void OnLaunchWithOptionsClick(object sender, EventArgs e)
     {
         string installDir = Ixledor.Library.Directories.Install;
-        string path = installDir + StringTable.amz(411619730);
+        string path = installDir + StringTable.GetString(411619730);
         ProcessStartInfo info = new ProcessStartInfo();
         info.FileName = path;
-        info.Arguments = StringTable.amz(411608000);
+        info.Arguments = StringTable.GetString(411608000);
         Process.Start(info);
     }
 
@@ -666,7 +666,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
     {
         try
         {
-            AppLauncher.aer(StringTable.amz(411608055), true);
+            AppLauncher.aer(StringTable.GetString(411608055), true);
         }
         catch (Exception)
         {
@@ -684,9 +684,9 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         catch (Exception ex)
         {
             Ixledor.Errors error = new Ixledor.Errors();
-            error.errorText = StringTable.amz(411608036);
+            error.errorText = StringTable.GetString(411608036);
             error.errorCode = 3473973250u;
-            ErrorDialogs.avi(error, StringTable.amz(411607951), log, ex);
+            ErrorDialogs.avi(error, StringTable.GetString(411607951), log, ex);
         }
     }
 
@@ -702,9 +702,9 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         catch (Exception ex)
         {
             Ixledor.Errors error = new Ixledor.Errors();
-            error.errorText = StringTable.amz(411607975);
+            error.errorText = StringTable.GetString(411607975);
             error.errorCode = 3473973252u;
-            ErrorDialogs.avi(error, StringTable.amz(411607951), log, ex);
+            ErrorDialogs.avi(error, StringTable.GetString(411607951), log, ex);
         }
     }
 
@@ -719,9 +719,9 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         catch (Exception ex)
         {
             Ixledor.Errors error = new Ixledor.Errors();
-            error.errorText = StringTable.amz(411607881);
+            error.errorText = StringTable.GetString(411607881);
             error.errorCode = 3473973251u;
-            ErrorDialogs.avi(error, StringTable.amz(411607951), log, ex);
+            ErrorDialogs.avi(error, StringTable.GetString(411607951), log, ex);
         }
     }
 
@@ -762,19 +762,19 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
     public void LaunchAppIfNotRunning()
     {
-        Process[] processes = Process.GetProcessesByName(StringTable.amz(411619836));
+        Process[] processes = Process.GetProcessesByName(StringTable.GetString(411619836));
         // The program is started only when no process with that name is running; otherwise the
         // user sees a message.
         if (processes.Length == 0)
         {
             string installDir = Ixledor.Library.Directories.Install;
-            string path = installDir + StringTable.amz(411619730);
+            string path = installDir + StringTable.GetString(411619730);
             ProcessStartInfo info = new ProcessStartInfo();
             info.FileName = path;
             Process.Start(info);
             return;
         }
-        MessageBox.Show(StringTable.amz(411619775));
+        MessageBox.Show(StringTable.GetString(411619775));
     }
 
     public void OnReportProblemClick(object sender, EventArgs e)
@@ -783,12 +783,12 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         UrlBuilderState state = new UrlBuilderState();
         // The modifier part is appended only when a modifier is set, so an empty one adds nothing
         // to the URL.
-        state.Url = StringTable.amz(411625821)
+        state.Url = StringTable.GetString(411625821)
             + Ixledor.BuildProps.Props.webSub
-            + StringTable.amz(411625795)
+            + StringTable.GetString(411625795)
             + Ixledor.BuildProps.Props.baseUrl
-            + StringTable.amz(411607831)
-            + (string.IsNullOrEmpty(modifier) ? string.Empty : StringTable.amz(411625750) + modifier);
+            + StringTable.GetString(411607831)
+            + (string.IsNullOrEmpty(modifier) ? string.Empty : StringTable.GetString(411625750) + modifier);
         try
         {
             // The URL is opened on a separate thread; the catch covers only starting that thread.
@@ -798,9 +798,9 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         catch (Exception ex)
         {
             Ixledor.Errors error = new Ixledor.Errors();
-            error.errorText = StringTable.amz(411622768) + state.Url;
+            error.errorText = StringTable.GetString(411622768) + state.Url;
             error.errorCode = 3473973249u;
-            ErrorDialogs.avi(error, StringTable.amz(411610141), log, ex);
+            ErrorDialogs.avi(error, StringTable.GetString(411610141), log, ex);
         }
     }
 
@@ -822,9 +822,9 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         catch (Exception ex)
         {
             Ixledor.Errors error = new Ixledor.Errors();
-            error.errorText = StringTable.amz(411607110);
+            error.errorText = StringTable.GetString(411607110);
             error.errorCode = 3473944579u;
-            ErrorDialogs.avi(error, StringTable.amz(411607141), log, ex);
+            ErrorDialogs.avi(error, StringTable.GetString(411607141), log, ex);
         }
     }
 
@@ -832,14 +832,14 @@ sealed partial class TrayContextMenu : ContextMenuStrip
     {
         try
         {
-            Process.Start(Environment.SystemDirectory + StringTable.amz(411607809));
+            Process.Start(Environment.SystemDirectory + StringTable.GetString(411607809));
         }
         catch (Exception ex)
         {
             Ixledor.Errors error = new Ixledor.Errors();
-            error.errorText = StringTable.amz(411608036);
+            error.errorText = StringTable.GetString(411608036);
             error.errorCode = 3473973250u;
-            ErrorDialogs.avi(error, StringTable.amz(411607951), log, ex);
+            ErrorDialogs.avi(error, StringTable.GetString(411607951), log, ex);
         }
     }
 
@@ -847,14 +847,14 @@ sealed partial class TrayContextMenu : ContextMenuStrip
     {
         try
         {
-            Process.Start(Environment.SystemDirectory + StringTable.amz(411607857));
+            Process.Start(Environment.SystemDirectory + StringTable.GetString(411607857));
         }
         catch (Exception ex)
         {
             Ixledor.Errors error = new Ixledor.Errors();
-            error.errorText = StringTable.amz(411607975);
+            error.errorText = StringTable.GetString(411607975);
             error.errorCode = 3473973252u;
-            ErrorDialogs.avi(error, StringTable.amz(411607951), log, ex);
+            ErrorDialogs.avi(error, StringTable.GetString(411607951), log, ex);
         }
     }
 
@@ -862,14 +862,14 @@ sealed partial class TrayContextMenu : ContextMenuStrip
     {
         try
         {
-            Process.Start(StringTable.amz(411607853), StringTable.amz(411607774));
+            Process.Start(StringTable.GetString(411607853), StringTable.GetString(411607774));
         }
         catch (Exception ex)
         {
             Ixledor.Errors error = new Ixledor.Errors();
-            error.errorText = StringTable.amz(411607881);
+            error.errorText = StringTable.GetString(411607881);
             error.errorCode = 3473973251u;
-            ErrorDialogs.avi(error, StringTable.amz(411607951), log, ex);
+            ErrorDialogs.avi(error, StringTable.GetString(411607951), log, ex);
         }
     }
 

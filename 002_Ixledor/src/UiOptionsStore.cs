@@ -66,7 +66,7 @@ sealed class UiOptionsStore
             {
                 // The per-user file comes first. Its name includes the Windows user name, so each
                 // account keeps separate options.
-                IxledorUIOptions settings = readUIOptions(Ixledor.Library.Directories.Settings + StringTable.amz(411629626) + Environment.UserName + StringTable.amz(411607776));
+                IxledorUIOptions settings = readUIOptions(Ixledor.Library.Directories.Settings + StringTable.GetString(411629626) + Environment.UserName + StringTable.GetString(411607776));
                 if (settings != null)
                 {
                     return settings;
@@ -82,7 +82,7 @@ sealed class UiOptionsStore
                 // The legacy path is read only when the per-user file gives nothing. Saves always
                 // write the per-user file, so the first save after a legacy read moves the options
                 // there.
-                IxledorUIOptions ret = readUIOptions(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + StringTable.amz(411607702));
+                IxledorUIOptions ret = readUIOptions(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + StringTable.GetString(411607702));
                 if (ret != null)
                 {
                     return ret;
@@ -107,14 +107,14 @@ sealed class UiOptionsStore
 
                     using (TextReader tr = new StreamReader(f))
                     {
-                        log.Debug(StringTable.amz(411628450));
+                        log.Debug(StringTable.GetString(411628450));
                         IxledorUIOptions c = (IxledorUIOptions)xs.Deserialize(tr);
 
                         // Null from the deserializer is treated like a missing file, so the caller
                         // falls back to the next location or to defaults.
                         if (c == null)
                         {
-                            log.Debug(StringTable.amz(411607729));
+                            log.Debug(StringTable.GetString(411607729));
                             return null;
                         }
                         return c;
@@ -122,7 +122,7 @@ sealed class UiOptionsStore
                 }
                 catch (Exception e)
                 {
-                    log.Error(StringTable.amz(411607632), e);
+                    log.Error(StringTable.GetString(411607632), e);
                 }
             }
         }
@@ -147,13 +147,13 @@ sealed class UiOptionsStore
 
                 // The whole file is rewritten on each save. Errors are only logged, and the
                 // options in memory stay as they are.
-                TextWriter tw = new StreamWriter(Ixledor.Library.Directories.Settings + StringTable.amz(411629626) + Environment.UserName + StringTable.amz(411607776));
+                TextWriter tw = new StreamWriter(Ixledor.Library.Directories.Settings + StringTable.GetString(411629626) + Environment.UserName + StringTable.GetString(411607776));
                 xs.Serialize(tw, o);
                 tw.Close();
             }
             catch (Exception e)
             {
-                log.Error(StringTable.amz(411607629), e);
+                log.Error(StringTable.GetString(411607629), e);
             }
         }
     }

@@ -68,8 +68,8 @@ internal sealed partial class UpdateChecker
                 LicenseStatus value = LicenseManager.GetInstance().GetStatus();
                 if (value.Equals(LicenseStatus.EXPIRED))
                 {
-                    ReportBugs bugs = new ReportBugs(StringTable.Get(411692155),
-                                                    StringTable.Get(411692049),
+                    ReportBugs bugs = new ReportBugs(StringTable.GetString(411692155),
+                                                    StringTable.GetString(411692049),
                                                     "license has expired");
                     bugs.setFootNote("After you submit the bug report, please upgrade.");
                     bugs.onSubmitted = new ReportBugs.SubmittedHandler(result.OnReportSent);
@@ -91,7 +91,7 @@ internal sealed partial class UpdateChecker
             {
                 if (manual)
                 {
-                    System.Windows.Forms.MessageBox.Show(StringTable.Get(411692791) + AppInfo.GetTheme().NameLong, AppInfo.GetTheme().NameLong + " Update Check", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                    System.Windows.Forms.MessageBox.Show(StringTable.GetString(411692791) + AppInfo.GetTheme().NameLong, AppInfo.GetTheme().NameLong + " Update Check", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                 }
             }
         }
@@ -100,7 +100,7 @@ internal sealed partial class UpdateChecker
             if (manual)
             {
                 Ixledor.Errors e = new Ixledor.Errors();
-                e.errorText = StringTable.Get(411692726);
+                e.errorText = StringTable.GetString(411692726);
                 e.errorCode = 0xCF10B001;
                 ErrorDialogs.ShowErrorDialog(e, "", log, ex);
             }

@@ -16,21 +16,21 @@ internal sealed class WmiReporter
         {
             // The first argument is the WMI scope and the second the query; the same scope is used
             // by every export in this class.
-            ManagementObjectSearcher NICs = new ManagementObjectSearcher(StringTable.amz(411620441), StringTable.amz(411620424));
+            ManagementObjectSearcher NICs = new ManagementObjectSearcher(StringTable.GetString(411620441), StringTable.GetString(411620424));
 
             // The file name is the caller's prefix plus a fixed suffix, so each export writes its
             // own file next to the others and overwrites any earlier run.
-            StreamWriter goodfile = File.CreateText(good + StringTable.amz(411620367));
+            StreamWriter goodfile = File.CreateText(good + StringTable.GetString(411620367));
             foreach (ManagementObject NIC in NICs.Get())
             {
-                goodfile.WriteLine(StringTable.amz(411620390) + NIC[StringTable.amz(411621331)] + StringTable.amz(411621316) + NIC[StringTable.amz(411621323)] + StringTable.amz(411621371) + NIC[StringTable.amz(411621269)] + StringTable.amz(411621255) + NIC[StringTable.amz(411621303)] + StringTable.amz(411621281) + NIC[StringTable.amz(411621204)]);
+                goodfile.WriteLine(StringTable.GetString(411620390) + NIC[StringTable.GetString(411621331)] + StringTable.GetString(411621316) + NIC[StringTable.GetString(411621323)] + StringTable.GetString(411621371) + NIC[StringTable.GetString(411621269)] + StringTable.GetString(411621255) + NIC[StringTable.GetString(411621303)] + StringTable.GetString(411621281) + NIC[StringTable.GetString(411621204)]);
 
             }
             goodfile.Close();
         }
         catch (ManagementException err)
         {
-            System.Console.WriteLine(StringTable.amz(411621193) + err.Message);
+            System.Console.WriteLine(StringTable.GetString(411621193) + err.Message);
         }
     }
     /// <summary>
@@ -39,52 +39,52 @@ internal sealed class WmiReporter
     /// </summary>
     public void ExportAllProperties(string good)
     {
-        ManagementObjectSearcher NICs = new ManagementObjectSearcher(StringTable.amz(411620441), StringTable.amz(411621127));
-        StreamWriter goodfile = File.CreateText(good + StringTable.amz(411621153));
+        ManagementObjectSearcher NICs = new ManagementObjectSearcher(StringTable.GetString(411620441), StringTable.GetString(411621127));
+        StreamWriter goodfile = File.CreateText(good + StringTable.GetString(411621153));
         foreach (ManagementObject NIC in NICs.Get())
         {
             // ToString() throws if an object lacks this property, which aborts the whole export.
-            goodfile.WriteLine(NIC[StringTable.amz(411621331)].ToString());
+            goodfile.WriteLine(NIC[StringTable.GetString(411621331)].ToString());
             
             foreach (PropertyData data in NIC.Properties)
-                goodfile.WriteLine(StringTable.amz(411621080) + data.Name + StringTable.amz(411621056) + data.Value);
+                goodfile.WriteLine(StringTable.GetString(411621080) + data.Name + StringTable.GetString(411621056) + data.Value);
             foreach (PropertyData data in NIC.SystemProperties)
-                goodfile.WriteLine(StringTable.amz(411621080) + data.Name + StringTable.amz(411621056) + data.Value);
+                goodfile.WriteLine(StringTable.GetString(411621080) + data.Name + StringTable.GetString(411621056) + data.Value);
         }
         goodfile.Close();
     }
 
     public void ExportRelatedObjects(string good)
     {
-        ManagementObjectSearcher NICs = new ManagementObjectSearcher(StringTable.amz(411620441), StringTable.amz(411621067));
-        StreamWriter goodfile = File.CreateText(good + StringTable.amz(411621008));
+        ManagementObjectSearcher NICs = new ManagementObjectSearcher(StringTable.GetString(411620441), StringTable.GetString(411621067));
+        StreamWriter goodfile = File.CreateText(good + StringTable.GetString(411621008));
 
         // If several objects match, the last one seen wins.
         ManagementObject refNIC = null;
         foreach (ManagementObject NIC in NICs.Get())
         {
-            goodfile.WriteLine(NIC[StringTable.amz(411621331)].ToString());
+            goodfile.WriteLine(NIC[StringTable.GetString(411621331)].ToString());
             
             foreach (PropertyData data in NIC.Properties)
-                goodfile.WriteLine(StringTable.amz(411621080) + data.Name + StringTable.amz(411621056) + data.Value);
+                goodfile.WriteLine(StringTable.GetString(411621080) + data.Name + StringTable.GetString(411621056) + data.Value);
             foreach (PropertyData data in NIC.SystemProperties)
-                goodfile.WriteLine(StringTable.amz(411621080) + data.Name + StringTable.amz(411621056) + data.Value);
-            if (NIC[StringTable.amz(411621331)].ToString() == StringTable.amz(411621000))
+                goodfile.WriteLine(StringTable.GetString(411621080) + data.Name + StringTable.GetString(411621056) + data.Value);
+            if (NIC[StringTable.GetString(411621331)].ToString() == StringTable.GetString(411621000))
                 refNIC = NIC;
         }
         //writes the objects related to the matching object
         if (refNIC != null)
         {
-            goodfile.WriteLine(StringTable.amz(411621049));
-            goodfile.WriteLine(StringTable.amz(411620949));
+            goodfile.WriteLine(StringTable.GetString(411621049));
+            goodfile.WriteLine(StringTable.GetString(411620949));
             // Only the first related object whose key matches is followed; break stops after
             // listing its related objects.
             foreach (ManagementObject driverSWE in refNIC.GetRelated())
             {
-                if (driverSWE[StringTable.amz(411621331)].ToString() == StringTable.amz(411620936))
+                if (driverSWE[StringTable.GetString(411621331)].ToString() == StringTable.GetString(411620936))
                 {
                     foreach (ManagementObject svc in driverSWE.GetRelated())
-                        goodfile.WriteLine(svc[StringTable.amz(411621331)].ToString());
+                        goodfile.WriteLine(svc[StringTable.GetString(411621331)].ToString());
                     break;
                 }
             }
@@ -93,15 +93,15 @@ internal sealed class WmiReporter
     }
     public void ExportObjectProperties(string good)
     {
-        ManagementObjectSearcher NICs = new ManagementObjectSearcher(StringTable.amz(411620441), StringTable.amz(411620989));
-        StreamWriter goodfile = File.CreateText(good + StringTable.amz(411620868));
+        ManagementObjectSearcher NICs = new ManagementObjectSearcher(StringTable.GetString(411620441), StringTable.GetString(411620989));
+        StreamWriter goodfile = File.CreateText(good + StringTable.GetString(411620868));
         foreach (ManagementObject NIC in NICs.Get())
         {
-            goodfile.WriteLine(NIC[StringTable.amz(411621331)].ToString());
+            goodfile.WriteLine(NIC[StringTable.GetString(411621331)].ToString());
             foreach (PropertyData data in NIC.Properties)
-                goodfile.WriteLine(StringTable.amz(411621080) + data.Name + StringTable.amz(411621056) + data.Value);
+                goodfile.WriteLine(StringTable.GetString(411621080) + data.Name + StringTable.GetString(411621056) + data.Value);
             foreach (PropertyData data in NIC.SystemProperties)
-                goodfile.WriteLine(StringTable.amz(411621080) + data.Name + StringTable.amz(411621056) + data.Value);
+                goodfile.WriteLine(StringTable.GetString(411621080) + data.Name + StringTable.GetString(411621056) + data.Value);
         }
         goodfile.Close();
     }

@@ -52,7 +52,7 @@ sealed class Settings
 
    static int longInterval = 60;
    static int shortInterval = 30;
-   static string text = StringTable.Get(830216386);
+   static string text = StringTable.GetString(830216386);
    public Settings()
        { }
 }
