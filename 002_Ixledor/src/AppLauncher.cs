@@ -5,8 +5,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using Ixledor;
 using Ixledor.Branding;
+using Ixledor.Branding.DefaultTheme;
 using log4net;
-using Ixledor.BuildProps;
 
 /// <summary>
 /// Borderless, fixed-size, topmost slideshow form with at most one live instance. The static
@@ -55,7 +55,7 @@ internal sealed class AppLauncher : Form
         // constructor runs.
         instance = this;
         InitializeComponent();
-        Theme theme = AppInfo.ws();
+        Theme theme = AppInfo.GetTheme();
 
         this.BackColor = theme.ColorBackDark;
         nextButton.BackColor = theme.ColorButton;
@@ -83,7 +83,7 @@ internal sealed class AppLauncher : Form
             // An existing window is reused, so every field LoadSlides reads is reassigned on each
             // call.
             instance.source = launchSource;
-            Reporter.ng(instance.source);
+            Reporter.ReportSlidesShown(instance.source);
             instance.startService = startServiceOnSkip;
             instance.usageTrial = showUsageSlides;
             instance.notLicensed = !LicenseManager.GetInstance().IsFeatureEnabled(11);
@@ -103,7 +103,7 @@ internal sealed class AppLauncher : Form
 
     private void LoadSlides()
     {
-        Theme theme = AppInfo.ws();
+        Theme theme = AppInfo.GetTheme();
         slides.Clear();
         if (usageTrial)
         {
@@ -198,7 +198,7 @@ internal sealed class AppLauncher : Form
     {
         try
         {
-            Reporter.nh(source);
+            Reporter.ReportStoreClicked(source);
             // Hidden while the modal store dialog is up so this topmost form does not cover it. It
             // is shown again unless the dialog returns OK.
             Hide();
@@ -206,12 +206,12 @@ internal sealed class AppLauncher : Form
             DialogResult dialogResult = controller.ShowStoreDialog();
             if (dialogResult == DialogResult.OK)
             {
-                Reporter.nk(source);
+                Reporter.ReportStorePurchased(source);
                 Close();
             }
             else
             {
-                Reporter.nl(source);
+                Reporter.ReportStoreCancelled(source);
                 base.Show();
             }
         }
@@ -220,13 +220,13 @@ internal sealed class AppLauncher : Form
             Errors error = new Errors();
             error.errorText = "This feature is only available to Enterprise admins. And there was a problem using this feature. Please contact support for more information on activating this license in purchase mode.";
             error.errorCode = 3473956865u;
-            ErrorDialogs.avi(error, "Please Enter License", AppLauncher.Log, exception);
+            ErrorDialogs.ShowErrorDialog(error, "Please Enter License", AppLauncher.Log, exception);
         }
     }
 
     private void OnEnterLicenseClicked(object sender, EventArgs e)
     {
-        Reporter.ni(source);
+        Reporter.ReportEnterLicenseClicked(source);
         MainForm mainForm = MainForm.GetInstance();
         if (mainForm != null)
         {
@@ -239,15 +239,15 @@ internal sealed class AppLauncher : Form
 
     private void OnSkipClicked(object sender, EventArgs e)
     {
-        Reporter.nj(source);
+        Reporter.ReportSlidesSkipped(source);
         if (startService)
         {
-            ServiceStarter.bzj();
+            ServiceStarter.EnsureStarted();
             // Cleared so one ShowSlides call starts the service at most once.
             startService = false;
         }
         Close();
-        MainForm.dashboard.azg();
+        MainForm.dashboard.ShowWindow();
     }
 
     private void OnFormClosed(object sender, FormClosedEventArgs e)

@@ -8,8 +8,9 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 
-using Ixledor.BuildProps;
+using static Ixledor.BuildProps;
 using Ixledor.Branding;
+using Ixledor.Branding.DefaultTheme;
 using Ixledor.UiElements;
 using Ixledor.Library;
 
@@ -138,7 +139,7 @@ public sealed partial class FileDropRow : BaseRowControl {
     /// </summary>
     void RemoveBtn_Click(object sender, EventArgs e) {
         try {
-            AppLauncher.Launch(StringTable.GetString(411578096), false);
+            AppLauncher.ShowSlides(StringTable.GetString(411578096), false);
         } catch (Exception) {
         }
     }
@@ -337,12 +338,12 @@ internal sealed class LicenseManager {
         long[] blockedSerials = LoadBlockedSerials();
 
         primaryStore = new LicenseStore(productName, storeKey);
-        primaryStore.SetStoreName(StringTable.GetString(411567978));
-        primaryStore.SetBlockedSerials(blockedSerials);
+        primaryStore.SetPublicKey(StringTable.GetString(411567978));
+        primaryStore.SetRevokedNumbers(blockedSerials);
 
         secondaryStore = new LicenseStore(productName, storeKey, false);
-        secondaryStore.SetStoreName(StringTable.GetString(411567904));
-        secondaryStore.SetBlockedSerials(blockedSerials);
+        secondaryStore.SetPublicKey(StringTable.GetString(411567904));
+        secondaryStore.SetRevokedNumbers(blockedSerials);
     }
 
     protected static readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(LicenseManager));
@@ -495,17 +496,17 @@ internal sealed class LicenseManager {
     }
 
     public bool IsStoredActive() {
-        if (primaryStore.Contains(licenseKey)) {
-            return primaryStore.IsActive(licenseKey);
+        if (primaryStore.Validate(licenseKey)) {
+            return primaryStore.HasExpiry(licenseKey);
         }
-        return secondaryStore.IsActive(licenseKey);
+        return secondaryStore.HasExpiry(licenseKey);
     }
 
     public DateTime GetStoredDate() {
-        if (primaryStore.Contains(licenseKey)) {
-            return primaryStore.GetDate(licenseKey);
+        if (primaryStore.Validate(licenseKey)) {
+            return primaryStore.GetExpiry(licenseKey);
         }
-        return secondaryStore.GetDate(licenseKey);
+        return secondaryStore.GetExpiry(licenseKey);
     }
 
     /// <summary>
@@ -531,18 +532,18 @@ internal sealed class LicenseManager {
             string info = string.Empty;
             bool usePrimary = false;
             bool found = false;
-            if (primaryStore.TryGetInfo(key, out info)) {
+            if (primaryStore.ValidateKey(key, out info)) {
                 found = true;
                 usePrimary = false;
-            } else if (secondaryStore.TryGetInfo(key, out info)) {
+            } else if (secondaryStore.ValidateKey(key, out info)) {
                 found = true;
             }
             if (found) {
                 object parsed = null;
                 if (usePrimary) {
-                    parsed = ParseLicenseData(primaryStore.GetEntry(key));
+                    parsed = ParseLicenseData(primaryStore.GetEmbeddedData(key));
                 } else {
-                    parsed = ParseLicenseData(secondaryStore.GetEntry(key));
+                    parsed = ParseLicenseData(secondaryStore.GetEmbeddedData(key));
                 }
                 if (parsed == null) {
                     result.Message = StringTable.GetString(411567661);
@@ -613,15 +614,15 @@ internal sealed class LicenseManager {
         result.Status = LicenseStatus.NOT_CHECKED;
         bool stored = false;
         DateTime storedDate = DateTime.MinValue;
-        if (primaryStore.Contains(key)) {
-            stored = primaryStore.IsActive(key);
+        if (primaryStore.Validate(key)) {
+            stored = primaryStore.HasExpiry(key);
             if (stored) {
-                storedDate = primaryStore.GetDate(key);
+                storedDate = primaryStore.GetExpiry(key);
             }
         } else {
-            stored = primaryStore.IsActive(key);
+            stored = primaryStore.HasExpiry(key);
             if (stored) {
-                storedDate = primaryStore.GetDate(key);
+                storedDate = primaryStore.GetExpiry(key);
             }
         }
         if (stored) {
@@ -799,10 +800,10 @@ internal sealed class LicenseManager {
                 licenseKey = key;
                 status = result.Status;
                 string data = null;
-                if (primaryStore.Contains(licenseKey)) {
-                    data = primaryStore.GetEntry(licenseKey);
+                if (primaryStore.Validate(licenseKey)) {
+                    data = primaryStore.GetEmbeddedData(licenseKey);
                 } else {
-                    data = secondaryStore.GetEntry(licenseKey);
+                    data = secondaryStore.GetEmbeddedData(licenseKey);
                 }
                 ParsedLicense license = ParseLicenseData(data) as ParsedLicense;
                 if (license != null) {
@@ -950,10 +951,10 @@ internal sealed class LicenseManager {
 
     internal string GetTicketName(string key) {
         string data = null;
-        if (primaryStore.Contains(key)) {
-            data = primaryStore.GetEntry(key);
-        } else if (secondaryStore.Contains(key)) {
-            data = secondaryStore.GetEntry(key);
+        if (primaryStore.Validate(key)) {
+            data = primaryStore.GetEmbeddedData(key);
+        } else if (secondaryStore.Validate(key)) {
+            data = secondaryStore.GetEmbeddedData(key);
         }
         if (string.IsNullOrEmpty(data)) {
             return null;

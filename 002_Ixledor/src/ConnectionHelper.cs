@@ -67,10 +67,10 @@ internal sealed class ConnectionHelper {
     /// </summary>
     public static string GetSharingTypeText(SharingType type) {
         switch (type) {
-            case SharingType.WIFI:
+            case SharingType.WIFI_HOTSPOT:
                 return "WiFi";
 
-            case SharingType.ETHERNET:
+            case SharingType.WIRED_HOTSPOT:
                 return "Ethernet";
 
             case SharingType.CLICK:
@@ -105,8 +105,8 @@ internal sealed class ConnectionHelper {
     /// </summary>
     public static string FormatSharingMode(SharingMode sharingType, char separator) {
         switch (sharingType.mode) {
-            case SharingType.ETHERNET:
-            case SharingType.WIFI:
+            case SharingType.WIRED_HOTSPOT:
+            case SharingType.WIFI_HOTSPOT:
                 // Gives output like "WiFi, WPA" when the separator is ','. A space always follows
                 // the separator.
                 return GetSharingTypeText(sharingType.mode) + separator + ' ' + GetEncryptionText(sharingType.enc);

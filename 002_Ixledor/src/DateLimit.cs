@@ -60,6 +60,16 @@ public sealed class DateLimit : IStateItem
 
     public string GetTypeKey()
     {
+        return getName();
+    }
+
+    public int[] GetSettings()
+    {
+        return getState();
+    }
+
+    public string GetSummary()
+    {
         TimeSpan remaining = expiryDate - DateTime.Now;
         int days = remaining.Days;
         if (days < 0)

@@ -3,11 +3,12 @@ using System;
 using System.Collections.Generic;
 using Scannify;
 using Scannify.Realtime;
+using Scanner = Scannify.Scanner;
 using Ixledor.Library.Network;
 using Ixledor.ServiceComms.IxledorNOWServiceClient;
 using Ixledor.UiElements;
 
-internal partial class DeviceDiscoveryController : StateChanges
+internal partial class DeviceDiscoveryController : MoveableComponent
 {
     protected RealtimeScanner scanner;
 
@@ -58,7 +59,7 @@ internal partial class DeviceDiscoveryController : StateChanges
         {
             client = new IxledorWCFClient();
             SharingStatus status = client.GetStatus();
-            if (status == SharingStatus.Sharing)
+            if (status == SharingStatus.SHARING_ACTIVE)
             {
                 IxledorInfo info = client.GetInfo();
                 excluded.Add(new NetworkSegmentAddress(info.ip, StringTable.GetString(411619862)));
@@ -114,7 +115,7 @@ internal partial class DeviceDiscoveryController : StateChanges
     {
     }
 
-    public override void OnClientDataChanged(IxledorNOWClientData data)
+    public override void OnClientRemoved(IxledorNOWClientData data)
     {
         OnMachineRemoved(data.IP, data.MacString);
     }
@@ -353,18 +354,18 @@ internal partial class DeviceDiscoveryController : StateChanges
         }
     }
 
-    public override void RescanDevice(IxledorNOWClientData info)
+    public override void OnClientRescan(IxledorNOWClientData info)
     {
         if (!String.IsNullOrEmpty(info.IP))
             scanner.rescan(info.IP);
     }
 
-    public override void RescanAll()
+    public override void OnRescanAll()
     {
         scanner.rescanAll();
     }
 
-    public override void RescanIp(string ip)
+    public override void OnRescanIp(string ip)
     {
         ListItem item = null;
         lock (listDictionary) { listDictionary.TryGetValue(ip, out item); }
@@ -384,12 +385,12 @@ internal partial class DeviceDiscoveryController : StateChanges
         }
     }
 
-    public override void StopScanning()
+    public override void OnStopping()
     {
         scanner.Stop();
     }
 
-    public override void StartScanning()
+    public override void OnStarting()
     {
         scanner.Start();
     }

@@ -101,13 +101,13 @@ internal sealed class FileTransferDialog : Form
         {
             // A dialog for a transfer that is not Complete has nothing to offer, so it closes
             // itself.
-            if (m_TransferInformation.Status == FT_Transfer_Status.Complete)
+            if (m_TransferInformation.Status == FT_Status.COMPLETE)
             {
                 log.Debug("Form says: showing complete");
 
                 string from = getHostName();
 
-                this.Text = AppInfo.Instance().NameShort + " File Transfer Complete from " + from;
+                this.Text = AppInfo.GetTheme().NameShort + " File Transfer Complete from " + from;
                 lblFrom.Text = from + " sent you " + m_TransferInformation.FileShortName + " (" + FileFunctions.getFormattedFileSize(m_TransferInformation.FileSize) + ")";
 
                 updateIcon(m_TransferInformation.FileName);

@@ -97,7 +97,7 @@ internal sealed partial class FileTransferManager
     /// <returns>the list of file transfer information that the remote is offering to the client</returns>
     public static List<FT_TransferInformation> GetReceivedTransfers(string remoteIP)
     {
-        List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.aok(remoteIP);
+        List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.GetTransfers(remoteIP);
 
         return ftInfoList;
     }
@@ -113,7 +113,7 @@ internal sealed partial class FileTransferManager
         if (_shortNameTracker.ContainsKey(remoteIP))
             shortName = _shortNameTracker[remoteIP];
 
-        List<FT_TransferInformation> ftInfoList = _recentTransferCache.aok(remoteIP);
+        List<FT_TransferInformation> ftInfoList = _recentTransferCache.GetTransfers(remoteIP);
 
         return ftInfoList;
     }
@@ -123,7 +123,7 @@ internal sealed partial class FileTransferManager
     /// <returns>a list of file transfers</returns>
     public static List<FT_TransferInformation> GetAllSentTransfers()
     {
-        List<FT_TransferInformation> ftInfoList = _recentTransferCache.aok();
+        List<FT_TransferInformation> ftInfoList = _recentTransferCache.GetAllTransfers();
 
         return ftInfoList;
     }
@@ -133,7 +133,7 @@ internal sealed partial class FileTransferManager
     /// <returns>a list of file transfers</returns>
     public static List<FT_TransferInformation> GetAllReceivedTransfers()
     {
-        List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.aok();
+        List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.GetAllTransfers();
 
         return ftInfoList;
     }
@@ -160,7 +160,7 @@ internal sealed partial class FileTransferManager
     {
         Dictionary<Guid, FT_TransferInformation> transferInfo = new Dictionary<Guid, FT_TransferInformation>();
 
-        int port = FileTransferService.sl;
+        int port = FileTransferService.Port;
         string responseData = string.Empty;
         try
         {
@@ -235,7 +235,7 @@ internal sealed partial class FileTransferManager
     /// <returns>the reply on success or null on failure</returns>
     public static StatusRecord FetchTransferReply(string remoteIP)
     {
-        int port = FileTransferService.sl;
+        int port = FileTransferService.Port;
         string responseData = string.Empty;
         try
         {
@@ -323,7 +323,7 @@ internal sealed partial class FileTransferManager
     public static void StartTransfer(FT_TransferInformation transferInfo)
     {
         transferInfo.ObtainLockStream();
-        bool b = _recentTransferCache.aok(transferInfo);
+        bool b = _recentTransferCache.AddTransfer(transferInfo);
         MainForm bw = MainForm.GetInstance();
         if (_updateFirewallCallback == null)
         {
@@ -341,7 +341,7 @@ internal sealed partial class FileTransferManager
         HttpWebResponse response = null;
         try
         {
-            string url = StringTable.GetString(411625821) + transferInfo.RecipientIP + StringTable.GetString(411619042) + FileTransferService.sl + StringTable.GetString(411609189) + transferInfo.TransferId + StringTable.GetString(411609089) + transferInfo.FileSize + StringTable.GetString(411609136) + transferInfo.FileShortName;
+            string url = StringTable.GetString(411625821) + transferInfo.RecipientIP + StringTable.GetString(411619042) + FileTransferService.Port + StringTable.GetString(411609189) + transferInfo.TransferId + StringTable.GetString(411609089) + transferInfo.FileSize + StringTable.GetString(411609136) + transferInfo.FileShortName;
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
             req.Method = StringTable.GetString(411616882);
             // The short timeout keeps the call cheap for the monitor loop; timeouts and closed
@@ -370,10 +370,10 @@ internal sealed partial class FileTransferManager
         context.transfer = transferInfo;
         // The dialog is only raised for a transfer the store accepts as new, so repeated offers do
         // not open it again.
-        bool b = _recentTransferRequestCache.aok(context.transfer);
+        bool b = _recentTransferRequestCache.AddTransfer(context.transfer);
         if (b)
         {
-            MainForm.GetInstance().BeginInvoke(new TransferCallback(context.aon));
+            MainForm.GetInstance().BeginInvoke(new TransferCallback(context.ShowTransferRequest));
         }
     }
     /// <summary>
@@ -381,12 +381,12 @@ internal sealed partial class FileTransferManager
     /// </summary>
     public static void RemoveTransfer(Guid transferId)
     {
-        FT_TransferInformation ftInfo = _recentTransferRequestCache.aok(transferId);
+        FT_TransferInformation ftInfo = _recentTransferRequestCache.RemoveTransfer(transferId);
         if (ftInfo != null)
         {
-            FirewallRules.tq(ftInfo);
+            FirewallRules.RemoveTransferRule(ftInfo);
         }
-        ftInfo = _recentTransferCache.aok(transferId);
+        ftInfo = _recentTransferCache.RemoveTransfer(transferId);
     }
     /// <summary>
     /// Rejects a transfer request
@@ -400,7 +400,7 @@ internal sealed partial class FileTransferManager
         HttpWebResponse response = null;
         try
         {
-            string url = StringTable.GetString(411625821) + transferInfo.RecipientIP + StringTable.GetString(411619042) + FileTransferService.sl + StringTable.GetString(411610048) + transferInfo.TransferId;
+            string url = StringTable.GetString(411625821) + transferInfo.RecipientIP + StringTable.GetString(411619042) + FileTransferService.Port + StringTable.GetString(411610048) + transferInfo.TransferId;
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
             req.Method = StringTable.GetString(411616882);
             req.Timeout = 500;
@@ -428,7 +428,7 @@ internal sealed partial class FileTransferManager
         HttpWebResponse response = null;
         try
         {
-            string url = StringTable.GetString(411625821) + transferInfo.SenderIP + StringTable.GetString(411619042) + FileTransferService.sl + StringTable.GetString(411610048) + transferInfo.TransferId;
+            string url = StringTable.GetString(411625821) + transferInfo.SenderIP + StringTable.GetString(411619042) + FileTransferService.Port + StringTable.GetString(411610048) + transferInfo.TransferId;
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
             req.Method = StringTable.GetString(411616882);
             req.Timeout = 500;
@@ -451,12 +451,12 @@ internal sealed partial class FileTransferManager
     {
         TransferArchiveContext context = new TransferArchiveContext();
         context.transfer = transferInfo;
-        _recentTransferRequestCache.aol(context.transfer);
-        MainForm.GetInstance().BeginInvoke(new TransferCallback(context.aop));
+        _recentTransferRequestCache.RemoveTransfer(context.transfer);
+        MainForm.GetInstance().BeginInvoke(new TransferCallback(context.CloseTransferDialog));
     }
     public static void ReleaseTransfer(FT_TransferInformation transferInfo)
     {
-        _recentTransferCache.aol(transferInfo);
+        _recentTransferCache.RemoveTransfer(transferInfo);
         transferInfo.ReleaseLockStream();
     }
     #endregion
@@ -469,9 +469,9 @@ internal sealed partial class FileTransferManager
         {
             //go through the offered transfers that are still waiting:
             //drop the ones whose file is gone and register the others again
-            foreach (string key in _recentTransferCache.ceu())
+            foreach (string key in _recentTransferCache.GetRemoteIPs())
             {
-                List<FT_TransferInformation> ftInfoList = _recentTransferCache.aok(key);
+                List<FT_TransferInformation> ftInfoList = _recentTransferCache.GetTransfers(key);
                 foreach (FT_TransferInformation ftInfo2 in ftInfoList)
                 {
                     // Locks each transfer so its status and release are not changed under the
@@ -491,12 +491,12 @@ internal sealed partial class FileTransferManager
             }
             //go through the received transfers that are still waiting
             //and compare them with what the remote still offers
-            foreach (string key in _recentTransferRequestCache.ceu())
+            foreach (string key in _recentTransferRequestCache.GetRemoteIPs())
             {
                 // One query per remote per pass; a remote that does not answer yields an empty
                 // dictionary, so all its waiting transfers are archived.
                 Dictionary<Guid, FT_TransferInformation> dictTransferInfo = getLocalOffers(key);
-                List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.aok(key);
+                List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.GetTransfers(key);
                 foreach (FT_TransferInformation ftInfo2 in ftInfoList)
                 {
                     lock (ftInfo2)
@@ -537,7 +537,7 @@ internal sealed partial class FileTransferManager
     {
         lock (_recentTransferRequestCache)
         {
-            List<FT_TransferInformation> list = _recentTransferRequestCache.aok();
+            List<FT_TransferInformation> list = _recentTransferRequestCache.GetAllTransfers();
             foreach (FT_TransferInformation ftInfo in list)
             {
                 NotifySenderOfTransfer(ftInfo);
@@ -545,7 +545,7 @@ internal sealed partial class FileTransferManager
         }
         lock (_recentTransferCache)
         {
-            List<FT_TransferInformation> list = _recentTransferCache.aok();
+            List<FT_TransferInformation> list = _recentTransferCache.GetAllTransfers();
             foreach (FT_TransferInformation ftInfo in list)
             {
                 RejectTransfer(ftInfo);
@@ -559,7 +559,7 @@ internal sealed partial class FileTransferManager
     {
         lock (_recentTransferRequestCache)
         {
-            List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.aok();
+            List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.GetAllTransfers();
             foreach (FT_TransferInformation ftInfo in ftInfoList)
             {
                 if (ftInfo.Status == FT_Status.COMPLETE || ftInfo.Status == FT_Status.FAILURE || ftInfo.Status == FT_Status.REJECTED)
@@ -568,7 +568,7 @@ internal sealed partial class FileTransferManager
         }
         lock (_recentTransferCache)
         {
-            List<FT_TransferInformation> ftInfoList = _recentTransferCache.aok();
+            List<FT_TransferInformation> ftInfoList = _recentTransferCache.GetAllTransfers();
             foreach (FT_TransferInformation ftInfo in ftInfoList)
             {
                 if (ftInfo.Status == FT_Status.COMPLETE || ftInfo.Status == FT_Status.FAILURE || ftInfo.Status == FT_Status.REJECTED)
@@ -579,7 +579,7 @@ internal sealed partial class FileTransferManager
     #endregion
     private static void UpdateFirewallRules()
     {
-        FirewallRules.cbv();
+        FirewallRules.UpdateRules();
     }
     #region stores of transfers
     private partial class TransferStoreBase

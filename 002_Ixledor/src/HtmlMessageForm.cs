@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Ixledor;
-using Ixledor.BuildProps;
 using log4net;
 
 /// <summary>
@@ -93,7 +92,7 @@ internal sealed class HtmlMessageForm : Form
             Errors error = new Errors();
             error.errorCode = 3473948672u;
             error.errorText = "There was an error communicating with the product server. This message can usually be ignored.";
-            ErrorDialogs.avi(error, "No Connection", HtmlMessageForm.Log, exception);
+            ErrorDialogs.ShowErrorDialog(error, "No Connection", HtmlMessageForm.Log, exception);
         }
     }
 
@@ -138,7 +137,7 @@ internal sealed class HtmlMessageForm : Form
             Errors error = new Errors();
             error.errorText = "This feature is only available to Enterprise admins. And there was a problem using this feature. Please contact support for more information on activating this license in purchase mode.";
             error.errorCode = 3473956865u;
-            ErrorDialogs.avi(error, "Please Enter License", HtmlMessageForm.Log, exception);
+            ErrorDialogs.ShowErrorDialog(error, "Please Enter License", HtmlMessageForm.Log, exception);
         }
     }
 
@@ -249,7 +248,7 @@ internal sealed class HtmlMessageForm : Form
 
     private static void RefreshDashboard()
     {
-        MainForm.dashboard.azg();
+        MainForm.dashboard.ShowWindow();
     }
 
     private delegate void RefreshCallback();

@@ -6,4 +6,6 @@ public interface IStateItem
     void Restore(int[] settings);
     string GetTypeKey();
     int[] GetSettings();
+    bool isOver();
+    void use();
 }

@@ -137,18 +137,18 @@ internal sealed class LicenseStore : System.ComponentModel.Component
         {
             if (expr > GetMaxDate())
             {
-                throw new SerialsException("Out of range, max date: " + GetMaxDate().ToShortDateString());
+                throw new StoreException("Out of range, max date: " + GetMaxDate().ToShortDateString());
             }
 
             if (expr < GetMinDate())
             {
-                throw new SerialsException("Out of range, min date: " + GetMinDate().ToShortDateString());
+                throw new StoreException("Out of range, min date: " + GetMinDate().ToShortDateString());
             }
         }
 
         if (_privateKey == null || _privateKey.Trim().Length == 0)
         {
-            throw new SerialsException("Private key invalid, request private key first");
+            throw new StoreException("Private key invalid, request private key first");
         }
 
         BigNumber totalBits = new BigNumber(StringTable.GetString(411576393));

@@ -10,7 +10,7 @@ using System.Runtime.Remoting.Channels.Ipc;
 using System.Security.Principal;
 using System.Threading;
 using Ixledor.ui;
-using Ixledor.BuildProps;
+using static Ixledor.BuildProps;
 using Ixledor.ServiceComms.IxledorNOWServiceClient;
 using Library = Ixledor.Library;
 
@@ -114,10 +114,10 @@ internal sealed partial class MainForm : Form
 
             if (this.licensing.GetEdition() == 1)
             {
-                if (AppInfo.GetSettings().LicenseDialogStartup)
+                if (AppInfo.GetTheme().LicenseDialogStartup)
                     try
                     {
-                        AppLauncher.Launch(StringTable.GetString(411570946), true, true);
+                        AppLauncher.ShowSlides(StringTable.GetString(411570946), true, true);
                     }
                     catch (Exception) { }
             }
@@ -142,7 +142,7 @@ internal sealed partial class MainForm : Form
 
             string registrationUrl = StringTable.GetString(411625821) + Props.webSub + StringTable.GetString(411625795) + Props.baseUrl + StringTable.GetString(411571005);
 
-            string modURL = AppInfo.GetSettings().URLModifier;
+            string modURL = AppInfo.GetTheme().URLModifier;
             TimeSpan tsSinceInstall = new TimeSpan(0);
 
             try
@@ -168,7 +168,7 @@ internal sealed partial class MainForm : Form
                 // grace period or expired; any other invalid state opens the local dialog.
                 if (bInterface && (kd.Status == LicenseStatus.GRACE_PERIOD || kd.Status == LicenseStatus.EXPIRED))
                 {
-                    WebPromptForm wkForm = new WebPromptForm();
+                    Ixledor.UiElements.web.BrowserWindow wkForm = new Ixledor.UiElements.web.BrowserWindow();
                     wkForm.goTo(url);
                     wkForm.Show();
                 }
@@ -182,7 +182,7 @@ internal sealed partial class MainForm : Form
             {
                 if (bInterface)
                 {
-                    WebPromptForm wkForm = new WebPromptForm();
+                    Ixledor.UiElements.web.BrowserWindow wkForm = new Ixledor.UiElements.web.BrowserWindow();
                     wkForm.goTo(url);
                     wkForm.Show();
                 }
@@ -227,7 +227,7 @@ internal sealed partial class MainForm : Form
         // 
         this.trayIcon.ContextMenuStrip = this.trayMenu;
         this.trayIcon.Icon = ((System.Drawing.Icon)(resources.GetObject(StringTable.GetString(411570899))));
-        this.trayIcon.Text = AppInfo.GetSettings().NameShort + StringTable.GetString(411570891);
+        this.trayIcon.Text = AppInfo.GetTheme().NameShort + StringTable.GetString(411570891);
         this.trayIcon.Visible = true;
 
         this.trayMenu.Name = StringTable.GetString(411570833);
@@ -265,7 +265,7 @@ internal sealed partial class MainForm : Form
         // Status 2 from this command stops startup before the mutex or any IPC channel is created.
         if (status == 2)
         {
-            MessageBox.Show(StringTable.GetString(411570805) + AppInfo.GetSettings().NameShort + StringTable.GetString(411625795));
+            MessageBox.Show(StringTable.GetString(411570805) + AppInfo.GetTheme().NameShort + StringTable.GetString(411625795));
             Application.Exit();
             return;
         }
@@ -279,7 +279,7 @@ internal sealed partial class MainForm : Form
         string sWho = WindowsIdentity.GetCurrent().Name;
         string[] sTokens = sWho.Split(new char[] { '\\' });
 
-        userName = sTokens[1];
+        userName = sTokens[sTokens.Length - 1];
 
         // bRunning is true only when this process created and now owns the named mutex.
         instanceMutex = new Mutex(true, StringTable.GetString(411571653), out bRunning);
@@ -687,7 +687,7 @@ internal sealed partial class MainForm : Form
         }
 
         trayIcon.Icon = defaultIcon;
-        trayIcon.Text = AppInfo.GetSettings().NameShort + StringTable.GetString(411572026);
+        trayIcon.Text = AppInfo.GetTheme().NameShort + StringTable.GetString(411572026);
         trayIcon.Visible = true;
         trayIcon.BalloonTipClicked += new EventHandler(TrayContextMenu.Instance().OnWindowToggleClick);
         AttachClickHandler();
@@ -695,7 +695,7 @@ internal sealed partial class MainForm : Form
     }
     private void AttachClickHandler()
     {
-        trayIcon.Click += new EventHandler(this.OnTrayIconClick);
+        trayIcon.MouseClick += new MouseEventHandler(this.OnTrayIconClick);
     }
 
     /// <summary>
@@ -760,7 +760,7 @@ internal sealed partial class MainForm : Form
                 if (trayIcon != null)
                 {
                     trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.GetString(411570292)));
-                    forceTooltip(trayIcon, AppInfo.GetSettings().NameShort + StringTable.GetString(411571852) + tipText);
+                    forceTooltip(trayIcon, AppInfo.GetTheme().NameShort + StringTable.GetString(411571852) + tipText);
                 }
                 this.showClientBalloon = true;
                 TrayContextMenu.Instance().SetDropDownEnabled(false);
@@ -770,7 +770,7 @@ internal sealed partial class MainForm : Form
                 if (trayIcon != null)
                 {
                     trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.GetString(411570292)));
-                    forceTooltip(trayIcon, AppInfo.GetSettings().NameShort + StringTable.GetString(411571817) + tipText);
+                    forceTooltip(trayIcon, AppInfo.GetTheme().NameShort + StringTable.GetString(411571817) + tipText);
                 }
                 this.showClientBalloon = true;
                 TrayContextMenu.Instance().SetDropDownEnabled(false);
@@ -780,7 +780,7 @@ internal sealed partial class MainForm : Form
                 if (trayIcon != null)
                 {
                     trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.GetString(411570292)));
-                    forceTooltip(trayIcon, AppInfo.GetSettings().NameShort + StringTable.GetString(411691477) + tipText);
+                    forceTooltip(trayIcon, AppInfo.GetTheme().NameShort + StringTable.GetString(411691477) + tipText);
                 }
                 this.showClientBalloon = true;
                 TrayContextMenu.Instance().SetDropDownEnabled(false);
@@ -790,7 +790,7 @@ internal sealed partial class MainForm : Form
                 if (trayIcon != null)
                 {
                     trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.GetString(411570292)));
-                    forceTooltip(trayIcon, AppInfo.GetSettings().NameShort + StringTable.GetString(411691492) + tipText);
+                    forceTooltip(trayIcon, AppInfo.GetTheme().NameShort + StringTable.GetString(411691492) + tipText);
                 }
                 this.showClientBalloon = true;
                 TrayContextMenu.Instance().SetDropDownEnabled(false);
@@ -800,7 +800,7 @@ internal sealed partial class MainForm : Form
                 if (trayIcon != null)
                 {
                     trayIcon.Icon = new System.Drawing.Icon(typeof(MainForm).Assembly.GetManifestResourceStream(StringTable.GetString(411570292)));
-                    forceTooltip(trayIcon, AppInfo.GetSettings().NameShort + StringTable.GetString(411691441) + tipText);
+                    forceTooltip(trayIcon, AppInfo.GetTheme().NameShort + StringTable.GetString(411691441) + tipText);
                 }
                 this.showClientBalloon = true;
                 TrayContextMenu.Instance().SetDropDownEnabled(false);
@@ -884,7 +884,7 @@ internal sealed partial class MainForm : Form
                 }
                 else
                 {
-                    trayIcon.ShowBalloonTip(1000, tipTitle, StringTable.GetString(411691025) + AppInfo.GetSettings().NameShort, ToolTipIcon.Info);
+                    trayIcon.ShowBalloonTip(1000, tipTitle, StringTable.GetString(411691025) + AppInfo.GetTheme().NameShort, ToolTipIcon.Info);
                 }
                 showWelcomeTip = false;
             }
@@ -896,11 +896,11 @@ internal sealed partial class MainForm : Form
                 {
                     if (unAckWarningCount == 1)
                     {
-                        trayIcon.ShowBalloonTip(1000, AppInfo.GetSettings().NameShort + StringTable.GetString(411691020), StringTable.GetString(411691045), ToolTipIcon.Info);
+                        trayIcon.ShowBalloonTip(1000, AppInfo.GetTheme().NameShort + StringTable.GetString(411691020), StringTable.GetString(411691045), ToolTipIcon.Info);
                     }
                     else
                     {
-                        trayIcon.ShowBalloonTip(1000, unAckWarningCount + StringTable.GetString(411625803) + AppInfo.GetSettings().NameShort + StringTable.GetString(411691020), StringTable.GetString(411691045), ToolTipIcon.Info);
+                        trayIcon.ShowBalloonTip(1000, unAckWarningCount + StringTable.GetString(411625803) + AppInfo.GetTheme().NameShort + StringTable.GetString(411691020), StringTable.GetString(411691045), ToolTipIcon.Info);
                     }
                 }
                 showWarningBalloon = false;
@@ -929,7 +929,7 @@ internal sealed partial class MainForm : Form
             // yet.
             if (bt == null || bt.Equals(string.Empty))
             {
-                this.ShowBalloon(1000, AppInfo.GetSettings().NameShort + StringTable.GetString(411691975), StringTable.GetString(411692003), ToolTipIcon.Info);
+                this.ShowBalloon(1000, AppInfo.GetTheme().NameShort + StringTable.GetString(411691975), StringTable.GetString(411692003), ToolTipIcon.Info);
                 showWelcomeTip = false;
             }
         }
@@ -950,12 +950,12 @@ internal sealed partial class MainForm : Form
     {
         if (dashboard.GetHotspotInfo() == null)
         {
-            return AppInfo.GetSettings().NameShort + StringTable.GetString(411691964);
+            return AppInfo.GetTheme().NameShort + StringTable.GetString(411691964);
         }
 
         int strLength = 127;
 
-        string empty = AppInfo.GetSettings().NameShort + StringTable.GetString(411691949);
+        string empty = AppInfo.GetTheme().NameShort + StringTable.GetString(411691949);
         string name = StringTable.GetString(411621056);
         string ip = StringTable.GetString(411691869);
 
@@ -971,7 +971,7 @@ internal sealed partial class MainForm : Form
         // This window is about 18 seconds wide. It reports at most once per status update that
         // lands inside it, and only for non-edition-1 licenses when LicenseStore is not
         // initialized.
-        if (ts.TotalMinutes > 20 && ts.TotalMinutes < 20.3 && LicenseManager.GetInstance().GetEdition() != 1 && !LicenseStore.IsInitialized)
+        if (ts.TotalMinutes > 20 && ts.TotalMinutes < 20.3 && LicenseManager.GetInstance().GetEdition() != 1 && !LicenseStore.Activated)
         {
             Reporter.Report(StringTable.GetString(411575048));
         }

@@ -6,7 +6,7 @@ using System.IO;
 using log4net;
 using Ixledor.Plugin;
 using Ixledor.Plugin.UI;
-using Ixledor.ServiceComms;
+using IxledorNOWServiceClient = Ixledor.ServiceComms.IxledorNOWServiceClient;
 using Ixledor.ui.Options;
 
 /// <summary>
@@ -56,7 +56,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
         this.Opening += new System.ComponentModel.CancelEventHandler(this.OnMenuOpening);
 
-        item_window = new ToolStripMenuItem(StringTable.GetString(411610161) + AppInfo.ws().NameShort, null, new EventHandler(this.OnWindowToggleClick));
+        item_window = new ToolStripMenuItem(StringTable.GetString(411610161) + AppInfo.GetTheme().NameShort, null, new EventHandler(this.OnWindowToggleClick));
         this.Items.Add(item_window);
 
         this.Items.Add(new ToolStripSeparator());
@@ -108,7 +108,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
         // The idle items exist only when this flag is set. Every other use of item_idle_* must
         // therefore stay inside this branch, or they are null.
-        if (AppInfo.ws().ShowIdleTimerSettings)
+        if (AppInfo.GetTheme().ShowIdleTimerSettings)
         {
             hostapd_comms.DropDownItems.Add(new ToolStripSeparator());
 
@@ -176,7 +176,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
         this.Items.Add(new ToolStripSeparator());
 
-        if (AppInfo.ws().ShowUpdateCheck)
+        if (AppInfo.GetTheme().ShowUpdateCheck)
         {
             this.Items.Add(StringTable.GetString(411607506), null, new EventHandler(OnCheckUpdatesClick));
         }
@@ -206,17 +206,17 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         ToolStripMenuItem help_items = new ToolStripMenuItem(StringTable.GetString(411607420));
         this.Items.Add(help_items);
 
-        if (AppInfo.ws().ShowHelp)
+        if (AppInfo.GetTheme().ShowHelp)
         {
             help_items.DropDownItems.Add(StringTable.GetString(411607393), null, new System.EventHandler(OnHelpClick));
         }
 
-        help_items.DropDownItems.Add(StringTable.GetString(411607345) + AppInfo.ws().NameShort, null, new System.EventHandler(OnOpenWebPageClick));
+        help_items.DropDownItems.Add(StringTable.GetString(411607345) + AppInfo.GetTheme().NameShort, null, new System.EventHandler(OnOpenWebPageClick));
         help_items.DropDownItems.Add(StringTable.GetString(411607253), null, new System.EventHandler(OnLaunchWithOptionsClick));
 
-        this.Items.Add(StringTable.GetString(411607293) + AppInfo.ws().NameShort, null, new System.EventHandler(OnShowOptionsClick));
+        this.Items.Add(StringTable.GetString(411607293) + AppInfo.GetTheme().NameShort, null, new System.EventHandler(OnShowOptionsClick));
         this.Items.Add(StringTable.GetString(411607264), null, new System.EventHandler(OnShowDeviceListClick));
-        this.Items.Add(StringTable.GetString(411607186) + AppInfo.ws().NameShort, null, new System.EventHandler(OnShowAboutClick));
+        this.Items.Add(StringTable.GetString(411607186) + AppInfo.GetTheme().NameShort, null, new System.EventHandler(OnShowAboutClick));
         this.Items.Add(new ToolStripSeparator());
 
         this.Items.Add(StringTable.GetString(411607169), null, new EventHandler(this.ConfirmAndToggleSharing));
@@ -231,9 +231,9 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         // t ends up true only when sharing is running and the user answers Yes. When sharing is
         // stopped, or the user answers No, Exit receives false.
         bool t = true;
-        switch (AsyncAction.cfj().cfk())
+        switch (AsyncAction.GetInstance().GetSharingStatus())
         {
-            case IxledorNOWServiceClient.SharingStatus.RUNNING:
+            case IxledorNOWServiceClient.SharingStatus.SHARING_ACTIVE:
                 t = true;
                 break;
             default:
@@ -258,13 +258,13 @@ sealed partial class TrayContextMenu : ContextMenuStrip
     {
         // The window can be shown or hidden from elsewhere, so the label is recomputed each time
         // the menu opens.
-        if (AsyncAction.cfj().Visible)
+        if (AsyncAction.GetInstance().Visible)
         {
-            item_window.Text = StringTable.GetString(411607214) + AppInfo.ws().NameShort;
+            item_window.Text = StringTable.GetString(411607214) + AppInfo.GetTheme().NameShort;
         }
         else
         {
-            item_window.Text = StringTable.GetString(411607122) + AppInfo.ws().NameShort;
+            item_window.Text = StringTable.GetString(411607122) + AppInfo.GetTheme().NameShort;
         }
     }
 
@@ -274,16 +274,16 @@ sealed partial class TrayContextMenu : ContextMenuStrip
     public void OnWindowToggleClick(object sender, EventArgs e)
     {
         // The target may be null, and clicks arriving then are ignored.
-        if (AsyncAction.cfj() == null)
+        if (AsyncAction.GetInstance() == null)
         {
             return;
         }
-        if (AsyncAction.cfj().Visible)
+        if (AsyncAction.GetInstance().Visible)
         {
-            AsyncAction.cfj().aze();
+            AsyncAction.GetInstance().HideWindow();
             return;
         }
-        AsyncAction.cfj().azg();
+        AsyncAction.GetInstance().ShowWindow();
     }
 
     private void OnFeedbackClick(object sender, EventArgs e)
@@ -300,14 +300,14 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             return;
         }
-        AsyncAction.ayk((DriveInfo)e.ClickedItem.Tag, AsyncAction.cfj().cfl());
+        AsyncAction.ShareDrive((DriveInfo)e.ClickedItem.Tag, AsyncAction.GetInstance().GetHotspotInfo());
     }
 
     private void OnDriveMenuOpening(object sender, EventArgs e)
     {
         // The drive submenu is rebuilt every time it opens, so it reflects drives attached since
         // the last opening.
-        AsyncAction.ayk(item_drives);
+        AsyncAction.FillDrivesMenu(item_drives);
     }
 
     private void OnFileTransferClick(object sender, EventArgs e)
@@ -316,14 +316,14 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         // when its running state differs from the new setting.
         UiOptionsStore.GetOptions().allowFileTransfer = !UiOptionsStore.GetOptions().allowFileTransfer;
         UiOptionsStore.SaveOptions();
-        FileTransferService service = FileTransferService.sv();
-        if (UiOptionsStore.GetOptions().allowFileTransfer && !service.cbn())
+        FileTransferService service = FileTransferService.GetInstance();
+        if (UiOptionsStore.GetOptions().allowFileTransfer && !service.IsRunning())
         {
-            service.sw();
+            service.Start();
         }
-        else if (!UiOptionsStore.GetOptions().allowFileTransfer && service.cbn())
+        else if (!UiOptionsStore.GetOptions().allowFileTransfer && service.IsRunning())
         {
-            service.cbp();
+            service.Stop();
         }
         RefreshFileTransferState();
     }
@@ -335,11 +335,11 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         // menu is built.
         if (UiOptionsStore.GetOptions().allowFileTransfer)
         {
-            FirewallRules.tr();
+            FirewallRules.OpenFileTransferPort();
         }
         else
         {
-            FirewallRules.ts();
+            FirewallRules.CloseFileTransferPort();
         }
     }
 
@@ -347,9 +347,9 @@ sealed partial class TrayContextMenu : ContextMenuStrip
     {
         UiOptionsStore.GetOptions().allowNetworkScans = !UiOptionsStore.GetOptions().allowNetworkScans;
         UiOptionsStore.SaveOptions();
-        if (NetworkScanManager.pp() != null)
+        if (NetworkScanManager.GetInstance() != null)
         {
-            NetworkScanManager.pp().pp(UiOptionsStore.GetOptions().allowNetworkScans);
+            NetworkScanManager.GetInstance().SetScansAllowed(UiOptionsStore.GetOptions().allowNetworkScans);
         }
         RefreshNetworkScanState();
     }
@@ -357,39 +357,39 @@ sealed partial class TrayContextMenu : ContextMenuStrip
     public void RefreshNetworkScanState()
     {
         item_network_scans.Checked = UiOptionsStore.GetOptions().allowNetworkScans;
-        if (AsyncAction.cfj() != null)
+        if (AsyncAction.GetInstance() != null)
         {
             // The argument is the inverse of the tick.
-            AsyncAction.cfj().ayr(!item_network_scans.Checked);
+            AsyncAction.GetInstance().SetNetworkScansDisabled(!item_network_scans.Checked);
         }
     }
 
     private void OnDnsFilterClick(object sender, EventArgs e)
     {
-        if (AsyncAction.cfj() == null)
+        if (AsyncAction.GetInstance() == null)
         {
             return;
         }
         // Any state other than ENABLED counts as off, so a click from that state turns filtering
         // on.
-        if (AsyncAction.cfj().cfn() == IxledorNOWServiceClient.NxDomainState.ENABLED)
+        if (AsyncAction.GetInstance().GetDnsFilterState() == IxledorNOWServiceClient.NxDomainState.ENABLED)
         {
-            AsyncAction.cfj().ayk(IxledorNOWServiceClient.NxDomainState.DISABLED);
+            AsyncAction.GetInstance().SetDnsFilterState(IxledorNOWServiceClient.NxDomainState.DISABLED);
         }
         else
         {
-            AsyncAction.cfj().ayk(IxledorNOWServiceClient.NxDomainState.ENABLED);
+            AsyncAction.GetInstance().SetDnsFilterState(IxledorNOWServiceClient.NxDomainState.ENABLED);
         }
         RefreshDnsFilterState();
     }
 
     public void RefreshDnsFilterState()
     {
-        if (AsyncAction.cfj() == null)
+        if (AsyncAction.GetInstance() == null)
         {
             return;
         }
-        if (AsyncAction.cfj().cfn() == IxledorNOWServiceClient.NxDomainState.ENABLED)
+        if (AsyncAction.GetInstance().GetDnsFilterState() == IxledorNOWServiceClient.NxDomainState.ENABLED)
         {
             item_domains.Checked = true;
             return;
@@ -399,34 +399,34 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
     private void OnServiceEnabledClick(object sender, EventArgs e)
     {
-        if (AsyncAction.cfj() == null)
+        if (AsyncAction.GetInstance() == null)
         {
             return;
         }
-        if (AsyncAction.cfj().cfo())
+        if (AsyncAction.GetInstance().IsServiceEnabled())
         {
-            AsyncAction.cfj().ayl(false);
+            AsyncAction.GetInstance().SetServiceEnabled(false);
         }
         else
         {
-            AsyncAction.cfj().ayl(true);
+            AsyncAction.GetInstance().SetServiceEnabled(true);
         }
         RefreshServiceEnabledState();
     }
 
     private void OnServiceAutoClick(object sender, EventArgs e)
     {
-        if (AsyncAction.cfj() == null)
+        if (AsyncAction.GetInstance() == null)
         {
             return;
         }
-        if (AsyncAction.cfj().cfu())
+        if (AsyncAction.GetInstance().IsServiceAutoStart())
         {
-            AsyncAction.cfj().aym(false);
+            AsyncAction.GetInstance().SetServiceAutoStart(false);
         }
         else
         {
-            AsyncAction.cfj().aym(true);
+            AsyncAction.GetInstance().SetServiceAutoStart(true);
         }
         RefreshServiceAutoState();
     }
@@ -434,7 +434,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
     private void OnAccessIconsClick(object sender, EventArgs e)
     {
         UiOptionsStore.GetOptions().alwaysShowAccessIcons = !UiOptionsStore.GetOptions().alwaysShowAccessIcons;
-        AccessIconSettings.sb(UiOptionsStore.GetOptions().alwaysShowAccessIcons);
+        AccessIconSettings.SetAlwaysShow(UiOptionsStore.GetOptions().alwaysShowAccessIcons);
         UiOptionsStore.SaveOptions();
         RefreshAccessIconsState();
     }
@@ -474,7 +474,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
     private void SetIdleTimeout(int minutes)
     {
         UiOptionsStore.GetOptions().idleTimeoutMinutes = minutes;
-        IdleMonitor.aub(minutes);
+        IdleMonitor.SetTimeout(minutes);
         UiOptionsStore.SaveOptions();
         RefreshIdleTimeoutState();
     }
@@ -518,28 +518,28 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
     private void OnPauseClick(object sender, EventArgs e)
     {
-        if (AsyncAction.cfj() == null)
+        if (AsyncAction.GetInstance() == null)
         {
             return;
         }
-        if (AsyncAction.cfj().cfx())
+        if (AsyncAction.GetInstance().IsPaused())
         {
-            AsyncAction.cfj().ayn(false);
+            AsyncAction.GetInstance().SetPaused(false);
         }
         else
         {
-            AsyncAction.cfj().ayn(true);
+            AsyncAction.GetInstance().SetPaused(true);
         }
         RefreshPausedState();
     }
 
     public void RefreshServiceEnabledState()
     {
-        if (AsyncAction.cfj() == null)
+        if (AsyncAction.GetInstance() == null)
         {
             return;
         }
-        if (AsyncAction.cfj().cfo())
+        if (AsyncAction.GetInstance().IsServiceEnabled())
         {
             item_service_enabled.Checked = true;
             // Auto start can only be changed while the service is enabled; its tick is kept as it
@@ -553,11 +553,11 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
     public void RefreshServiceAutoState()
     {
-        if (AsyncAction.cfj() == null)
+        if (AsyncAction.GetInstance() == null)
         {
             return;
         }
-        if (AsyncAction.cfj().cfu())
+        if (AsyncAction.GetInstance().IsServiceAutoStart())
         {
             item_service_auto.Checked = true;
             return;
@@ -585,7 +585,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411631182);
             error.errorCode = 3473956865u;
-            ErrorDialogs.avi(error, StringTable.GetString(411631202), log, ex);
+            ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411631202), log, ex);
         }
     }
 
@@ -601,12 +601,12 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
     public void RefreshPausedState()
     {
-        if (AsyncAction.cfj() == null)
+        if (AsyncAction.GetInstance() == null)
         {
             return;
         }
         // A ticked item means not paused.
-        item_active.Checked = !AsyncAction.cfj().cfx();
+        item_active.Checked = !AsyncAction.GetInstance().IsPaused();
     }
 
     public void OnRestartServiceClick(object sender, EventArgs e)
@@ -623,7 +623,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411607110);
             error.errorCode = 3473944579u;
-            ErrorDialogs.avi(error, StringTable.GetString(411607141), log, ex);
+            ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607141), log, ex);
         }
     }
 
@@ -638,7 +638,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411607071);
             error.errorCode = 3473977345u;
-            ErrorDialogs.avi(error, StringTable.GetString(411607073), log, ex);
+            ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607073), log, ex);
         }
     }
 
@@ -666,7 +666,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
     {
         try
         {
-            AppLauncher.aer(StringTable.GetString(411608055), true);
+            AppLauncher.ShowSlides(StringTable.GetString(411608055), true);
         }
         catch (Exception)
         {
@@ -686,7 +686,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411608036);
             error.errorCode = 3473973250u;
-            ErrorDialogs.avi(error, StringTable.GetString(411607951), log, ex);
+            ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607951), log, ex);
         }
     }
 
@@ -704,7 +704,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411607975);
             error.errorCode = 3473973252u;
-            ErrorDialogs.avi(error, StringTable.GetString(411607951), log, ex);
+            ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607951), log, ex);
         }
     }
 
@@ -721,7 +721,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411607881);
             error.errorCode = 3473973251u;
-            ErrorDialogs.avi(error, StringTable.GetString(411607951), log, ex);
+            ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607951), log, ex);
         }
     }
 
@@ -738,7 +738,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
     public void OnShowAboutClick(object sender, EventArgs e)
     {
         AboutDialog about = new AboutDialog();
-        about.ms(LicenseManager.GetInstance().GetEditionName(), LicenseManager.GetInstance().GetCustomerName());
+        about.SetLicenseInfo(LicenseManager.GetInstance().GetEditionName(), LicenseManager.GetInstance().GetCustomerName());
         about.Show();
     }
 
@@ -752,7 +752,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
     public void OnShowDeviceListClick(object sender, EventArgs e)
     {
-        FirewallRules.cbv();
+        FirewallRules.UpdateRules();
     }
 
     public void OnHelpClick(object sender, EventArgs e)
@@ -779,7 +779,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
     public void OnReportProblemClick(object sender, EventArgs e)
     {
-        string modifier = AppInfo.ws().URLModifier;
+        string modifier = AppInfo.GetTheme().URLModifier;
         UrlBuilderState state = new UrlBuilderState();
         // The modifier part is appended only when a modifier is set, so an empty one adds nothing
         // to the URL.
@@ -792,7 +792,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         try
         {
             // The URL is opened on a separate thread; the catch covers only starting that thread.
-            Thread thread = new Thread(new ThreadStart(state.ats));
+            Thread thread = new Thread(new ThreadStart(state.OpenUrl));
             thread.Start();
         }
         catch (Exception ex)
@@ -800,7 +800,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411622768) + state.Url;
             error.errorCode = 3473973249u;
-            ErrorDialogs.avi(error, StringTable.GetString(411610141), log, ex);
+            ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411610141), log, ex);
         }
     }
 
@@ -817,14 +817,14 @@ sealed partial class TrayContextMenu : ContextMenuStrip
     {
         try
         {
-            AsyncAction.cfj().azj();
+            AsyncAction.GetInstance().RestartService();
         }
         catch (Exception ex)
         {
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411607110);
             error.errorCode = 3473944579u;
-            ErrorDialogs.avi(error, StringTable.GetString(411607141), log, ex);
+            ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607141), log, ex);
         }
     }
 
@@ -839,7 +839,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411608036);
             error.errorCode = 3473973250u;
-            ErrorDialogs.avi(error, StringTable.GetString(411607951), log, ex);
+            ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607951), log, ex);
         }
     }
 
@@ -854,7 +854,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411607975);
             error.errorCode = 3473973252u;
-            ErrorDialogs.avi(error, StringTable.GetString(411607951), log, ex);
+            ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607951), log, ex);
         }
     }
 
@@ -869,7 +869,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411607881);
             error.errorCode = 3473973251u;
-            ErrorDialogs.avi(error, StringTable.GetString(411607951), log, ex);
+            ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607951), log, ex);
         }
     }
 

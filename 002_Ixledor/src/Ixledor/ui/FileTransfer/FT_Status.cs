@@ -8,6 +8,11 @@ namespace Ixledor.ui.FileTransfer
     [DataContract]
     public enum FT_Status
     {
+        /// <summary>
+        /// Offered or received and not answered yet; the state of a new transfer.
+        /// </summary>
+        [EnumMember]
+        WAITING,
         [EnumMember]
         OFFERED,
         [EnumMember]

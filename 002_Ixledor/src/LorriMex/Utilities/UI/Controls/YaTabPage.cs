@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using System.ComponentModel.Design;
+using System.Windows.Forms.Design;
 
 namespace LorriMex.Utilities.UI.Controls
 {

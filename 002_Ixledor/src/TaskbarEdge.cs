@@ -1,0 +1,10 @@
+/// <summary>
+/// The screen edge the taskbar is docked to.
+/// </summary>
+public enum TaskbarEdge
+{
+    Left,
+    Top,
+    Right,
+    Bottom
+}

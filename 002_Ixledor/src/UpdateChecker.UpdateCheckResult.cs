@@ -1,0 +1,12 @@
+using System;
+
+internal sealed partial class UpdateChecker
+{
+    private sealed partial class UpdateCheckResult
+    {
+        /// <summary>
+        /// After the bug report is sent, the upgrade is offered.
+        /// </summary>
+        public void OnReportSent() { throw new NotImplementedException(); }
+    }
+}
