@@ -259,6 +259,7 @@ internal sealed partial class MainForm : Form
     [STAThread]
     public static void Main(string[] sArgs)
     {
+        log4net.Config.XmlConfigurator.Configure();
         Thread.CurrentThread.Name = StringTable.GetString(411570879);
         int status = Library.Commands.ExecuteCommand(StringTable.GetString(411570848));
 
