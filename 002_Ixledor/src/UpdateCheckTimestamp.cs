@@ -11,6 +11,11 @@ internal sealed class UpdateCheckTimestamp
     {
     }
 
+    static UpdateCheckTimestamp()
+    {
+        LoadLastCheck();
+    }
+
     private static readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(UpdateCheckTimestamp));
 
     public static bool HasDayPassed()
@@ -53,14 +58,13 @@ internal sealed class UpdateCheckTimestamp
                 System.IO.Directory.CreateDirectory(Ixledor.Library.Directories.Cache);
 
             System.IO.File.WriteAllText(aString, time.ToString());
+            UpdateCheckTimestamp.lastCheck = time;
 
             System.Security.AccessControl.FileSecurity fileSecurity = System.IO.File.GetAccessControl(aString);
 
             fileSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null), System.Security.AccessControl.FileSystemRights.Read, System.Security.AccessControl.AccessControlType.Allow));
 
             System.IO.File.SetAccessControl(aString, fileSecurity);
-
-            UpdateCheckTimestamp.lastCheck = time;
         }
         catch (System.Exception ex)
         {

@@ -1,5 +1,3 @@
-using System;
-
 internal sealed partial class UpdateChecker
 {
     private sealed partial class UpdateCheckResult
@@ -7,6 +5,10 @@ internal sealed partial class UpdateChecker
         /// <summary>
         /// After the bug report is sent, the upgrade is offered.
         /// </summary>
-        public void OnReportSent() { throw new NotImplementedException(); }
+        public void OnReportSent()
+        {
+            VersionInfoForm form = new VersionInfoForm(Info.message, CurrentVersion, Info.version, Info.url);
+            form.ShowDialog();
+        }
     }
 }

@@ -118,7 +118,7 @@ internal sealed partial class UpdateChecker
                 {
                     string resultString = streamReader.ReadToEnd();
 
-                    string cachedAllextens = Ixledor.Library.Directories.Cache + "\\cached_allextens.txt";
+                    string cachedAllextens = Ixledor.Library.Directories.Cache + "cached_allextens.txt";
                     if (!System.IO.Directory.Exists(Ixledor.Library.Directories.Cache))
                         System.IO.Directory.CreateDirectory(Ixledor.Library.Directories.Cache);
 
