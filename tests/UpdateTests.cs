@@ -148,7 +148,7 @@ namespace Ixledor.Tests
 
     /// <summary>
     /// A loopback HTTP server on a free port that BuildProps points the program at for the test:
-    /// it serves Files by path and keeps each POST as "path body".
+    /// it serves Files by path and keeps each POST as "path body", answering OK.
     /// </summary>
     internal sealed class LoopbackServer : IDisposable
     {
@@ -177,12 +177,13 @@ namespace Ixledor.Tests
                 {
                     HttpListenerContext context = listener.GetContext();
                     string path = context.Request.Url.AbsolutePath;
+                    string text = null;
                     if (context.Request.HttpMethod == "POST")
                     {
                         Posts.Add(path + " " + new StreamReader(context.Request.InputStream).ReadToEnd());
+                        text = "OK";
                     }
-                    string text;
-                    context.Response.StatusCode = Files.TryGetValue(path, out text) ? 200 : 404;
+                    context.Response.StatusCode = text != null || Files.TryGetValue(path, out text) ? 200 : 404;
                     byte[] data = Encoding.UTF8.GetBytes(text ?? string.Empty);
                     context.Response.OutputStream.Write(data, 0, data.Length);
                     context.Response.Close();
