@@ -20,6 +20,7 @@ namespace Ixledor
         public string webSub;
         public string dataSub;
         public string supportSub;
+        public string fileTransferHost;
 
         public int thisMajorRev;
         public int thisMinorRev;

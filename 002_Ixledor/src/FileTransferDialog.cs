@@ -180,7 +180,7 @@ internal sealed class FileTransferDialog : Form
 
             // The file name is stripped of any directory part and placed on the desktop.
             string desktop = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-            string path = desktop + "\\" + Path.GetFileName(m_TransferInformation.FileShortName);
+            string path = Path.Combine(desktop, Path.GetFileName(m_TransferInformation.FileShortName));
 
             // Rejects names that still resolve outside the desktop, sending the user to the save
             // dialog instead of writing there.

@@ -5,8 +5,10 @@ using System.Collections.Generic;
 using System.Linq;
 using log4net;
 using System.Threading;
+using System.Xml;
 using System.Xml.Linq;
 using Ixledor.ui.FileTransfer;
+using Ixledor.Library;
 using System.Net.Sockets;
 
 /// <summary>
@@ -205,27 +207,57 @@ internal sealed partial class FileTransferManager
             //then we have a successful response
             if (!string.IsNullOrEmpty(responseData))
             {
-                //parse the XML list of offered transfers
-                XElement vit = XElement.Parse(responseData);
-                foreach (XElement el in vit.Elements(StringTable.GetString(411609454)))
-                {
-                    try
-                    {
-                        FT_TransferInformation ftInfo = new FT_TransferInformation();
-                        ftInfo.TransferId = new Guid(el.Element(StringTable.GetString(411609375)).Value.ToString());
-                        ftInfo.FileShortName = el.Element(StringTable.GetString(411609350)).Value.ToString();
-                        ftInfo.FileSize = ulong.Parse(el.Element(StringTable.GetString(411609398)).Value.ToString());
-                        ftInfo.RecipientIP = el.Element(StringTable.GetString(411609383)).Value.ToString();
-                        ftInfo.SenderIP = remoteIP;
-                        // Add throws on a duplicate id; the per-element catch then skips just that
-                        // entry.
-                        transferInfo.Add(ftInfo.TransferId, ftInfo);
-                    }
-                    catch (Exception err) { Logger.Debug(StringTable.GetString(411609297), err); }
-                }
+                transferInfo = ParseOffers(responseData, remoteIP);
             }
         }
         catch (Exception err) { Logger.Error(StringTable.GetString(411609316), err); }
+        return transferInfo;
+    }
+    /// <summary>
+    /// Element names are StringTable texts, passed through EncodeLocalName so that a text that is
+    /// not an XML name still makes one; a valid name stays as it is.
+    /// </summary>
+    private static XName OfferName(int id)
+    {
+        return XmlConvert.EncodeLocalName(StringTable.GetString(id));
+    }
+    /// <summary>
+    /// The offer list the remote's service answers, as read by getLocalOffers.
+    /// </summary>
+    internal static string FormatOffers(List<FT_TransferInformation> offers)
+    {
+        XElement list = new XElement("offers");
+        foreach (FT_TransferInformation offer in offers)
+        {
+            list.Add(new XElement(OfferName(411609454),
+                new XElement(OfferName(411609375), offer.TransferId),
+                new XElement(OfferName(411609350), offer.FileShortName),
+                new XElement(OfferName(411609398), offer.FileSize),
+                new XElement(OfferName(411609383), offer.RecipientIP)));
+        }
+        return list.ToString();
+    }
+    internal static Dictionary<Guid, FT_TransferInformation> ParseOffers(string responseData, string remoteIP)
+    {
+        Dictionary<Guid, FT_TransferInformation> transferInfo = new Dictionary<Guid, FT_TransferInformation>();
+        //parse the XML list of offered transfers
+        XElement vit = XElement.Parse(responseData);
+        foreach (XElement el in vit.Elements(OfferName(411609454)))
+        {
+            try
+            {
+                FT_TransferInformation ftInfo = new FT_TransferInformation();
+                ftInfo.TransferId = new Guid(el.Element(OfferName(411609375)).Value.ToString());
+                ftInfo.FileShortName = el.Element(OfferName(411609350)).Value.ToString();
+                ftInfo.FileSize = ulong.Parse(el.Element(OfferName(411609398)).Value.ToString());
+                ftInfo.RecipientIP = el.Element(OfferName(411609383)).Value.ToString();
+                ftInfo.SenderIP = remoteIP;
+                // Add throws on a duplicate id; the per-element catch then skips just that
+                // entry.
+                transferInfo.Add(ftInfo.TransferId, ftInfo);
+            }
+            catch (Exception err) { Logger.Debug(StringTable.GetString(411609297), err); }
+        }
         return transferInfo;
     }
     /// <summary>
@@ -344,6 +376,8 @@ internal sealed partial class FileTransferManager
             string url = StringTable.GetString(411625821) + transferInfo.RecipientIP + StringTable.GetString(411619042) + FileTransferService.Port + StringTable.GetString(411609189) + transferInfo.TransferId + StringTable.GetString(411609089) + transferInfo.FileSize + StringTable.GetString(411609136) + transferInfo.FileShortName;
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
             req.Method = StringTable.GetString(411616882);
+            // Mono sends no Content-Length for an empty body, and a Mono peer answers 411.
+            req.ContentLength = 0;
             // The short timeout keeps the call cheap for the monitor loop; timeouts and closed
             // connections are expected and not logged.
             req.Timeout = 500;
@@ -373,11 +407,12 @@ internal sealed partial class FileTransferManager
         bool b = _recentTransferRequestCache.AddTransfer(context.transfer);
         if (b)
         {
-            MainForm.GetInstance().BeginInvoke(new TransferCallback(context.ShowTransferRequest));
+            MainForm.GetInstance().BeginInvoke(new TransferCallback(context.ReceiveTransfer));
         }
     }
     /// <summary>
-    /// Clears the id from both stores; firewall rules are only removed for received transfers.
+    /// Clears the id from both stores; firewall rules are only removed for received transfers, and
+    /// a sent one's file is released.
     /// </summary>
     public static void RemoveTransfer(Guid transferId)
     {
@@ -387,6 +422,10 @@ internal sealed partial class FileTransferManager
             FirewallRules.RemoveTransferRule(ftInfo);
         }
         ftInfo = _recentTransferCache.RemoveTransfer(transferId);
+        if (ftInfo != null)
+        {
+            ftInfo.ReleaseLockStream();
+        }
     }
     /// <summary>
     /// Rejects a transfer request
@@ -403,6 +442,8 @@ internal sealed partial class FileTransferManager
             string url = StringTable.GetString(411625821) + transferInfo.RecipientIP + StringTable.GetString(411619042) + FileTransferService.Port + StringTable.GetString(411610048) + transferInfo.TransferId;
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
             req.Method = StringTable.GetString(411616882);
+            // Mono sends no Content-Length for an empty body, and a Mono peer answers 411.
+            req.ContentLength = 0;
             req.Timeout = 500;
             req.Proxy = null;
             response = (HttpWebResponse)req.GetResponse();
@@ -431,6 +472,8 @@ internal sealed partial class FileTransferManager
             string url = StringTable.GetString(411625821) + transferInfo.SenderIP + StringTable.GetString(411619042) + FileTransferService.Port + StringTable.GetString(411610048) + transferInfo.TransferId;
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
             req.Method = StringTable.GetString(411616882);
+            // Mono sends no Content-Length for an empty body, and a Mono peer answers 411.
+            req.ContentLength = 0;
             req.Timeout = 500;
             req.Proxy = null;
             response = (HttpWebResponse)req.GetResponse();
@@ -458,6 +501,38 @@ internal sealed partial class FileTransferManager
     {
         _recentTransferCache.RemoveTransfer(transferInfo);
         transferInfo.ReleaseLockStream();
+    }
+    /// <summary>
+    /// Fetches the offered file from the sender's service into the cache folder. On success the
+    /// transfer is COMPLETE and FileName is the received copy; otherwise it is FAILURE.
+    /// </summary>
+    internal static bool DownloadTransfer(FT_TransferInformation transfer)
+    {
+        transfer.Status = FT_Status.TRANSFERRING;
+        string path = Directories.Cache + transfer.TransferId.ToString();
+        try
+        {
+            Directory.CreateDirectory(Directories.Cache);
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(FileTransferService.GetContentUrl(transfer.SenderIP, transfer.TransferId));
+            req.Proxy = null;
+            using (WebResponse response = req.GetResponse())
+            using (Stream content = response.GetResponseStream())
+            using (FileStream file = File.Create(path))
+            {
+                content.CopyTo(file);
+            }
+            transfer.FileName = path;
+            transfer.Status = FT_Status.COMPLETE;
+            return true;
+        }
+        catch (Exception err)
+        {
+            Logger.Error("Could not receive transfer " + transfer.TransferId + " from " + transfer.SenderIP, err);
+            transfer.Status = FT_Status.FAILURE;
+            if (File.Exists(path))
+                File.Delete(path);
+            return false;
+        }
     }
     #endregion
     /// <summary>

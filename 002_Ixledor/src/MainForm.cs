@@ -81,6 +81,8 @@ internal sealed partial class MainForm : Form
         licensing.AddStatusListener(new LicenseManager.StatusChangedHandler(this.OnLicenseStatusChanged));
 
         AccessIconSettings.SetAlwaysShow(UiOptionsStore.GetOptions().alwaysShowAccessIcons);
+        if (UiOptionsStore.GetOptions().allowFileTransfer)
+            FileTransferService.GetInstance().Start();
 
         log.Debug(StringTable.GetString(411571156));
 

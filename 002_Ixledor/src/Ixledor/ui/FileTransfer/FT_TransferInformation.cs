@@ -1,9 +1,11 @@
 using System;
+using System.IO;
 
 namespace Ixledor.ui.FileTransfer
 {
     /// <summary>
-    /// One offered file transfer.
+    /// One offered file transfer. FileName is the full local path: on the sender the offered file,
+    /// on the recipient the received copy.
     /// </summary>
     public class FT_TransferInformation
     {
@@ -16,7 +18,29 @@ namespace Ixledor.ui.FileTransfer
         public string HostName;
         public FT_Status Status;
 
-        public void ObtainLockStream() { throw new NotImplementedException(); }
-        public void ReleaseLockStream() { throw new NotImplementedException(); }
+        private FileStream lockStream;
+
+        /// <summary>
+        /// Keeps the offered file open for reading, so it cannot be changed or deleted while it is
+        /// offered; others may still read it.
+        /// </summary>
+        public void ObtainLockStream()
+        {
+            lock (this)
+            {
+                if (lockStream == null)
+                    lockStream = new FileStream(FileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+            }
+        }
+
+        public void ReleaseLockStream()
+        {
+            lock (this)
+            {
+                if (lockStream != null)
+                    lockStream.Close();
+                lockStream = null;
+            }
+        }
     }
 }
