@@ -71,6 +71,13 @@ namespace Ixledor.ServiceComms.IxledorNOWServiceClient
             });
         }
 
+        /// <summary>The plugin's stored settings; each Value is the stored text.</summary>
+        public PluginSetting[] GetPluginSettings(string pluginName)
+        {
+            StoredPluginSetting[] stored = Array.FindAll(Running().pluginSettings, p => p.plugin == pluginName);
+            return Array.ConvertAll(stored, p => new PluginSetting { Title = p.title, Value = p.value });
+        }
+
         /// <summary>Sets the rights new clients get and gives them to every known client.</summary>
         public void SetDefaultClientAccessRightsRecursive(ClientAccessRights rights)
         {

@@ -6,6 +6,7 @@ using System.IO;
 using log4net;
 using Ixledor.Plugin;
 using Ixledor.Plugin.UI;
+using Ixledor.Plugin.Settings;
 using IxledorNOWServiceClient = Ixledor.ServiceComms.IxledorNOWServiceClient;
 using Ixledor.ui.Options;
 
@@ -744,7 +745,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
     public void OnShowOptionsClick(object sender, EventArgs e)
     {
-        OptionsDialog options = new OptionsDialog();
+        SettingsDialog options = new SettingsDialog();
         options.ShowDialog();
         // ShowDialog does not dispose the form when it closes, so it is disposed here.
         options.Dispose();

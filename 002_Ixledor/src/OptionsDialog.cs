@@ -1,7 +1,0 @@
-using System;
-using System.Windows.Forms;
-
-internal sealed class OptionsDialog : Form
-{
-    public OptionsDialog() { throw new NotImplementedException(); }
-}
