@@ -3,14 +3,15 @@ using System;
 internal sealed partial class MainForm
 {
     /// <summary>
-    /// A second start with the argument "access" shows the access view.
+    /// A second start with the argument "access" shows the access view: the dashboard with the
+    /// hotspot's clients.
     /// </summary>
-    public void ShowFromCCV() { throw new NotImplementedException(); }
+    public void ShowFromCCV() { dashboard.ShowWindow(); }
 
     /// <summary>
-    /// A second start with the argument "device" shows the device list.
+    /// A second start with the argument "device" shows the device list, which the dashboard hosts.
     /// </summary>
-    public void ShowDevicesFromCCV() { throw new NotImplementedException(); }
+    public void ShowDevicesFromCCV() { dashboard.ShowWindow(); }
 
     private sealed partial class ThreadStarter
     {

@@ -1160,8 +1160,9 @@ internal sealed partial class MainForm : Form
                 }
             }
 
-            // Exit is called directly from the watcher thread, not marshalled to the UI thread.
-            instance.Exit(false);
+            // Exit is marshalled to the UI thread: under Mono, Application.Exit from the watcher
+            // thread does not end the message loop.
+            instance.BeginInvoke(new BoolCallback(instance.Exit), new object[] { false });
         }
         catch (Exception) { }
     }

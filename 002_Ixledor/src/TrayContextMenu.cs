@@ -172,6 +172,8 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         item_drives = new ToolStripMenuItem(StringTable.GetString(411610672));
         item_drives.DropDownOpening += new EventHandler(OnDriveMenuOpening);
         item_drives.DropDownItemClicked += new ToolStripItemClickedEventHandler(this.OnDriveItemClicked);
+        // Filled once here as well: a submenu without items never opens, so it would never refill.
+        AsyncAction.FillDrivesMenu(item_drives);
         third_party_apps.DropDownItems.Add(item_drives);
 
         this.Items.Add(new ToolStripSeparator());
@@ -300,7 +302,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             return;
         }
-        AsyncAction.ShareDrive((DriveInfo)e.ClickedItem.Tag, AsyncAction.GetInstance().GetHotspotInfo());
+        AsyncAction.WriteNetworkSettings((DriveInfo)e.ClickedItem.Tag, AsyncAction.GetInstance().GetHotspotSettings());
     }
 
     private void OnDriveMenuOpening(object sender, EventArgs e)

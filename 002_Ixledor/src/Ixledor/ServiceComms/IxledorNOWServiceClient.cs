@@ -59,6 +59,8 @@ namespace Ixledor.ServiceComms.IxledorNOWServiceClient
     public class HotspotSettings
     {
         [DataMember] public SharingMode currentAPMode;
+        [DataMember] public string ssid;
+        [DataMember] public string passphrase;
     }
 
     [DataContract]
