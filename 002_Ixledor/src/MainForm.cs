@@ -81,6 +81,8 @@ internal sealed partial class MainForm : Form
         licensing.AddStatusListener(new LicenseManager.StatusChangedHandler(this.OnLicenseStatusChanged));
 
         AccessIconSettings.SetAlwaysShow(UiOptionsStore.GetOptions().alwaysShowAccessIcons);
+        if (UiOptionsStore.GetOptions().allowFileTransfer)
+            FileTransferService.GetInstance().Start();
 
         log.Debug(StringTable.GetString(411571156));
 
@@ -1161,8 +1163,9 @@ internal sealed partial class MainForm : Form
                 }
             }
 
-            // Exit is called directly from the watcher thread, not marshalled to the UI thread.
-            instance.Exit(false);
+            // Exit is marshalled to the UI thread: under Mono, Application.Exit from the watcher
+            // thread does not end the message loop.
+            instance.BeginInvoke(new BoolCallback(instance.Exit), new object[] { false });
         }
         catch (Exception) { }
     }

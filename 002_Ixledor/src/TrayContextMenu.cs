@@ -6,6 +6,7 @@ using System.IO;
 using log4net;
 using Ixledor.Plugin;
 using Ixledor.Plugin.UI;
+using Ixledor.Plugin.Settings;
 using IxledorNOWServiceClient = Ixledor.ServiceComms.IxledorNOWServiceClient;
 using Ixledor.ui.Options;
 
@@ -172,6 +173,8 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         item_drives = new ToolStripMenuItem(StringTable.GetString(411610672));
         item_drives.DropDownOpening += new EventHandler(OnDriveMenuOpening);
         item_drives.DropDownItemClicked += new ToolStripItemClickedEventHandler(this.OnDriveItemClicked);
+        // Filled once here as well: a submenu without items never opens, so it would never refill.
+        AsyncAction.FillDrivesMenu(item_drives);
         third_party_apps.DropDownItems.Add(item_drives);
 
         this.Items.Add(new ToolStripSeparator());
@@ -300,7 +303,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             return;
         }
-        AsyncAction.ShareDrive((DriveInfo)e.ClickedItem.Tag, AsyncAction.GetInstance().GetHotspotInfo());
+        AsyncAction.WriteNetworkSettings((DriveInfo)e.ClickedItem.Tag, AsyncAction.GetInstance().GetHotspotSettings());
     }
 
     private void OnDriveMenuOpening(object sender, EventArgs e)
@@ -744,7 +747,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
     public void OnShowOptionsClick(object sender, EventArgs e)
     {
-        OptionsDialog options = new OptionsDialog();
+        SettingsDialog options = new SettingsDialog();
         options.ShowDialog();
         // ShowDialog does not dispose the form when it closes, so it is disposed here.
         options.Dispose();
