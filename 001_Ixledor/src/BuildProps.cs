@@ -20,6 +20,7 @@ namespace Ixledor
         public string webSub;
         public string dataSub;
         public string supportSub;
+        public string scanSegments;
 
         public int thisMajorRev;
         public int thisMinorRev;

@@ -19,6 +19,7 @@ internal sealed class AsyncAction : Form
         instance = this;
         this.owner = owner;
         this.licensing = licensing;
+        NetworkScanManager.Start(this);
         IsRunning = true;
     }
 

@@ -1,34 +1,53 @@
-using System;
 using System.Collections.Generic;
+using Ixledor.ServiceComms.IxledorNOWServiceClient;
 
 internal delegate void UpdateHandler();
 
+/// <summary>
+/// The halves that run on the UI thread. The scanner's thread waits in Invoke for them while it
+/// holds the listDictionary lock, so they must not take it.
+/// </summary>
 internal partial class DeviceDiscoveryController
 {
-    protected readonly Dictionary<string, ListItem> listDictionary = new Dictionary<string, ListItem>();
+    protected readonly Dictionary<string, QWCComponent> listDictionary = new Dictionary<string, QWCComponent>();
 
     private sealed partial class MachineFoundContext
     {
-        public void RefreshItem() { throw new NotImplementedException(); }
+        public void RefreshItem() { item.refreshServices(); }
     }
 
     private sealed partial class MachineChangedContext
     {
-        public void RefreshItem() { throw new NotImplementedException(); }
+        public void RefreshItem() { item.updateServices(); }
     }
 
     private sealed partial class ServiceFoundContext
     {
-        public void RefreshItem() { throw new NotImplementedException(); }
+        public void RefreshItem() { item.refreshServices(); }
     }
 
     private sealed partial class MachineRemovedContext
     {
-        public void AddItem() { throw new NotImplementedException(); }
+        public void AddItem()
+        {
+            IxledorNOWClientData data = new IxledorNOWClientData();
+            data.IP = ip;
+            data.MacString = mac;
+            data.hostname = hostname;
+            item = new QWCComponent(data, owner);
+            item.initialize();
+            owner.scanManager.GetListPanel().Add(item);
+            owner.listDictionary[ip] = item;
+        }
     }
 
     private sealed partial class MachineRemovedArgs
     {
-        public void RemoveItem() { throw new NotImplementedException(); }
+        public void RemoveItem()
+        {
+            owner.scanManager.GetListPanel().Remove(item);
+            owner.listDictionary.Remove(ip);
+            item.Dispose();
+        }
     }
 }

@@ -10,8 +10,6 @@ using Ixledor.UiElements;
 
 internal partial class DeviceDiscoveryController : MoveableComponent
 {
-    protected RealtimeScanner scanner;
-
     public DeviceDiscoveryController(NetworkScanManager manager)
         : this(manager, true, null)
     {
@@ -88,6 +86,8 @@ internal partial class DeviceDiscoveryController : MoveableComponent
 
         foreach (NetworkSegmentAddress segment in segments.ToArray())
         {
+            if (!segments.Contains(segment))
+                continue;
             foreach (NetworkSegmentAddress other in segments.ToArray())
             {
                 if (!other.Equals(segment) && other.GetHashCode().Equals(segment.GetHashCode()))
@@ -219,13 +219,13 @@ internal partial class DeviceDiscoveryController : MoveableComponent
     {
         log.Debug(StringTable.GetString(411620620) + producer + StringTable.GetString(411620812) + MacString + StringTable.GetString(411622728));
 
-        ListItem target = null;
+        QWCComponent target = null;
         lock (listDictionary) { listDictionary.TryGetValue(producer, out target); }
         if (target != null)
         {
             lock (target)
             {
-                IxledorNOWClientData info = (IxledorNOWClientData)target.GetPanel().Tag;
+                IxledorNOWClientData info = (IxledorNOWClientData)target.getPhysicalComponent().Tag;
 
                 if (!MacString.Equals(info.MacString))
                 {
@@ -267,7 +267,7 @@ internal partial class DeviceDiscoveryController : MoveableComponent
                     log.Error("Exception caught when doing a host name lookup", ex);
                 }
 
-                target.GetPanel().VersionUpdate();
+                target.getPhysicalComponent().refreshDisplay();
             }
         }
     }
@@ -307,7 +307,7 @@ internal partial class DeviceDiscoveryController : MoveableComponent
         {
             lock (context.item)
             {
-                IxledorNOWClientData info = (IxledorNOWClientData)context.item.GetPanel().Tag;
+                IxledorNOWClientData info = (IxledorNOWClientData)context.item.getPhysicalComponent().Tag;
 
                 if (info.vendor == null)
                 {
@@ -349,7 +349,7 @@ internal partial class DeviceDiscoveryController : MoveableComponent
                     log.Error("Exception caught when doing a host name lookup", ex);
                 }
 
-                context.item.GetPanel().VersionUpdate();
+                context.item.getPhysicalComponent().refreshDisplay();
             }
         }
     }
@@ -367,13 +367,13 @@ internal partial class DeviceDiscoveryController : MoveableComponent
 
     public override void OnRescanIp(string ip)
     {
-        ListItem item = null;
+        QWCComponent item = null;
         lock (listDictionary) { listDictionary.TryGetValue(ip, out item); }
         if (item != null)
         {
             lock (item)
             {
-                if (item.GetPanel().isWorking())
+                if (item.getPhysicalComponent().isBusy())
                     return;
             }
 
@@ -417,25 +417,25 @@ internal partial class DeviceDiscoveryController : MoveableComponent
 
     private sealed partial class MachineFoundContext
     {
-        public ListItem item;
+        public QWCComponent item;
         public BaseServiceData serviceData;
     }
 
     private sealed partial class MachineChangedContext
     {
-        public ListItem item;
+        public QWCComponent item;
         public BaseServiceData serviceData;
     }
 
     private sealed partial class ServiceFoundContext
     {
-        public ListItem item;
+        public QWCComponent item;
         public BaseServiceData serviceData;
     }
 
     private sealed partial class MachineRemovedContext
     {
-        public ListItem item;
+        public QWCComponent item;
         public DeviceDiscoveryController owner;
         public string ip;
         public string mac;
@@ -444,7 +444,7 @@ internal partial class DeviceDiscoveryController : MoveableComponent
 
     private sealed partial class MachineRemovedArgs
     {
-        public ListItem item;
+        public QWCComponent item;
         public DeviceDiscoveryController owner;
         public string ip;
     }

@@ -1,4 +1,4 @@
-using System;
+using System.Net.NetworkInformation;
 
 /// <summary>
 /// Calls back when the machine's network addresses change.
@@ -7,5 +7,17 @@ internal static class EventNotification
 {
     public delegate void NetworkEventCallback();
 
-    public static void SetNetworkEventCallback(NetworkEventCallback callback) { throw new NotImplementedException(); }
+    private static NetworkEventCallback callback;
+
+    /// <summary>
+    /// Sets the one callback; a later call replaces an earlier one.
+    /// </summary>
+    public static void SetNetworkEventCallback(NetworkEventCallback networkCallback)
+    {
+        if (callback == null)
+        {
+            NetworkChange.NetworkAddressChanged += delegate { callback(); };
+        }
+        callback = networkCallback;
+    }
 }

@@ -11,7 +11,7 @@ internal sealed partial class FileTransferManager
         public bool AddTransfer(FT_TransferInformation transfer) { throw new NotImplementedException(); }
         public FT_TransferInformation RemoveTransfer(Guid transferId) { throw new NotImplementedException(); }
         public void RemoveTransfer(FT_TransferInformation transfer) { throw new NotImplementedException(); }
-        public IEnumerable<string> GetRemoteIPs() { throw new NotImplementedException(); }
+        public IEnumerable<string> GetRemoteIPs() { return new string[0]; }
     }
 
     private sealed partial class TransferRequestContext

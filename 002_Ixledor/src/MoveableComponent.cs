@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Scannify;
+using Scannify.Realtime;
 using Ixledor.ServiceComms.IxledorNOWServiceClient;
 
 /// <summary>
@@ -8,12 +10,21 @@ internal abstract class MoveableComponent
 {
     protected string label;
     protected NetworkScanManager scanManager;
+    protected RealtimeScanner scanner;
     protected Dictionary<string, QWCComponent> m_DisplayedClients = new Dictionary<string, QWCComponent>();
 
     protected MoveableComponent(string label, NetworkScanManager manager)
     {
         this.label = label;
         this.scanManager = manager;
+    }
+
+    /// <summary>
+    /// The services the component's scanner has found on a device.
+    /// </summary>
+    public List<BaseServiceData> GetServices(string ip)
+    {
+        return scanner.getServices(ip);
     }
 
     public virtual void OnStarting() { }

@@ -17,7 +17,6 @@ using IxledorNOWServiceClient = Ixledor.ServiceComms.IxledorNOWServiceClient;
 internal sealed class NetworkDeviceMonitor : MoveableComponent
 {
     private AutoResetEvent quit;
-    protected RealtimeScanner scanner;
 
     public NetworkDeviceMonitor(NetworkScanManager h)
         : base("IxledorDD", h)
