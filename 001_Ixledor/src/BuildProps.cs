@@ -21,6 +21,7 @@ namespace Ixledor
         public string dataSub;
         public string supportSub;
         public string fileTransferHost;
+        public string scanSegments;
 
         public int thisMajorRev;
         public int thisMinorRev;

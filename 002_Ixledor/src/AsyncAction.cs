@@ -50,6 +50,7 @@ internal sealed class AsyncAction : Form
         {
             Height = UiOptionsStore.GetOptions().height;
         }
+        NetworkScanManager.Start(devicePanels);
         SetNetworkScansDisabled(!UiOptionsStore.GetOptions().allowNetworkScans);
         // The handle lets other threads and the second-start hand-over BeginInvoke on the window
         // before it was ever shown.
@@ -247,7 +248,14 @@ internal sealed class AsyncAction : Form
 
     public void SetServiceAutoStart(bool autoStart) { CallService(c => c.SetServiceAutoStart(autoStart)); }
 
-    public void SetNetworkScansDisabled(bool disabled) { devicePanels.Visible = !disabled; }
+    /// <summary>
+    /// Hides the list of network machines while scans are off; the hotspot's clients stay.
+    /// </summary>
+    public void SetNetworkScansDisabled(bool disabled)
+    {
+        if (NetworkScanManager.GetInstance() != null)
+            NetworkScanManager.GetInstance().GetListPanel().Visible = !disabled;
+    }
 
     /// <summary>
     /// Runs on a worker thread; a failure goes to the caller. The next poll shows the result.
