@@ -169,7 +169,9 @@ namespace Ixledor.ServiceComms.IxledorNOWServiceClient
                 if (!File.Exists(StateFile))
                     return new ServiceState();
                 ServiceState state;
-                using (StreamReader reader = new StreamReader(StateFile))
+                // Shared for writing, so a hand edit of the file never fails while the dashboard polls it.
+                using (FileStream stream = new FileStream(StateFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+                using (StreamReader reader = new StreamReader(stream))
                     state = (ServiceState)new XmlSerializer(typeof(ServiceState)).Deserialize(reader);
                 // A hand-written file without a start time has been sharing since it was written.
                 if (state.sharingSince == DateTime.MinValue)

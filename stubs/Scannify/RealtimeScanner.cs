@@ -471,31 +471,35 @@ namespace Scannify.Realtime
             List<BaseServiceData> types;
             lock (ProbedServices) { types = ProbedServices.ToList(); }
             IPAddress address = IPAddress.Parse(ip);
+            bool alive = false;
             List<Socket> sockets = new List<Socket>();
-            List<IAsyncResult> attempts = new List<IAsyncResult>();
             foreach (BaseServiceData type in types)
             {
-                Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                // Non-blocking connects that Poll waits for: seeing them end needs no pool thread.
+                Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp) { Blocking = false };
                 sockets.Add(socket);
-                attempts.Add(socket.BeginConnect(address, type.port, null, null));
+                try
+                {
+                    socket.Connect(address, type.port);
+                }
+                catch (SocketException e)
+                {
+                    alive |= e.SocketErrorCode == SocketError.ConnectionRefused;
+                }
             }
-            bool alive = false;
             DateTime deadline = DateTime.Now.AddMilliseconds(ProbeTimeoutMs);
             for (int i = 0; i < sockets.Count; i++)
             {
-                TimeSpan left = deadline - DateTime.Now;
-                if (attempts[i].AsyncWaitHandle.WaitOne(left > TimeSpan.Zero ? left : TimeSpan.Zero))
+                int left = (int)Math.Max(0, (deadline - DateTime.Now).TotalMilliseconds);
+                if (sockets[i].Poll(left * 1000, SelectMode.SelectWrite))
                 {
-                    try
+                    if (sockets[i].Connected)
                     {
-                        sockets[i].EndConnect(attempts[i]);
                         open.Add(types[i]);
                         alive = true;
                     }
-                    catch (SocketException e)
-                    {
-                        alive |= e.SocketErrorCode == SocketError.ConnectionRefused;
-                    }
+                    else
+                        alive |= (SocketError)(int)sockets[i].GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Error) == SocketError.ConnectionRefused;
                 }
                 sockets[i].Close();
             }
