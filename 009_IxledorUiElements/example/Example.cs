@@ -28,7 +28,7 @@ public static class Example
         button.setText("Connect");
 
         SelectablePanel panel = new SelectablePanel { Location = new Point(10, 130), Size = new Size(240, 60), BorderStyle = BorderStyle.FixedSingle };
-        panel.Controls.Add(new Label { Text = "Selectable panel (takes focus by click or Tab)", Dock = DockStyle.Top });
+        panel.Controls.Add(new Label { Text = "Selectable panel", Dock = DockStyle.Top });
 
         form.Controls.AddRange(new Control[] { textBox, comboBox, button, panel });
 
