@@ -23,7 +23,7 @@ internal sealed partial class IxledorStateTracker
 
     /// <summary>
     /// Stores the service client and gives both snapshot sides the same starting flag and NX-domain
-    /// values. The constructor never returns.
+    /// values.
     /// </summary>
     public IxledorStateTracker(IxledorWCFClient wcfClient)
     {
@@ -34,10 +34,5 @@ internal sealed partial class IxledorStateTracker
         previousNxDomainState = NxDomainState.Enabled;
         ax();
         bh();
-        // The calling thread stays in this empty loop, so the caller never receives the tracker
-        // object.
-        while (true)
-        {
-        }
     }
 }
