@@ -52,8 +52,8 @@ namespace Ixledor
                 XmlSerializer mySer = new XmlSerializer(typeof(BuildProps));
                 var _assembly = Assembly.GetExecutingAssembly();
                 var _imageStream = _assembly.GetManifestResourceStream("Ixledor." + BUILDPROPS_FILENAME);
-                var sr = new StreamReader(_imageStream);
-                BuildPropsSingleton = (BuildProps)mySer.Deserialize(sr);
+                using (var sr = new StreamReader(_imageStream))
+                    BuildPropsSingleton = (BuildProps)mySer.Deserialize(sr);
                 if (BuildPropsSingleton == null)
                     BuildPropsSingleton = new BuildProps();
             }
