@@ -99,5 +99,30 @@ namespace Ixledor.Tests
             Assert.Equal("30", ConfirmInterval("30"));
             Assert.Equal("30", new IxledorWCFClient().GetPluginSettings("Example").Single().Value);
         }
+
+        /// <summary>
+        /// The Interval box lets through the keys that edit a number (Home, End, Delete, keypad
+        /// digits) and blocks letters.
+        /// </summary>
+        [Fact]
+        public void IntegerSettingBlocksLettersButNotEditingKeys()
+        {
+            File.Delete(IxledorWCFClient.StateFile);
+            new IxledorWCFClient().StartService();
+            InstallExamplePlugin();
+            using (SettingsDialog options = new SettingsDialog())
+            {
+                options.Show();
+                TextBox box = Find<TextBox>(Find<IntegerSettingControl>(options));
+                System.Reflection.MethodInfo keyDown = typeof(Control).GetMethod("OnKeyDown",
+                    System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                foreach (Keys key in new[] { Keys.Home, Keys.End, Keys.Delete, Keys.NumPad5, Keys.A })
+                {
+                    KeyEventArgs args = new KeyEventArgs(key);
+                    keyDown.Invoke(box, new object[] { args });
+                    Assert.Equal(key == Keys.A, args.SuppressKeyPress);
+                }
+            }
+        }
     }
 }

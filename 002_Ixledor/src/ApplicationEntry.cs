@@ -44,7 +44,7 @@ public sealed partial class FileDropRow : BaseRowControl {
         NameTextLbl.Text = NameLabel;
         InternalName = MergeName;
         Dock = DockStyle.Top;
-        toolTip1 = new ToolTip();
+        toolTip1 = new ToolTip(components);
         SetTooltipText(Id);
         AddClickHandler(new EventHandler(EntryBox_Click));
         UpdateOpenTooltip();

@@ -75,19 +75,21 @@ public sealed class IntegerSettingControl : PluginSettingsControl {
             case Keys.Up:
             case Keys.Right:
             case Keys.Down:
-                // Navigation keys always pass through, even with modifiers held.
-                e.SuppressKeyPress = false;
-                break;
             case Keys.Home:
             case Keys.End:
+            case Keys.Delete:
+                // Navigation and delete keys always pass through, even with modifiers held.
+                e.SuppressKeyPress = false;
+                break;
             default:
                 // The key code is treated as a character, so digit keys pass, while letters and
-                // many OEM key codes are blocked when no modifier is held.
+                // many OEM key codes are blocked when no modifier is held. Keypad digits, whose
+                // codes read as letters, pass too.
                 char key = (char)e.KeyCode;
                 // With Ctrl, Alt or Shift held nothing is blocked here, so shortcuts such as
                 // Ctrl+C still work.
                 bool isOtherKey = e.Control || e.Alt || e.Shift;
-                bool isInValidKey = (Char.IsLetter(key)
+                bool isInValidKey = !(e.KeyCode >= Keys.NumPad0 && e.KeyCode <= Keys.NumPad9) && (Char.IsLetter(key)
                             || Char.IsSymbol(key)
                             || Char.IsWhiteSpace(key)
                             || Char.IsPunctuation(key));

@@ -41,6 +41,7 @@ public static partial class Taskbar
     public static void GetTaskbarInfo(out TaskbarEdge edge, out int size, out bool isAutoHide, out System.Windows.Forms.Screen TaskBarScreen)
     {
         AppBarData abd = new AppBarData();
+        abd.Size = Marshal.SizeOf(abd);
         size = 0;
         // These defaults stand if the reported edge matches none of the four cases.
         edge = TaskbarEdge.Bottom;
@@ -79,6 +80,7 @@ public static partial class Taskbar
 
         // get taskbar auto hide or always on top state
         abd = new AppBarData();
+        abd.Size = Marshal.SizeOf(abd);
         uint ret = SHAppBarMessage(ABM_GETSTATE, ref abd);
         // The result holds flags, so auto-hide is reported whether or not always-on-top is also
         // set. Any other value leaves isAutoHide false.

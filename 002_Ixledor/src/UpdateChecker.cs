@@ -10,7 +10,7 @@ internal sealed partial class UpdateChecker
     public UpdateChecker(bool manual)
     {
         UpdateChecker.manualCheck = manual;
-        Thread thread = new Thread(new ThreadStart(UpdateChecker.RunCheck));
+        Thread thread = new Thread(() => UpdateChecker.RunCheck(manual));
         thread.Name = "Ixledor Version Checking";
         thread.Start();
     }
@@ -28,14 +28,12 @@ internal sealed partial class UpdateChecker
         public System.Version CurrentVersion;
     }
 
-    private static void RunCheck()
+    private static void RunCheck(bool manual)
     {
         if (!AppInfo.GetTheme().ShowUpdateCheck)
         {
             return;
         }
-
-        bool manual = UpdateChecker.manualCheck;
 
         try
         {
