@@ -48,6 +48,7 @@ namespace Ixledor.DriverDbClient {
 								
 								NativeWifi.WlanClient.WlanInterface[] wirelessIfaces = client.Interfaces;
 								foreach( NativeWifi.WlanClient.WlanInterface iface in wirelessIfaces ) {
+									if( !Comparators.CompareGuidStrings( iface.InterfaceGuid.ToString(), guid ) ) continue;
 									NativeWifi.Wlan.WlanInterfaceCapability cap = iface.GetInterfaceCapability();
 									for( int i=0; i < cap.dwNumberOfSupportedPhys && i < cap.dot11PhyTypes.Length; i++ ) {
 										if( cap.dot11PhyTypes[i] == NativeWifi.Wlan.Dot11PhyType.OFDM ) {
@@ -145,7 +146,7 @@ namespace Ixledor.DriverDbClient {
 							string provider = (string) subKey.GetValue( "ProviderName" );
 							string version = (string) subKey.GetValue( "DriverVersion" );
 							//present as dd/mm/yyyy
-							DateTime date = DateTime.Parse( (string) subKey.GetValue( "DriverDate" ) );
+							DateTime date = DateTime.Parse( (string) subKey.GetValue( "DriverDate" ), System.Globalization.CultureInfo.InvariantCulture );
 							retDriver = new driver();
 							retDriver.name = name;
 							retDriver.vendor = vendor;
@@ -199,9 +200,9 @@ namespace Ixledor.DriverDbClient {
 			parameters = Cpu.CpuID( 1 );
 			if( parameters.Length == 4 ) {
 				int stepping 		= ( parameters[1] & 0xf00 ) >> 8;
-				int extModel 		= ( parameters[1] & 0xf00000 ) >> 20;
+				int extModel 		= ( parameters[1] & 0xf0000 ) >> 16;
 				int model 			= ( parameters[1] & 0xf0 ) >> 4;
-				int extFamily 		= ( parameters[1] & 0xf0000 ) >> 16;
+				int extFamily 		= ( parameters[1] & 0xf00000 ) >> 20;
 				if( isAMD && stepping != 0xF ) {
 					//https://support.amd.com/TechDocs/25481.pdf
 					part1 = string.Format( "{0:X4}", model );
@@ -324,7 +325,7 @@ namespace Ixledor.DriverDbClient {
 			    ListQueuesResult listQueuesResult = listQueuesResponse.ListQueuesResult;
 			    foreach (String urlString in listQueuesResult.QueueUrl) {
 			      log.Debug( "  QueueUrl: " + urlString );
-			      if( urlString.EndsWith( queueName ) ) {
+			      if( urlString.EndsWith( "/" + queueName ) ) {
 			    		queueUrl = urlString;
 			      }
 			    }
