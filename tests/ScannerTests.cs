@@ -47,6 +47,20 @@ namespace Ixledor.Tests
             Assert.Equal(2, Scan(Path.Combine(folder, "missing.txt")));
         }
 
+        /// <summary>The file is kept to its owner during the scan; a clean one gets its rights back.</summary>
+        [Fact]
+        public void ACleanFileKeepsItsRights()
+        {
+            string clean = Path.Combine(folder, "shared.txt");
+            File.WriteAllText(clean, "nothing to see");
+            var info = new Mono.Unix.UnixFileInfo(clean);
+            info.FileAccessPermissions = (Mono.Unix.FileAccessPermissions)Convert.ToInt32("644", 8);
+
+            Assert.Equal(0, Scan(clean));
+            info.Refresh();
+            Assert.Equal((Mono.Unix.FileAccessPermissions)Convert.ToInt32("644", 8), info.FileAccessPermissions);
+        }
+
         [Fact]
         public void ContentsAreScannedThroughATemporaryFile()
         {

@@ -17,11 +17,11 @@ namespace Ixledor.AntiVirus
                 Console.WriteLine("usage: scan.exe [FileName]");
                 return -1;
             }
-            // Made absolute because VirusUtils.Check rejects paths that are not rooted.
-            string fname = Path.GetFullPath(args[0]);
-            Console.WriteLine("scanning " + fname);
             try
             {
+                // Made absolute because VirusUtils.Check rejects paths that are not rooted.
+                string fname = Path.GetFullPath(args[0]);
+                Console.WriteLine("scanning " + fname);
                 VirusUtils.Check(fname);
                 return 0;
             }

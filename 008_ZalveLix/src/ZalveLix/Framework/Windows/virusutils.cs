@@ -43,15 +43,18 @@ namespace ZalveLix.Framework.Windows
                 delegate
                 {
                     FileStream fs = null;
+                    FileSecurity original = null;
+                    Mono.Unix.FileAccessPermissions originalMode = 0;
                     var qasstuff = (IAttachmentExecute)new global::ZalveLix.Framework.Windows.LowLevel.ShObjIdl.AttachmentServices();
                     try
                     {
                         try
                         {
                         var fsecurity = File.GetAccessControl(filename);
+                        original = File.GetAccessControl(filename);
                         // Drops inherited rules and grants only the current user full control, so
                         // the scan and later checks run against a file no other account reaches
-                        // through inherited rights.
+                        // through inherited rights. A clean file gets its own rights back below.
                         fsecurity.SetAccessRuleProtection(true, false);
                         fsecurity.AddAccessRule(
                             new FileSystemAccessRule(
@@ -62,6 +65,7 @@ namespace ZalveLix.Framework.Windows
                         }
                         catch (PlatformNotSupportedException)
                         {
+                            originalMode = new Mono.Unix.UnixFileInfo(filename).FileAccessPermissions;
                             RestrictToOwner(filename);
                         }
                         var guid = typeof(VirusUtils).GUID;
@@ -93,6 +97,10 @@ namespace ZalveLix.Framework.Windows
                         {
                             throw new VirusFoundException(what ?? filename, ex);
                         }
+                        if (original != null)
+                            File.SetAccessControl(filename, original);
+                        else
+                            new Mono.Unix.UnixFileInfo(filename).FileAccessPermissions = originalMode;
                     }
                     finally
                     {
