@@ -29,5 +29,24 @@ namespace Ixledor.Tests
             Assert.NotEqual(new Version(0, 0, 0, 0), props.Version);
             Assert.Equal(props.Version.ToString(), props.FullVersionStr);
         }
+
+        /// <summary>Text set while the box is disabled still gets its extension and is announced.</summary>
+        [Fact]
+        public void ADisabledExtensionedTextBoxKeepsItsExtension()
+        {
+            using (var box = new UiElements.ExtensionedTextBox())
+            {
+                box.SetPrepend(false);
+                box.SetExtension(".txt");
+                box.Enabled = false;
+                int changes = 0;
+                box.TextChanged += (sender, e) => changes++;
+
+                box.Text = "notes";
+
+                Assert.Equal("notes.txt", box.Text);
+                Assert.NotEqual(0, changes);
+            }
+        }
     }
 }

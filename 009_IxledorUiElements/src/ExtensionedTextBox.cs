@@ -32,10 +32,8 @@ namespace Ixledor.UiElements
             base.WndProc(ref m);
             if (m.Msg == 15)
             {
-                // The Graphics from CreateGraphics is not disposed here, so one is created on
-                // every paint message.
-                Graphics g = CreateGraphics();
-                g.DrawRectangle(borderPen, ClientRectangle);
+                using (Graphics g = CreateGraphics())
+                    g.DrawRectangle(borderPen, ClientRectangle.X, ClientRectangle.Y, ClientRectangle.Width - 1, ClientRectangle.Height - 1);
             }
         }
 
@@ -55,11 +53,6 @@ namespace Ixledor.UiElements
 
         protected override void OnTextChanged(EventArgs e)
         {
-            if (!this.Enabled)
-            {
-                return;
-            }
-            
             base.OnTextChanged(e);
             validateText();
             checkPointer();
@@ -306,6 +299,7 @@ namespace Ixledor.UiElements
                 borderColor = value;
                 // The pen is 2 wide, but half of its width falls outside ClientRectangle, so the
                 // border is thinner than 2 on screen.
+                borderPen.Dispose();
                 borderPen = new Pen(borderColor, 2);
                 
                 Invalidate();

@@ -24,8 +24,8 @@ namespace Ixledor.UiElements
 			// 0xF is WM_PAINT; the border is drawn once the base control has finished painting.
 			if (m.Msg == 0xF)
 			{
-				Graphics g = CreateGraphics();
-				g.DrawRectangle(borderPen, ClientRectangle);
+				using (Graphics g = CreateGraphics())
+					g.DrawRectangle(borderPen, ClientRectangle.X, ClientRectangle.Y, ClientRectangle.Width - 1, ClientRectangle.Height - 1);
 			}
 			
 		}
@@ -45,6 +45,7 @@ namespace Ixledor.UiElements
             set
             {
                 borderColor = value;
+                borderPen.Dispose();
                 borderPen = new Pen(borderColor, 2);
 
                 Invalidate();

@@ -56,7 +56,7 @@ namespace Ixledor.UiElements
                     }
                 }
 
-                if (regIconKey == null || regIconKey.OpenSubKey("DefaultIcon").GetValue(string.Empty) == null || regIconKey.OpenSubKey("DefaultIcon").GetValue(string.Empty).ToString() == "%1")
+                if (regIconKey == null || regIconKey.OpenSubKey("DefaultIcon") == null || regIconKey.OpenSubKey("DefaultIcon").GetValue(string.Empty) == null || regIconKey.OpenSubKey("DefaultIcon").GetValue(string.Empty).ToString() == "%1")
                 {
                     // Image types whose DefaultIcon is missing or set to "%1" fall back to the
                     // icon of the jpegfile class.

@@ -28,8 +28,8 @@ namespace Ixledor.UiElements
             // 0xF is WM_PAINT; the border is drawn after the base control paints.
             if (m.Msg == 0xF)
             {
-                Graphics g = CreateGraphics();
-                g.DrawRectangle(borderPen, ClientRectangle);
+                using (Graphics g = CreateGraphics())
+                    g.DrawRectangle(borderPen, ClientRectangle.X, ClientRectangle.Y, ClientRectangle.Width - 1, ClientRectangle.Height - 1);
             }
 
         }
@@ -46,6 +46,7 @@ namespace Ixledor.UiElements
             set
             {
                 borderColor = value;
+                borderPen.Dispose();
                 borderPen = new Pen(borderColor, 2);
 
                 Invalidate();

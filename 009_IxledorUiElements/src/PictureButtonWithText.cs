@@ -32,10 +32,10 @@ namespace Ixledor.UiElements
 			StringFormat sf = new StringFormat();
 			sf.Alignment = StringAlignment.Center;
 			sf.LineAlignment = StringAlignment.Center;
-			// The font and brush are created on every paint and never disposed.
-			g.DrawString(t, new Font("Microsoft Sans Serif",10,FontStyle.Bold ), 
-				new SolidBrush(Color.White), DisplayRectangle, sf);
-			
+			using (Font font = new Font("Microsoft Sans Serif",10,FontStyle.Bold ))
+			using (SolidBrush brush = new SolidBrush(Color.White))
+				g.DrawString(t, font, brush, DisplayRectangle, sf);
+			sf.Dispose();
 		}
 	}
 }

@@ -125,13 +125,11 @@ namespace Ixledor.UiElements.web
         }
 
         /// <summary>
-        /// Navigate only starts loading; the completely-option Refresh that follows asks the
-        /// control to reload without using cached content.
+        /// Navigate only starts loading; the page arrives through the navigation events.
         /// </summary>
         public void goTo(String bstrUrl)
         {
             tbsurf.Navigate(bstrUrl);
-            tbsurf.Refresh(WebBrowserRefreshOption.Completely);
         }
 
         public UiElements.web.BrowserControl getBrowserReference()

@@ -126,7 +126,7 @@ namespace Ixledor.UiElements.vbAccelerator.Components.Controls
 				}
 				for (int i = 0; i < this.Owner.ColumnCount; i++) {
 					int iSubItem = this.Owner.ColumnIndex(i);
-					if (iSubItem > -1 && i <= subItems.Count) {
+					if (iSubItem > -1 && iSubItem <= subItems.Count) {
 						int iWidth = this.Owner.ColumnWidth(iSubItem);
 						if (rightToLeft) {
 							itemColumnBounds.X -= iWidth;
@@ -167,7 +167,7 @@ namespace Ixledor.UiElements.vbAccelerator.Components.Controls
 
 		/// <summary>
 		/// Height comes from the default measure at column 0's width. Multi-column rows then sum
-		/// only the columns with index above 0.
+		/// the widths of the columns that DrawItem draws.
 		/// </summary>
 		public override System.Drawing.Size MeasureItem(Graphics graphics, 
 			ImageList imageList, Font defaultFont, int width) {
@@ -179,7 +179,7 @@ namespace Ixledor.UiElements.vbAccelerator.Components.Controls
 				size.Width = 0;
 				for (int i = 0; i < this.Owner.ColumnCount; i++) {
 					int iSubItem = this.Owner.ColumnIndex(i);
-					if (iSubItem > 0 && i <= subItems.Count) {
+					if (iSubItem > -1 && iSubItem <= subItems.Count) {
 						size.Width += this.Owner.ColumnWidth(iSubItem);
 					}
 				}
