@@ -21,10 +21,10 @@ namespace Ixledor.Tests
                 Directory.Delete(PluginHostImpl.Folder, true);
         }
 
-        /// <summary>Builds the example plugin (002_Ixledor/plugins) into the plugin folder.</summary>
+        /// <summary>Builds the example plugin (Ixledor/plugins) into the plugin folder.</summary>
         private static void InstallExamplePlugin()
         {
-            string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../002_Ixledor/plugins/ExamplePlugin.cs");
+            string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../Ixledor/plugins/ExamplePlugin.cs");
             CompilerParameters options = new CompilerParameters(new[] {
                 typeof(PluginHostImpl).Assembly.Location, "System.dll", "System.Drawing.dll", "System.Windows.Forms.dll" });
             Directory.CreateDirectory(PluginHostImpl.Folder);
