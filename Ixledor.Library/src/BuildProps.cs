@@ -49,11 +49,11 @@ namespace Ixledor
         {
             try
             {
-                XmlSerializer mySer = new XmlSerializer(typeof(BuildProps));
-                var _assembly = Assembly.GetExecutingAssembly();
-                var _imageStream = _assembly.GetManifestResourceStream("Ixledor." + BUILDPROPS_FILENAME);
-                using (var sr = new StreamReader(_imageStream))
-                    BuildPropsSingleton = (BuildProps)mySer.Deserialize(sr);
+                XmlSerializer serializer = new XmlSerializer(typeof(BuildProps));
+                var assembly = Assembly.GetExecutingAssembly();
+                var stream = assembly.GetManifestResourceStream("Ixledor." + BUILDPROPS_FILENAME);
+                using (var reader = new StreamReader(stream))
+                    BuildPropsSingleton = (BuildProps)serializer.Deserialize(reader);
                 if (BuildPropsSingleton == null)
                     BuildPropsSingleton = new BuildProps();
             }
@@ -68,10 +68,10 @@ namespace Ixledor
         {
             try
             {
-                XmlSerializer mySer = new XmlSerializer(typeof(BuildProps));
-                TextWriter myfile = new StreamWriter(BUILDPROPS_FILENAME);
-                mySer.Serialize(myfile, Props);
-                myfile.Close();
+                XmlSerializer serializer = new XmlSerializer(typeof(BuildProps));
+                TextWriter writer = new StreamWriter(BUILDPROPS_FILENAME);
+                serializer.Serialize(writer, Props);
+                writer.Close();
             }
             catch (Exception e)
             {

@@ -27,10 +27,10 @@ namespace Ixledor
             TimeSpan installAge = new TimeSpan(0);
             try
             {
-                string str = Registry.ReadString(Microsoft.Win32.Registry.LocalMachine, "SOFTWARE\\Ixledor", "InstallDate");
+                string installDate = Registry.ReadString(Microsoft.Win32.Registry.LocalMachine, "SOFTWARE\\Ixledor", "InstallDate");
                 // The install date must be a short "d" date in en-US form (e.g. 3/14/2012); any
                 // read or parse failure leaves the age at zero days.
-                installAge = DateTime.Now - DateTime.ParseExact(str, "d",
+                installAge = DateTime.Now - DateTime.ParseExact(installDate, "d",
                     CultureInfo.CreateSpecificCulture("en-US"));
             }
             catch (Exception)

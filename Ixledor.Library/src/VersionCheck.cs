@@ -68,8 +68,7 @@ namespace Ixledor {
                 using (Stream stream = request.GetResponse().GetResponseStream())
                 using (StreamReader reader = new StreamReader(stream)) {
                     while ((!reader.EndOfStream) && ((line = reader.ReadLine()) != null)) {
-                        string delimStr = "|";
-                        char[] delimiter = delimStr.ToCharArray();
+                        char[] delimiter = "|".ToCharArray();
                         string[] pieces = line.Split(delimiter, 2);
                         switch (pieces[0]) {
                             case "Message":
@@ -98,10 +97,8 @@ namespace Ixledor {
                     }
                 }
                 request.GetResponse().Close();
-                Version latestVer = new Version(major, minor, build, revision);
-
                 VersionInfo vi = new VersionInfo();
-                vi.version = latestVer;
+                vi.version = new Version(major, minor, build, revision);
                 vi.message = message;
                 vi.url = downloadurl;
                 vi.releaseDate = releaseDate;
