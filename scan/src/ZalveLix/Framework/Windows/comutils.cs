@@ -72,12 +72,12 @@ namespace ZalveLix.Framework.Windows
         {
             // SingleOrDefault is enough because AllowMultiple is false; inherited attributes count
             // too.
-            var compinvoke = ctype.GetCustomAttributes<COMInvokeAttribute>().SingleOrDefault();
-            if (compinvoke == null)
+            var attribute = ctype.GetCustomAttributes<COMInvokeAttribute>().SingleOrDefault();
+            if (attribute == null)
             {
                 throw new ArgumentException("A COMInvokeAttribute wasn't found on the specified class.");
             }
-            return COMInvoke(compinvoke.Value ?? Thread.CurrentThread.GetApartmentState(),func);
+            return COMInvoke(attribute.Value ?? Thread.CurrentThread.GetApartmentState(),func);
         }
         public static void COMInvoke(Type ctype, Action action)
         {

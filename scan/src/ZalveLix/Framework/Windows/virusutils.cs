@@ -45,7 +45,7 @@ namespace ZalveLix.Framework.Windows
                     FileStream fs = null;
                     FileSecurity original = null;
                     Mono.Unix.FileAccessPermissions originalMode = 0;
-                    var qasstuff = (IAttachmentExecute)new global::ZalveLix.Framework.Windows.LowLevel.ShObjIdl.AttachmentServices();
+                    var attachmentExecute = (IAttachmentExecute)new AttachmentServices();
                     try
                     {
                         try
@@ -69,13 +69,12 @@ namespace ZalveLix.Framework.Windows
                             RestrictToOwner(filename);
                         }
                         var guid = typeof(VirusUtils).GUID;
-                        qasstuff.SetClientGuid(ref guid);
-                        qasstuff.SetSource(filename);
-                        qasstuff.SetLocalPath(filename);
+                        attachmentExecute.SetClientGuid(ref guid);
+                        attachmentExecute.SetSource(filename);
+                        attachmentExecute.SetLocalPath(filename);
                         try
                         {
-                            var qasret = qasstuff.Save();
-                            Console.WriteLine("result:" + qasret);
+                            Console.WriteLine("result:" + attachmentExecute.Save());
                         }
                         catch (Exception ex)
                         {
@@ -105,7 +104,7 @@ namespace ZalveLix.Framework.Windows
                     finally
                     {
                         // Runs on every path, so client state is cleared even after a detection.
-                        qasstuff.ClearClientState();
+                        attachmentExecute.ClearClientState();
                         if (fs != null)
                             fs.Dispose();
                     }
