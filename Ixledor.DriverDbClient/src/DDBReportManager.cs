@@ -245,12 +245,12 @@ namespace Ixledor.DriverDbClient {
 					string url = "http://" + Props.reportingSub + "." + Props.baseUrl + "/" + Props.reportingConfigUpdate;
 					url += string.Format( "?maj={0}&min={1}&bug={2}&rev={3}", v.Major, v.Minor, v.Build, v.Revision );
 					log.Debug( "pulling from " + url );
-					Uri solverUrl = new Uri( url );
-					WebRequest cheat = HttpWebRequest.Create( solverUrl );
-					cheat.Timeout = 15000;
+					Uri configUrl = new Uri( url );
+					WebRequest request = HttpWebRequest.Create( configUrl );
+					request.Timeout = 15000;
 					string line = "";
-					using( StreamReader str0 = new StreamReader( cheat.GetResponse().GetResponseStream() ) ) {
-						while( !str0.EndOfStream && ( line = str0.ReadLine() ) != null ) {
+					using( StreamReader reader = new StreamReader( request.GetResponse().GetResponseStream() ) ) {
+						while( !reader.EndOfStream && ( line = reader.ReadLine() ) != null ) {
 							string[] parts = line.Split(@"|".ToCharArray(), 2); 
 							switch( parts[0] ) {
 							case "DDB-Report-Frequency":
@@ -270,7 +270,7 @@ namespace Ixledor.DriverDbClient {
 							}
 						}
 					}
-					cheat.GetResponse().Close();
+					request.GetResponse().Close();
 					
                     save.lastVersionWhenUpdateCheck = Props.FullVersionStr;     
 					save.lastUpdatePull = now;
