@@ -46,13 +46,13 @@ namespace Ixledor.DriverDbClient {
 			this.InstalledSoftware = "";
 			this.OSPatches = "";
 		}
-		public reportData( String adapterGuid, ixledorstats cs ) {
+		public reportData( String adapterGuid, ixledorstats stats ) {
 			this.resultCode = 0;
 			this.dev = Client.GetDeviceFor( adapterGuid );
 			this.drv = Client.GetDriverFor( adapterGuid );
 			this.sys = Client.GetSystem();
 			this.swver = BuildProps.Props.FullVersionStr;
-			this.ixledorstats = cs;
+			this.ixledorstats = stats;
 			this.InstalledSoftware = Client.GetInstalledSoftware();
 			this.OSPatches = Client.GetOSPatches();
 		}
@@ -131,15 +131,15 @@ namespace Ixledor.DriverDbClient {
 			}
 		}
 
-		public static void AddSuccessfulStart( String adapterGuid, ixledorstats cs ) {
-			Self.addSuccessfulStart( adapterGuid, cs );
+		public static void AddSuccessfulStart( String adapterGuid, ixledorstats stats ) {
+			Self.addSuccessfulStart( adapterGuid, stats );
 		}
 
-		public static void AddErrorStart( String adapterGuid, uint errorCode, ixledorstats cs ) {
-			Self.addErrorStart( adapterGuid, errorCode, cs );
+		public static void AddErrorStart( String adapterGuid, uint errorCode, ixledorstats stats ) {
+			Self.addErrorStart( adapterGuid, errorCode, stats );
 		}
 		
-		private void addSuccessfulStart( String adapterGuid, ixledorstats cs ) {
+		private void addSuccessfulStart( String adapterGuid, ixledorstats stats ) {
 			(new Thread( new ThreadStart( () => {
 			 	/* run asynchronously */
 				try {
@@ -149,7 +149,7 @@ namespace Ixledor.DriverDbClient {
 					reportData data;
 					lock( save ) {			
 						if( save.daysBetweenReports >= 0 ) {
-							data = new reportData( adapterGuid, cs );
+							data = new reportData( adapterGuid, stats );
 							save.reports.Add( data ); 
 							saveReportXml();
 						}
@@ -166,7 +166,7 @@ namespace Ixledor.DriverDbClient {
 			}).Start();
 		}
 
-		private void addErrorStart( string adapterGuid, uint errorCode, ixledorstats cs ) {
+		private void addErrorStart( string adapterGuid, uint errorCode, ixledorstats stats ) {
 			(new Thread( new ThreadStart( () => {
 			 	/* run asynchronously */
 				try {
@@ -176,7 +176,7 @@ namespace Ixledor.DriverDbClient {
 					reportData data;
 					lock( save ) {			
 						if( save.daysBetweenReports >= 0 ) {
-							data = new reportData( adapterGuid, cs );
+							data = new reportData( adapterGuid, stats );
 							data.resultCode = errorCode;
 							save.reports.Add( data );
 							saveReportXml();
