@@ -168,60 +168,60 @@ namespace Ixledor.DriverDbClient {
 		public static system GetSystem() {
 			system s = new system();
 			string vendor = "";
-			string vendor_part1 = "";
-			string vendor_part2 = "";
-			string part1 = "";
-			string part2 = "";
+			string vendorId = "";
+			string steppingHex = "";
+			string modelHex = "";
+			string familyHex = "";
 			bool isAMD = false;
 						
-			int[] parameters = Cpu.CpuID( 0 );
-			if( parameters.Length == 4 ) {
+			int[] registers = Cpu.CpuID( 0 );
+			if( registers.Length == 4 ) {
 				//concat 4 ints, status,[1],[3],[2]
-				vendor_part1 += (char) ( parameters[1] & 0xff );
-				vendor_part1 += (char) ( ( parameters[1] & 0xff00 ) >> 8 );
-				vendor_part1 += (char) ( ( parameters[1] & 0xff0000 ) >> 16 );
-				vendor_part1 += (char) ( ( parameters[1] & 0xff000000 ) >> 24 );
+				vendorId += (char) ( registers[1] & 0xff );
+				vendorId += (char) ( ( registers[1] & 0xff00 ) >> 8 );
+				vendorId += (char) ( ( registers[1] & 0xff0000 ) >> 16 );
+				vendorId += (char) ( ( registers[1] & 0xff000000 ) >> 24 );
 				
-				vendor_part1 += (char) ( parameters[3] & 0xff );
-				vendor_part1 += (char) ( ( parameters[3] & 0xff00 ) >> 8 );
-				vendor_part1 += (char) ( ( parameters[3] & 0xff0000 ) >> 16 );
-				vendor_part1 += (char) ( ( parameters[3] & 0xff000000 ) >> 24 );
+				vendorId += (char) ( registers[3] & 0xff );
+				vendorId += (char) ( ( registers[3] & 0xff00 ) >> 8 );
+				vendorId += (char) ( ( registers[3] & 0xff0000 ) >> 16 );
+				vendorId += (char) ( ( registers[3] & 0xff000000 ) >> 24 );
 				
-				vendor_part1 += (char) ( parameters[2] & 0xff );
-				vendor_part1 += (char) ( ( parameters[2] & 0xff00 ) >> 8 );
-				vendor_part1 += (char) ( ( parameters[2] & 0xff0000 ) >> 16 );
-				vendor_part1 += (char) ( ( parameters[2] & 0xff000000 ) >> 24 );
+				vendorId += (char) ( registers[2] & 0xff );
+				vendorId += (char) ( ( registers[2] & 0xff00 ) >> 8 );
+				vendorId += (char) ( ( registers[2] & 0xff0000 ) >> 16 );
+				vendorId += (char) ( ( registers[2] & 0xff000000 ) >> 24 );
 				
-				if( vendor_part1.Contains( "AMD" ) ) {
+				if( vendorId.Contains( "AMD" ) ) {
 					isAMD = true;
 				}
 			}
 			
-			parameters = Cpu.CpuID( 1 );
-			if( parameters.Length == 4 ) {
-				int stepping 		= ( parameters[1] & 0xf00 ) >> 8;
-				int extModel 		= ( parameters[1] & 0xf0000 ) >> 16;
-				int model 			= ( parameters[1] & 0xf0 ) >> 4;
-				int extFamily 		= ( parameters[1] & 0xf00000 ) >> 20;
-				if( isAMD && stepping != 0xF ) {
+			registers = Cpu.CpuID( 1 );
+			if( registers.Length == 4 ) {
+				int family 			= ( registers[1] & 0xf00 ) >> 8;
+				int extModel 		= ( registers[1] & 0xf0000 ) >> 16;
+				int model 			= ( registers[1] & 0xf0 ) >> 4;
+				int extFamily 		= ( registers[1] & 0xf00000 ) >> 20;
+				if( isAMD && family != 0xF ) {
 					//https://support.amd.com/TechDocs/25481.pdf
-					part1 = string.Format( "{0:X4}", model );
-					part2 = string.Format( "{0:X4}", stepping );
+					modelHex = string.Format( "{0:X4}", model );
+					familyHex = string.Format( "{0:X4}", family );
 				}
 				else {
 					//http://en.wikipedia.org/wiki/CPUID
-					part1 = string.Format( "{0:X4}", model + ( extModel << 4 ) );
-					part2 = string.Format( "{0:X4}", stepping + ( extFamily << 4 ) );
+					modelHex = string.Format( "{0:X4}", model + ( extModel << 4 ) );
+					familyHex = string.Format( "{0:X4}", family + ( extFamily << 4 ) );
 				}
 				
-				vendor_part2 = string.Format( "{0:X1}", parameters[1] & 0xf );
+				steppingHex = string.Format( "{0:X1}", registers[1] & 0xf );
 			}
 			
 			string is64bit = OS.Is64BitOperatingSystem ? "1" : "0";
 			
 			s.mfg = Ixledor.Library.Registry.ReadString( Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\OEMInformation", "Manufacturer" );
 			s.model = Ixledor.Library.Registry.ReadString( Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\OEMInformation", "Model" );
-			s.cpuid = vendor + "." + vendor_part1 + "." + part2 + "." + part1 + "." + vendor_part2 + "." + is64bit;
+			s.cpuid = vendor + "." + vendorId + "." + familyHex + "." + modelHex + "." + steppingHex + "." + is64bit;
 			s.os = OS.Version().ToString();
 			
 			return s;
