@@ -15,37 +15,37 @@ using Ixledor.UiElements;
 using Ixledor.Library;
 
 public sealed partial class FileDropRow : BaseRowControl {
-    private string InternalName;
+    private string address;
     private AccessIconSettings master;
     private ToolTip toolTip1;
     private string _FullName;
-    private string internalMergeTypeName;
-    private string ApplicationId;
+    private string tag;
+    private string tooltipText;
     private Scannify.CategoryServiceData type;
     private IContainer components;
-    private TableLayoutPanel MacLbl;
+    private TableLayoutPanel layoutPanel;
     private Label NameTextLbl;
     private PictureBox PicBox;
-    private PictureButton RemoveBtn;
-    private PictureButton XRemoveBtn;
+    private PictureButton LinkBtn;
+    private PictureButton BoxBtn;
     private ToolTip toolTip2;
-    private bool IsBlocked = true;
+    private bool active = true;
 
     /// <summary>
     /// The theme is applied before the fields are set, and the tooltip is created before
     /// SetTooltipText, which uses it.
     /// </summary>
-    internal FileDropRow(string NameLabel, string MergeName, AccessIconSettings settings, string Id, Scannify.CategoryServiceData type) {
+    internal FileDropRow(string fullName, string address, AccessIconSettings settings, string tooltipText, Scannify.CategoryServiceData type) {
         InitializeComponent();
         ThemeElements();
         this.type = type;
         master = settings;
-        _FullName = NameLabel;
-        NameTextLbl.Text = NameLabel;
-        InternalName = MergeName;
+        _FullName = fullName;
+        NameTextLbl.Text = fullName;
+        this.address = address;
         Dock = DockStyle.Top;
         toolTip1 = new ToolTip(components);
-        SetTooltipText(Id);
+        SetTooltipText(tooltipText);
         AddClickHandler(new EventHandler(EntryBox_Click));
         UpdateOpenTooltip();
     }
@@ -54,11 +54,11 @@ public sealed partial class FileDropRow : BaseRowControl {
     /// </summary>
     private void ThemeElements() {
         Theme t = AppInfo.GetTheme();
-        XRemoveBtn.HoverImage = t.BoxOver;
-        ((PictureBox)XRemoveBtn).Image = t.BoxDefault;
-        XRemoveBtn.PressedImage = t.BoxDown;
-        XRemoveBtn.RestImage = t.BoxDefault;
-        XRemoveBtn.ActiveImage = t.RowProgress;
+        BoxBtn.HoverImage = t.BoxOver;
+        BoxBtn.Image = t.BoxDefault;
+        BoxBtn.PressedImage = t.BoxDown;
+        BoxBtn.RestImage = t.BoxDefault;
+        BoxBtn.ActiveImage = t.RowProgress;
     }
 
     #region Getters and Setters
@@ -69,23 +69,23 @@ public sealed partial class FileDropRow : BaseRowControl {
         NameTextLbl.Text = s;
     }
     public string GetTag() {
-        return internalMergeTypeName;
+        return tag;
     }
     public void SetTag(string s) {
-        internalMergeTypeName = s;
+        tag = s;
     }
     public string GetFilePath() {
-        return InternalName;
+        return address;
     }
     public string GetTooltipText() {
-        return ApplicationId;
+        return tooltipText;
     }
     public void SetTooltipText(string s) {
-        ApplicationId = s;
+        tooltipText = s;
         // A null id is shown as empty text before the fixed suffix, and the same tip is set on the
         // panel, icon and label.
-        string tipText = (ApplicationId == null ? String.Empty : ApplicationId) + StringTable.GetString(411578170);
-        toolTip1.SetToolTip(MacLbl, tipText);
+        string tipText = (tooltipText == null ? String.Empty : tooltipText) + StringTable.GetString(411578170);
+        toolTip1.SetToolTip(layoutPanel, tipText);
         toolTip1.SetToolTip(PicBox, tipText);
         toolTip1.SetToolTip(NameTextLbl, tipText);
     }
@@ -96,23 +96,23 @@ public sealed partial class FileDropRow : BaseRowControl {
         PicBox.Image = Pic;
     }
     public bool IsActive() {
-        return IsBlocked;
+        return active;
     }
     /// <summary>
     /// True shows the full name with the theme box button; false shows the category description
     /// with the link button instead. IsActive reports the same flag.
     /// </summary>
     public void SetActive(bool v) {
-        IsBlocked = v;
-        if (IsBlocked) {
+        active = v;
+        if (active) {
             NameTextLbl.Text = _FullName;
-            RemoveBtn.Visible = false;
-            XRemoveBtn.Visible = true;
+            LinkBtn.Visible = false;
+            BoxBtn.Visible = true;
         } else {
             string cat = ConnectionHelper.GetDescription(type) + StringTable.GetString(411578051);
             NameTextLbl.Text = cat;
-            RemoveBtn.Visible = true;
-            XRemoveBtn.Visible = false;
+            LinkBtn.Visible = true;
+            BoxBtn.Visible = false;
         }
     }
     /// <summary>
@@ -120,9 +120,9 @@ public sealed partial class FileDropRow : BaseRowControl {
     /// and each of its parts, so the whole row responds.
     /// </summary>
     public void AddClickHandler(EventHandler listener) {
-        XRemoveBtn.Click += listener;
+        BoxBtn.Click += listener;
         DoubleClick += listener;
-        MacLbl.DoubleClick += listener;
+        layoutPanel.DoubleClick += listener;
         NameTextLbl.DoubleClick += listener;
         PicBox.DoubleClick += listener;
     }
@@ -130,14 +130,14 @@ public sealed partial class FileDropRow : BaseRowControl {
     /// The shared click handler only acts while the row is in the active state.
     /// </summary>
     void EntryBox_Click(object sender, EventArgs e) {
-        if (IsBlocked) {
-            master.Unblock(this, InternalName);
+        if (active) {
+            master.Unblock(this, address);
         }
     }
     /// <summary>
     /// Launch errors are swallowed so a failed launch never reaches the UI thread.
     /// </summary>
-    void RemoveBtn_Click(object sender, EventArgs e) {
+    void LinkBtn_Click(object sender, EventArgs e) {
         try {
             AppLauncher.ShowSlides(StringTable.GetString(411578096), false);
         } catch (Exception) {
@@ -161,7 +161,7 @@ public sealed partial class FileDropRow : BaseRowControl {
         if (IsOpen()) {
             tip = StringTable.GetString(411577992);
         }
-        toolTip2.SetToolTip(XRemoveBtn, tip);
+        toolTip2.SetToolTip(BoxBtn, tip);
     }
 
     private void FileDropRow_DragDrop(object sender, DragEventArgs e) {
@@ -201,57 +201,57 @@ public sealed partial class FileDropRow : BaseRowControl {
 
     private void InitializeComponent() {
         components = new Container();
-        MacLbl = new TableLayoutPanel();
-        RemoveBtn = new PictureButton();
+        layoutPanel = new TableLayoutPanel();
+        LinkBtn = new PictureButton();
         NameTextLbl = new Label();
         PicBox = new PictureBox();
-        XRemoveBtn = new PictureButton();
+        BoxBtn = new PictureButton();
         toolTip2 = new ToolTip(components);
-        MacLbl.SuspendLayout();
-        ((ISupportInitialize)RemoveBtn).BeginInit();
+        layoutPanel.SuspendLayout();
+        ((ISupportInitialize)LinkBtn).BeginInit();
         ((ISupportInitialize)PicBox).BeginInit();
-        ((ISupportInitialize)XRemoveBtn).BeginInit();
+        ((ISupportInitialize)BoxBtn).BeginInit();
         SuspendLayout();
         // 
-        // MacLbl
+        // layoutPanel
         // 
-        MacLbl.ColumnCount = 5;
-        MacLbl.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 30F));
-        MacLbl.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 24F));
-        MacLbl.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
-        MacLbl.ColumnStyles.Add(new ColumnStyle());
-        MacLbl.ColumnStyles.Add(new ColumnStyle());
-        MacLbl.Controls.Add(RemoveBtn, 4, 0);
-        MacLbl.Controls.Add(NameTextLbl, 2, 0);
-        MacLbl.Controls.Add(PicBox, 1, 0);
-        MacLbl.Controls.Add(XRemoveBtn, 3, 0);
-        MacLbl.Dock = DockStyle.Fill;
-        MacLbl.Location = new Point(0, 0);
-        MacLbl.Name = StringTable.GetString(411626702);
-        MacLbl.RowCount = 1;
-        MacLbl.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
-        MacLbl.Size = new Size(261, 24);
-        MacLbl.TabIndex = 0;
+        layoutPanel.ColumnCount = 5;
+        layoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 30F));
+        layoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 24F));
+        layoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
+        layoutPanel.ColumnStyles.Add(new ColumnStyle());
+        layoutPanel.ColumnStyles.Add(new ColumnStyle());
+        layoutPanel.Controls.Add(LinkBtn, 4, 0);
+        layoutPanel.Controls.Add(NameTextLbl, 2, 0);
+        layoutPanel.Controls.Add(PicBox, 1, 0);
+        layoutPanel.Controls.Add(BoxBtn, 3, 0);
+        layoutPanel.Dock = DockStyle.Fill;
+        layoutPanel.Location = new Point(0, 0);
+        layoutPanel.Name = StringTable.GetString(411626702);
+        layoutPanel.RowCount = 1;
+        layoutPanel.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
+        layoutPanel.Size = new Size(261, 24);
+        layoutPanel.TabIndex = 0;
         // 
-        // RemoveBtn
+        // LinkBtn
         // 
-        RemoveBtn.ActiveImage = ImageResources.GetLinkImage();
-        RemoveBtn.Anchor = AnchorStyles.None;
-        RemoveBtn.DisabledImage = null;
-        RemoveBtn.HoverImage = ImageResources.GetLinkHoverImage();
-        ((PictureBox)RemoveBtn).Image = ImageResources.GetLinkImage();
-        RemoveBtn.Location = new Point(229, 4);
-        RemoveBtn.Margin = new Padding(3, 1, 3, 1);
-        RemoveBtn.Name = StringTable.GetString(411578025);
-        RemoveBtn.PressedImage = ImageResources.GetLinkPressedImage();
-        RemoveBtn.RestImage = ImageResources.GetLinkImage();
-        RemoveBtn.Size = new Size(29, 16);
-        RemoveBtn.SizeMode = PictureBoxSizeMode.Zoom;
-        RemoveBtn.TabIndex = 6;
-        RemoveBtn.TabStop = false;
-        RemoveBtn.UseNativeDraw = false;
-        RemoveBtn.Visible = false;
-        RemoveBtn.Click += new EventHandler(RemoveBtn_Click);
+        LinkBtn.ActiveImage = ImageResources.GetLinkImage();
+        LinkBtn.Anchor = AnchorStyles.None;
+        LinkBtn.DisabledImage = null;
+        LinkBtn.HoverImage = ImageResources.GetLinkHoverImage();
+        LinkBtn.Image = ImageResources.GetLinkImage();
+        LinkBtn.Location = new Point(229, 4);
+        LinkBtn.Margin = new Padding(3, 1, 3, 1);
+        LinkBtn.Name = StringTable.GetString(411578025);
+        LinkBtn.PressedImage = ImageResources.GetLinkPressedImage();
+        LinkBtn.RestImage = ImageResources.GetLinkImage();
+        LinkBtn.Size = new Size(29, 16);
+        LinkBtn.SizeMode = PictureBoxSizeMode.Zoom;
+        LinkBtn.TabIndex = 6;
+        LinkBtn.TabStop = false;
+        LinkBtn.UseNativeDraw = false;
+        LinkBtn.Visible = false;
+        LinkBtn.Click += new EventHandler(LinkBtn_Click);
         // 
         // NameTextLbl
         // 
@@ -274,37 +274,37 @@ public sealed partial class FileDropRow : BaseRowControl {
         PicBox.TabIndex = 1;
         PicBox.TabStop = false;
         // 
-        // XRemoveBtn
+        // BoxBtn
         // 
-        XRemoveBtn.ActiveImage = null;
-        XRemoveBtn.DisabledImage = null;
-        XRemoveBtn.HoverImage = null;
-        XRemoveBtn.Location = new Point(201, 3);
-        XRemoveBtn.Margin = new Padding(3, 3, 7, 3);
-        XRemoveBtn.Name = StringTable.GetString(411577965);
-        XRemoveBtn.PressedImage = null;
-        XRemoveBtn.RestImage = null;
-        XRemoveBtn.Size = new Size(18, 18);
-        XRemoveBtn.SizeMode = PictureBoxSizeMode.Zoom;
-        XRemoveBtn.TabIndex = 7;
-        XRemoveBtn.TabStop = false;
-        XRemoveBtn.UseNativeDraw = false;
+        BoxBtn.ActiveImage = null;
+        BoxBtn.DisabledImage = null;
+        BoxBtn.HoverImage = null;
+        BoxBtn.Location = new Point(201, 3);
+        BoxBtn.Margin = new Padding(3, 3, 7, 3);
+        BoxBtn.Name = StringTable.GetString(411577965);
+        BoxBtn.PressedImage = null;
+        BoxBtn.RestImage = null;
+        BoxBtn.Size = new Size(18, 18);
+        BoxBtn.SizeMode = PictureBoxSizeMode.Zoom;
+        BoxBtn.TabIndex = 7;
+        BoxBtn.TabStop = false;
+        BoxBtn.UseNativeDraw = false;
         // 
         // FileDropRow
         // 
         AutoScaleDimensions = new SizeF(6F, 13F);
         AutoScaleMode = AutoScaleMode.Font;
         BackgroundImageLayout = ImageLayout.Stretch;
-        Controls.Add(MacLbl);
+        Controls.Add(layoutPanel);
         Margin = new Padding(0);
         Name = StringTable.GetString(411577884);
         Size = new Size(261, 24);
         DragDrop += new DragEventHandler(FileDropRow_DragDrop);
         DragEnter += new DragEventHandler(FileDropRow_DragEnter);
-        MacLbl.ResumeLayout(false);
-        ((ISupportInitialize)RemoveBtn).EndInit();
+        layoutPanel.ResumeLayout(false);
+        ((ISupportInitialize)LinkBtn).EndInit();
         ((ISupportInitialize)PicBox).EndInit();
-        ((ISupportInitialize)XRemoveBtn).EndInit();
+        ((ISupportInitialize)BoxBtn).EndInit();
         ResumeLayout(false);
     }
 
