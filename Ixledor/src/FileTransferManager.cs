@@ -99,9 +99,7 @@ internal sealed partial class FileTransferManager
     /// <returns>the list of file transfer information that the remote is offering to the client</returns>
     public static List<FT_TransferInformation> GetReceivedTransfers(string remoteIP)
     {
-        List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.GetTransfers(remoteIP);
-
-        return ftInfoList;
+        return _recentTransferRequestCache.GetTransfers(remoteIP);
     }
     /// <summary>
     /// Gets a list of the file transfers that the local instance is offering to send to the remote
@@ -115,9 +113,7 @@ internal sealed partial class FileTransferManager
         if (_shortNameTracker.ContainsKey(remoteIP))
             shortName = _shortNameTracker[remoteIP];
 
-        List<FT_TransferInformation> ftInfoList = _recentTransferCache.GetTransfers(remoteIP);
-
-        return ftInfoList;
+        return _recentTransferCache.GetTransfers(remoteIP);
     }
     /// <summary>
     /// Gets a list of all file transfers that the local instance is offering
@@ -125,9 +121,7 @@ internal sealed partial class FileTransferManager
     /// <returns>a list of file transfers</returns>
     public static List<FT_TransferInformation> GetAllSentTransfers()
     {
-        List<FT_TransferInformation> ftInfoList = _recentTransferCache.GetAllTransfers();
-
-        return ftInfoList;
+        return _recentTransferCache.GetAllTransfers();
     }
     /// <summary>
     /// Gets a list of all file transfers that remotes are offering to the local instance
@@ -135,30 +129,28 @@ internal sealed partial class FileTransferManager
     /// <returns>a list of file transfers</returns>
     public static List<FT_TransferInformation> GetAllReceivedTransfers()
     {
-        List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.GetAllTransfers();
-
-        return ftInfoList;
+        return _recentTransferRequestCache.GetAllTransfers();
     }
     /// <summary>
     /// Passes the id so the remote is asked for just that transfer; returns null if the remote does
     /// not list it.
     /// </summary>
-    private static FT_TransferInformation getLocalOffer(string remoteIP, Guid transferId)
+    private static FT_TransferInformation getRemoteOffer(string remoteIP, Guid transferId)
     {
-        Dictionary<Guid, FT_TransferInformation> dictTransferInfo = getLocalOffers(remoteIP, transferId.ToString());
+        Dictionary<Guid, FT_TransferInformation> dictTransferInfo = getRemoteOffers(remoteIP, transferId.ToString());
         FT_TransferInformation ftinfo = null;
         dictTransferInfo.TryGetValue(transferId, out ftinfo);
         return ftinfo;
     }
-    private static Dictionary<Guid, FT_TransferInformation> getLocalOffers(string remoteIP)
+    private static Dictionary<Guid, FT_TransferInformation> getRemoteOffers(string remoteIP)
     {
-        return getLocalOffers(remoteIP, null);
+        return getRemoteOffers(remoteIP, null);
     }
     /// <summary>
     /// Returns an empty dictionary, never null, when the remote cannot be reached, answers nothing
     /// or sends entries that do not parse.
     /// </summary>
-    private static Dictionary<Guid, FT_TransferInformation> getLocalOffers(string remoteIP, string transferId)
+    private static Dictionary<Guid, FT_TransferInformation> getRemoteOffers(string remoteIP, string transferId)
     {
         Dictionary<Guid, FT_TransferInformation> transferInfo = new Dictionary<Guid, FT_TransferInformation>();
 
@@ -222,7 +214,7 @@ internal sealed partial class FileTransferManager
         return XmlConvert.EncodeLocalName(StringTable.GetString(id));
     }
     /// <summary>
-    /// The offer list the remote's service answers, as read by getLocalOffers.
+    /// The offer list the remote's service answers, as read by getRemoteOffers.
     /// </summary>
     internal static string FormatOffers(List<FT_TransferInformation> offers)
     {
@@ -241,16 +233,16 @@ internal sealed partial class FileTransferManager
     {
         Dictionary<Guid, FT_TransferInformation> transferInfo = new Dictionary<Guid, FT_TransferInformation>();
         //parse the XML list of offered transfers
-        XElement vit = XElement.Parse(responseData);
-        foreach (XElement el in vit.Elements(OfferName(411609454)))
+        XElement list = XElement.Parse(responseData);
+        foreach (XElement el in list.Elements(OfferName(411609454)))
         {
             try
             {
                 FT_TransferInformation ftInfo = new FT_TransferInformation();
-                ftInfo.TransferId = new Guid(el.Element(OfferName(411609375)).Value.ToString());
-                ftInfo.FileShortName = el.Element(OfferName(411609350)).Value.ToString();
-                ftInfo.FileSize = ulong.Parse(el.Element(OfferName(411609398)).Value.ToString());
-                ftInfo.RecipientIP = el.Element(OfferName(411609383)).Value.ToString();
+                ftInfo.TransferId = new Guid(el.Element(OfferName(411609375)).Value);
+                ftInfo.FileShortName = el.Element(OfferName(411609350)).Value;
+                ftInfo.FileSize = ulong.Parse(el.Element(OfferName(411609398)).Value);
+                ftInfo.RecipientIP = el.Element(OfferName(411609383)).Value;
                 ftInfo.SenderIP = remoteIP;
                 // Add throws on a duplicate id; the per-element catch then skips just that
                 // entry.
@@ -311,28 +303,28 @@ internal sealed partial class FileTransferManager
                 //split the response data into lines
                 string[] lines = responseData.Split('\n');
 
-                Dictionary<string, string> chop = new Dictionary<string,string>();
+                Dictionary<string, string> fields = new Dictionary<string,string>();
                 //each line holds one key=value pair
                 foreach (string line in lines)
                 {
                     string txt = line.Trim();
                     // Lines with no '=' or more than one '=' are dropped, so a value may not
                     // contain '='.
-                    string[] dta = txt.Split(new char[]{'='});
-                    if (dta.Length == 2)
+                    string[] pair = txt.Split(new char[]{'='});
+                    if (pair.Length == 2)
                     {
                         // Add throws on a repeated key, which the outer catch turns into a null
                         // result.
-                        chop.Add(dta[0], dta[1]);
+                        fields.Add(pair[0], pair[1]);
                     }
                 }
 
-                if (chop[StringTable.GetString(411609241)] == StringTable.GetString(411609230))
+                if (fields[StringTable.GetString(411609241)] == StringTable.GetString(411609230))
                 {
                     StatusRecord retval = new StatusRecord();
-                    chop.TryGetValue(StringTable.GetString(411609270), out retval.Title);
-                    chop.TryGetValue(StringTable.GetString(411609255), out retval.Path);
-                    chop.TryGetValue(StringTable.GetString(411609256), out retval.Detail);
+                    fields.TryGetValue(StringTable.GetString(411609270), out retval.Title);
+                    fields.TryGetValue(StringTable.GetString(411609255), out retval.Path);
+                    fields.TryGetValue(StringTable.GetString(411609256), out retval.Detail);
                     if (! string.IsNullOrEmpty(retval.Title))
                     {
                         SetSetting(remoteIP, retval.Title);
@@ -355,17 +347,17 @@ internal sealed partial class FileTransferManager
     public static void StartTransfer(FT_TransferInformation transferInfo)
     {
         transferInfo.ObtainLockStream();
-        bool b = _recentTransferCache.AddTransfer(transferInfo);
-        MainForm bw = MainForm.GetInstance();
+        bool added = _recentTransferCache.AddTransfer(transferInfo);
+        MainForm mainForm = MainForm.GetInstance();
         if (_updateFirewallCallback == null)
         {
             _updateFirewallCallback = new TransferCallback(UpdateFirewallRules);
         }
         // Firewall rules are changed on the UI thread and in every case, even when the store did
         // not accept the transfer.
-        bw.BeginInvoke(_updateFirewallCallback);
+        mainForm.BeginInvoke(_updateFirewallCallback);
         // The remote is only told when the store reports the transfer as new.
-        if (b)
+        if (added)
             _registerTransferCallToRemote(transferInfo);
     }
     private static void _registerTransferCallToRemote(FT_TransferInformation transferInfo)
@@ -404,8 +396,8 @@ internal sealed partial class FileTransferManager
         context.transfer = transferInfo;
         // The dialog is only raised for a transfer the store accepts as new, so repeated offers do
         // not open it again.
-        bool b = _recentTransferRequestCache.AddTransfer(context.transfer);
-        if (b)
+        bool added = _recentTransferRequestCache.AddTransfer(context.transfer);
+        if (added)
         {
             MainForm.GetInstance().BeginInvoke(new TransferCallback(context.ReceiveTransfer));
         }
@@ -544,50 +536,50 @@ internal sealed partial class FileTransferManager
         {
             //go through the offered transfers that are still waiting:
             //drop the ones whose file is gone and register the others again
-            foreach (string key in _recentTransferCache.GetRemoteIPs())
+            foreach (string remoteIP in _recentTransferCache.GetRemoteIPs())
             {
-                List<FT_TransferInformation> ftInfoList = _recentTransferCache.GetTransfers(key);
-                foreach (FT_TransferInformation ftInfo2 in ftInfoList)
+                List<FT_TransferInformation> ftInfoList = _recentTransferCache.GetTransfers(remoteIP);
+                foreach (FT_TransferInformation ftInfo in ftInfoList)
                 {
                     // Locks each transfer so its status and release are not changed under the
                     // check; the network call is made after the lock is released.
-                    lock (ftInfo2)
+                    lock (ftInfo)
                     {
-                        if (ftInfo2.Status != FT_Status.WAITING)
+                        if (ftInfo.Status != FT_Status.WAITING)
                             continue;
-                        if (! File.Exists(ftInfo2.FileName))
+                        if (! File.Exists(ftInfo.FileName))
                         {
-                            ReleaseTransfer(ftInfo2);
+                            ReleaseTransfer(ftInfo);
                             continue;
                         }
                     }
-                    _registerTransferCallToRemote(ftInfo2);
+                    _registerTransferCallToRemote(ftInfo);
                 }
             }
             //go through the received transfers that are still waiting
             //and compare them with what the remote still offers
-            foreach (string key in _recentTransferRequestCache.GetRemoteIPs())
+            foreach (string remoteIP in _recentTransferRequestCache.GetRemoteIPs())
             {
                 // One query per remote per pass; a remote that does not answer yields an empty
                 // dictionary, so all its waiting transfers are archived.
-                Dictionary<Guid, FT_TransferInformation> dictTransferInfo = getLocalOffers(key);
-                List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.GetTransfers(key);
-                foreach (FT_TransferInformation ftInfo2 in ftInfoList)
+                Dictionary<Guid, FT_TransferInformation> dictTransferInfo = getRemoteOffers(remoteIP);
+                List<FT_TransferInformation> ftInfoList = _recentTransferRequestCache.GetTransfers(remoteIP);
+                foreach (FT_TransferInformation ftInfo in ftInfoList)
                 {
-                    lock (ftInfo2)
+                    lock (ftInfo)
                     {
-                        if (ftInfo2.Status != FT_Status.WAITING)
+                        if (ftInfo.Status != FT_Status.WAITING)
                             continue;
                         FT_TransferInformation remoteInfo = null;
-                        dictTransferInfo.TryGetValue(ftInfo2.TransferId, out remoteInfo);
+                        dictTransferInfo.TryGetValue(ftInfo.TransferId, out remoteInfo);
                         if (remoteInfo == null)
                         {
-                            Logger.Debug(StringTable.GetString(411609992) + ftInfo2.TransferId.ToString());
-                            ArchiveTransfer(ftInfo2);
+                            Logger.Debug(StringTable.GetString(411609992) + ftInfo.TransferId.ToString());
+                            ArchiveTransfer(ftInfo);
                         }
                         else if (remoteInfo.Status == FT_Status.FAILURE)
                         {
-                            ftInfo2.Status = FT_Status.FAILURE;
+                            ftInfo.Status = FT_Status.FAILURE;
                         }
                     }
                 }
