@@ -25,11 +25,11 @@ internal sealed class FileTransferDialog : Form
     private Label lblFrom;
     private Button btnOpen;
 
-    public FileTransferDialog(FT_TransferInformation ti)
+    public FileTransferDialog(FT_TransferInformation transfer)
     {
         InitializeComponent();
 
-        m_TransferInformation = ti;
+        m_TransferInformation = transfer;
     }
 
     #region Logging
@@ -67,7 +67,7 @@ internal sealed class FileTransferDialog : Form
         return hostname;
     }
 
-    private string currentFileExtension = string.Empty;
+    private string currentFileName = string.Empty;
 
     /// <summary>
     /// Only the whole name is remembered, so an unchanged name skips the split; the extension is
@@ -77,7 +77,7 @@ internal sealed class FileTransferDialog : Form
     {
         try
         {
-            if (newname != currentFileExtension)
+            if (newname != currentFileName)
             {
                 string[] parts = newname.Split(new[] { '.' });
 
@@ -86,7 +86,7 @@ internal sealed class FileTransferDialog : Form
                     string suffix = parts[parts.Length - 1];
                 }
 
-                currentFileExtension = newname;
+                currentFileName = newname;
             }
         }
         catch (Exception e)
@@ -129,11 +129,11 @@ internal sealed class FileTransferDialog : Form
 
         // Notifying the sender runs on a background thread so the dialog can close at once without
         // waiting on the call.
-        Thread tGeneric = new Thread(FileTransferNotifyAction);
-        tGeneric.Name = "Save file";
-        tGeneric.IsBackground = true;
+        Thread notifyThread = new Thread(FileTransferNotifyAction);
+        notifyThread.Name = "Save file";
+        notifyThread.IsBackground = true;
 
-        tGeneric.Start();
+        notifyThread.Start();
 
         Close();
     }
@@ -148,22 +148,22 @@ internal sealed class FileTransferDialog : Form
 
             log.Debug("Default action for " + shortname);
 
-            SaveFileDialog sd = new SaveFileDialog();
-            sd.FileName = shortname;
+            SaveFileDialog saveDialog = new SaveFileDialog();
+            saveDialog.FileName = shortname;
 
             // Runs on the UI thread; the save dialog is modal, so this dialog stays open until the
             // user picks a path or cancels.
-            DialogResult res = sd.ShowDialog();
+            DialogResult res = saveDialog.ShowDialog();
 
             if (res == DialogResult.OK || res == DialogResult.Yes)
             {
-                FirewallRules.changeTransferPath(m_TransferInformation, sd.FileName);
+                FirewallRules.changeTransferPath(m_TransferInformation, saveDialog.FileName);
 
                 // The firewall update is marshalled onto the main form's thread.
                 MainForm.GetInstance().Invoke(new UiCallback(() => FirewallRules.updateNoWait()));
 
                 Close();
-                // directory path is contained in sd.FileName
+                // directory path is contained in saveDialog.FileName
             }
         }
         catch (Exception ex)
@@ -234,11 +234,11 @@ internal sealed class FileTransferDialog : Form
     /// </summary>
     private void FT_FormReceiveComplete_FormClosed(object sender, FormClosedEventArgs e)
     {
-        Thread tGeneric = new Thread(FileTransferRemoveAction);
-        tGeneric.Name = "FT Button Action";
-        tGeneric.IsBackground = true;
+        Thread removeThread = new Thread(FileTransferRemoveAction);
+        removeThread.Name = "FT Button Action";
+        removeThread.IsBackground = true;
 
-        tGeneric.Start();
+        removeThread.Start();
     }
 
     protected override void Dispose(bool disposing)
