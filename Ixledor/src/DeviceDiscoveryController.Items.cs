@@ -11,12 +11,12 @@ internal partial class DeviceDiscoveryController
 {
     protected readonly Dictionary<string, QWCComponent> listDictionary = new Dictionary<string, QWCComponent>();
 
-    private sealed partial class MachineFoundContext
+    private sealed partial class ServiceRemovedContext
     {
         public void RefreshItem() { item.refreshServices(); }
     }
 
-    private sealed partial class MachineChangedContext
+    private sealed partial class ServiceChangedContext
     {
         public void RefreshItem() { item.updateServices(); }
     }
@@ -26,7 +26,7 @@ internal partial class DeviceDiscoveryController
         public void RefreshItem() { item.refreshServices(); }
     }
 
-    private sealed partial class MachineRemovedContext
+    private sealed partial class MachineFoundContext
     {
         public void AddItem()
         {

@@ -120,13 +120,13 @@ internal partial class DeviceDiscoveryController : MoveableComponent
         OnMachineRemoved(data.IP, data.MacString);
     }
 
-    private void OnServiceRemoved(string producer, BaseServiceData serviceData, bool verified)
+    private void OnServiceRemoved(string ip, BaseServiceData serviceData, bool rescanOperation)
     {
-        MachineFoundContext context = new MachineFoundContext();
+        ServiceRemovedContext context = new ServiceRemovedContext();
         context.serviceData = serviceData;
-        log.Debug(StringTable.GetString(411620817) + producer + StringTable.GetString(411620812) + context.serviceData.getIdentifier() + StringTable.GetString(411620812) + verified + StringTable.GetString(411622728));
+        log.Debug(StringTable.GetString(411620817) + ip + StringTable.GetString(411620812) + context.serviceData.getIdentifier() + StringTable.GetString(411620812) + rescanOperation + StringTable.GetString(411622728));
 
-        lock (listDictionary) { listDictionary.TryGetValue(producer, out context.item); }
+        lock (listDictionary) { listDictionary.TryGetValue(ip, out context.item); }
         if (context.item != null)
         {
             lock (context.item)
@@ -143,13 +143,13 @@ internal partial class DeviceDiscoveryController : MoveableComponent
         }
     }
 
-    private void OnServiceChanged(string producer, BaseServiceData serviceData, bool verified)
+    private void OnServiceChanged(string ip, BaseServiceData serviceData, bool rescanOperation)
     {
-        MachineChangedContext context = new MachineChangedContext();
+        ServiceChangedContext context = new ServiceChangedContext();
         context.serviceData = serviceData;
-        log.Debug(StringTable.GetString(411620757) + producer + StringTable.GetString(411620812) + context.serviceData.getIdentifier() + StringTable.GetString(411620812) + verified + StringTable.GetString(411622728));
+        log.Debug(StringTable.GetString(411620757) + ip + StringTable.GetString(411620812) + context.serviceData.getIdentifier() + StringTable.GetString(411620812) + rescanOperation + StringTable.GetString(411622728));
 
-        lock (listDictionary) { listDictionary.TryGetValue(producer, out context.item); }
+        lock (listDictionary) { listDictionary.TryGetValue(ip, out context.item); }
         if (context.item != null)
         {
             lock (context.item)
@@ -166,11 +166,11 @@ internal partial class DeviceDiscoveryController : MoveableComponent
         }
     }
 
-    private void OnServiceFound(string ip, BaseServiceData serviceData, bool verified)
+    private void OnServiceFound(string ip, BaseServiceData serviceData, bool rescanOperation)
     {
         ServiceFoundContext context = new ServiceFoundContext();
         context.serviceData = serviceData;
-        log.Debug(StringTable.GetString(411620769) + ip + StringTable.GetString(411620812) + context.serviceData.getIdentifier() + StringTable.GetString(411620812) + verified + StringTable.GetString(411622728));
+        log.Debug(StringTable.GetString(411620769) + ip + StringTable.GetString(411620812) + context.serviceData.getIdentifier() + StringTable.GetString(411620812) + rescanOperation + StringTable.GetString(411622728));
 
         lock (listDictionary) { listDictionary.TryGetValue(ip, out context.item); }
         if (context.item != null)
@@ -204,8 +204,7 @@ internal partial class DeviceDiscoveryController : MoveableComponent
             {
                 try
                 {
-                    ListPanel tempList = scanManager.GetListPanel();
-                    tempList.Invoke(new UpdateHandler(args.RemoveItem));
+                    scanManager.GetListPanel().Invoke(new UpdateHandler(args.RemoveItem));
                 }
                 catch (Exception ex)
                 {
@@ -215,12 +214,12 @@ internal partial class DeviceDiscoveryController : MoveableComponent
         }
     }
 
-    private void OnMachineChanged(string producer, string MacString)
+    private void OnMachineChanged(string ip, string MacString)
     {
-        log.Debug(StringTable.GetString(411620620) + producer + StringTable.GetString(411620812) + MacString + StringTable.GetString(411622728));
+        log.Debug(StringTable.GetString(411620620) + ip + StringTable.GetString(411620812) + MacString + StringTable.GetString(411622728));
 
         QWCComponent target = null;
-        lock (listDictionary) { listDictionary.TryGetValue(producer, out target); }
+        lock (listDictionary) { listDictionary.TryGetValue(ip, out target); }
         if (target != null)
         {
             lock (target)
@@ -274,12 +273,12 @@ internal partial class DeviceDiscoveryController : MoveableComponent
 
     protected virtual void OnMachineFound(string ip, string MacString)
     {
-        OnMachineFound(ip, MacString, (string)null);
+        OnMachineFound(ip, MacString, null);
     }
 
     protected virtual void OnMachineFound(string ip, string MacString, string hostname)
     {
-        MachineRemovedContext context = new MachineRemovedContext();
+        MachineFoundContext context = new MachineFoundContext();
         context.ip = ip;
         context.mac = MacString;
         context.hostname = hostname;
@@ -293,8 +292,7 @@ internal partial class DeviceDiscoveryController : MoveableComponent
             {
                 try
                 {
-                    ListPanel tempList = scanManager.GetListPanel();
-                    tempList.Invoke(new UpdateHandler(context.AddItem));
+                    scanManager.GetListPanel().Invoke(new UpdateHandler(context.AddItem));
                 }
                 catch (Exception ex)
                 {
@@ -415,13 +413,13 @@ internal partial class DeviceDiscoveryController : MoveableComponent
         scanner.PauseServiceScanning(false);
     }
 
-    private sealed partial class MachineFoundContext
+    private sealed partial class ServiceRemovedContext
     {
         public QWCComponent item;
         public BaseServiceData serviceData;
     }
 
-    private sealed partial class MachineChangedContext
+    private sealed partial class ServiceChangedContext
     {
         public QWCComponent item;
         public BaseServiceData serviceData;
@@ -433,7 +431,7 @@ internal partial class DeviceDiscoveryController : MoveableComponent
         public BaseServiceData serviceData;
     }
 
-    private sealed partial class MachineRemovedContext
+    private sealed partial class MachineFoundContext
     {
         public QWCComponent item;
         public DeviceDiscoveryController owner;
