@@ -18,8 +18,8 @@ internal sealed class NetworkDeviceMonitor : MoveableComponent
 {
     private AutoResetEvent quit;
 
-    public NetworkDeviceMonitor(NetworkScanManager h)
-        : base("IxledorDD", h)
+    public NetworkDeviceMonitor(NetworkScanManager manager)
+        : base("IxledorDD", manager)
     {
         quit = new AutoResetEvent(false);
 
@@ -47,7 +47,7 @@ internal sealed class NetworkDeviceMonitor : MoveableComponent
     #endregion
 
 
-    #region Lifecleye
+    #region Lifecycle
 
     /// <summary>
     /// The finalizer is the only place the polling loop and the scanner are stopped.
@@ -96,100 +96,100 @@ internal sealed class NetworkDeviceMonitor : MoveableComponent
 
 
                     // look for new client items which have been added
-                    foreach (IxledorNOWServiceClient.IxledorNOWClientData client1 in newClientList)
+                    foreach (IxledorNOWServiceClient.IxledorNOWClientData newClient in newClientList)
                     {
-                        if (client1.state == IxledorNOWServiceClient.ClientState.Complete || client1.state == IxledorNOWServiceClient.ClientState.LoadedFromConfiguration)
+                        if (newClient.state == IxledorNOWServiceClient.ClientState.Complete || newClient.state == IxledorNOWServiceClient.ClientState.LoadedFromConfiguration)
                         {
                             // find the equivalent client item in the old client items
                             // easy, use a hashtable
 
-                            string oldClientMAC = client1.MacString;
+                            string oldClientMAC = newClient.MacString;
                             if (!m_DisplayedClients.ContainsKey(oldClientMAC))
                             {
-                                onClientAdd(client1);
+                                onClientAdd(newClient);
                                 continue;
                             }
 
                             // The previous data lives in the item's Tag, so every field below is
                             // compared old against new.
-                            IxledorNOWServiceClient.IxledorNOWClientData clientOldItem = (IxledorNOWServiceClient.IxledorNOWClientData)m_DisplayedClients[client1.MacString].getPhysicalComponent().Tag;
+                            IxledorNOWServiceClient.IxledorNOWClientData clientOldItem = (IxledorNOWServiceClient.IxledorNOWClientData)m_DisplayedClients[newClient.MacString].getPhysicalComponent().Tag;
 
                             bool hasChanged = false;
 
-                            if (!Comparators.areStringsEqual(client1.hostname, clientOldItem.hostname))
+                            if (!Comparators.areStringsEqual(newClient.hostname, clientOldItem.hostname))
                             {
-                                logger.Debug("Client changed hostname:" + client1.MacString);
+                                logger.Debug("Client changed hostname:" + newClient.MacString);
                                 hasChanged = true;
                             }
 
-                            if (!Comparators.areStringsEqual(client1.IP, clientOldItem.IP))
+                            if (!Comparators.areStringsEqual(newClient.IP, clientOldItem.IP))
                             {
-                                logger.Debug("Client changed IP:" + client1.MacString);
+                                logger.Debug("Client changed IP:" + newClient.MacString);
                                 hasChanged = true;
                             }
 
-                            if (!Comparators.areStringsEqual(client1.icon, clientOldItem.icon))
+                            if (!Comparators.areStringsEqual(newClient.icon, clientOldItem.icon))
                             {
-                                logger.Debug("Client changed Icon:" + client1.MacString);
+                                logger.Debug("Client changed Icon:" + newClient.MacString);
                                 hasChanged = true;
                             }
 
-                            if (!Comparators.areStringsEqual(client1.vendor, clientOldItem.vendor))
+                            if (!Comparators.areStringsEqual(newClient.vendor, clientOldItem.vendor))
                             {
-                                logger.Debug("Client changed Vendor:" + client1.MacString);
+                                logger.Debug("Client changed Vendor:" + newClient.MacString);
                                 hasChanged = true;
                             }
 
-                            if (!Comparators.areObjectsEqual(client1.dateconnected, clientOldItem.dateconnected))
+                            if (!Comparators.areObjectsEqual(newClient.dateconnected, clientOldItem.dateconnected))
                             {
-                                logger.Debug("Client dateconnected:" + client1.MacString);
+                                logger.Debug("Client dateconnected:" + newClient.MacString);
                                 hasChanged = true;
                             }
 
-                            if (!Comparators.areObjectsEqual(client1.datefirstseen, clientOldItem.datefirstseen))
+                            if (!Comparators.areObjectsEqual(newClient.datefirstseen, clientOldItem.datefirstseen))
                             {
-                                logger.Debug("Client datefirstseen:" + client1.MacString);
+                                logger.Debug("Client datefirstseen:" + newClient.MacString);
                                 hasChanged = true;
                             }
 
-                            if (!Comparators.areObjectsEqual(client1.secondsConnected, clientOldItem.secondsConnected))
+                            if (!Comparators.areObjectsEqual(newClient.secondsConnected, clientOldItem.secondsConnected))
                             {
-                                logger.Debug("Client secondsconnected:" + client1.MacString);
+                                logger.Debug("Client secondsconnected:" + newClient.MacString);
                                 hasChanged = true;
                             }
 
-                            if (client1.totalConnections != clientOldItem.totalConnections)
+                            if (newClient.totalConnections != clientOldItem.totalConnections)
                             {
-                                logger.Debug("Client totalConnections:" + client1.MacString);
+                                logger.Debug("Client totalConnections:" + newClient.MacString);
                                 hasChanged = true;
                             }
 
-                            if (client1.receivedSignalStrength != clientOldItem.receivedSignalStrength)
+                            if (newClient.receivedSignalStrength != clientOldItem.receivedSignalStrength)
                             {
-                                logger.Debug("Client receivedSignalStrength:" + client1.MacString);
+                                logger.Debug("Client receivedSignalStrength:" + newClient.MacString);
                                 hasChanged = true;
                             }
 
                             // can be null in old one
-                            if (Comparators.isSingleNull(client1.accessRights, clientOldItem.accessRights) ||
+                            if (Comparators.isSingleNull(newClient.accessRights, clientOldItem.accessRights) ||
                                 (
                                    (clientOldItem.accessRights != null) &&
-                                   (client1.accessRights.Internet != clientOldItem.accessRights.Internet || client1.accessRights.Local != clientOldItem.accessRights.Local)
+                                   (newClient.accessRights.Internet != clientOldItem.accessRights.Internet || newClient.accessRights.Local != clientOldItem.accessRights.Local)
                                    ))
                             {
-                                logger.Debug("Client accessRights:" + client1.MacString);
+                                logger.Debug("Client accessRights:" + newClient.MacString);
                                 hasChanged = true;
                             }
 
-                            if (client1.state != clientOldItem.state)
+                            if (newClient.state != clientOldItem.state)
                             {
-                                logger.Debug("Client state:" + client1.MacString);
+                                logger.Debug("Client state:" + newClient.MacString);
                                 hasChanged = true;
                             }
 
 
                             if (hasChanged)
-                                onClientChange(client1);
+                                onClientChange(newClient);
                         }
                     }
                 }
@@ -347,16 +347,16 @@ internal sealed class NetworkDeviceMonitor : MoveableComponent
 
                 // The list panel is picked from the old state, because that is the list the item
                 // is in now.
-                ListPanel ltp = getCorrectListPanel(removed);
+                ListPanel panel = getCorrectListPanel(removed);
 
-                if (ltp != null)
+                if (panel != null)
                 {
                     try
                     {
-                        ltp.Invoke(new MethodInvoker(
+                        panel.Invoke(new MethodInvoker(
                             delegate
                             {
-                                ltp.Remove(cachedItem);
+                                panel.Remove(cachedItem);
                                 // The map entry goes only inside the UI call, so if Invoke fails
                                 // the entry stays in the map.
                                 m_DisplayedClients.Remove(key);
@@ -425,16 +425,16 @@ internal sealed class NetworkDeviceMonitor : MoveableComponent
                     // let's remove the old one, and readd a new one. bighammer baby
 
                     {
-                        ListPanel ltp = getCorrectListPanel(cachedClientItem);
+                        ListPanel panel = getCorrectListPanel(cachedClientItem);
 
-                        if (ltp != null)
+                        if (panel != null)
                         {
                             try
                             {
-                                ltp.Invoke(new MethodInvoker(
+                                panel.Invoke(new MethodInvoker(
                                     delegate
                                     {
-                                        ltp.Remove(cachedItem);
+                                        panel.Remove(cachedItem);
                                     }
                                     ));
                             }
@@ -446,16 +446,16 @@ internal sealed class NetworkDeviceMonitor : MoveableComponent
                     }
 
                     {
-                        ListPanel ltp = getCorrectListPanel(clientItem);
+                        ListPanel panel = getCorrectListPanel(clientItem);
 
-                        if (ltp != null)
+                        if (panel != null)
                         {
                             try
                             {
-                                ltp.Invoke(new MethodInvoker(
+                                panel.Invoke(new MethodInvoker(
                                     delegate
                                     {
-                                        ltp.Add(cachedItem);
+                                        panel.Add(cachedItem);
                                     }
                                     ));
                             }
@@ -508,11 +508,11 @@ internal sealed class NetworkDeviceMonitor : MoveableComponent
 
                 // Only Complete or LoadedFromConfiguration clients arrive here, so a panel is
                 // always found.
-                ListPanel ltp = getCorrectListPanel(clientItem);
+                ListPanel panel = getCorrectListPanel(clientItem);
 
                 try
                 {
-                    ltp.Invoke(new MethodInvoker(
+                    panel.Invoke(new MethodInvoker(
                     delegate
                     {
                         // The item is created on the panel's UI thread and added to the map there
@@ -520,7 +520,7 @@ internal sealed class NetworkDeviceMonitor : MoveableComponent
                         cachedItem = new QWCComponent(clientItem, this);
                         cachedItem.getPhysicalComponent().initialize();
 
-                        ltp.Add(cachedItem);
+                        panel.Add(cachedItem);
 
                         m_DisplayedClients[key] = cachedItem;
                     }
