@@ -78,18 +78,18 @@ internal sealed class AccessIconSettings : Panel
     /// <summary>
     /// Opens the service's address on a worker thread; the row then shows it as opened.
     /// </summary>
-    public void Unblock(FileDropRow row, string mergeName)
+    public void Unblock(FileDropRow row, string address)
     {
         ThreadPool.QueueUserWorkItem(delegate
         {
             try
             {
-                Process.Start(mergeName);
+                Process.Start(address);
                 row.RequestState(true, true);
             }
             catch (Exception e)
             {
-                log.Error(mergeName, e);
+                log.Error(address, e);
             }
         });
     }
