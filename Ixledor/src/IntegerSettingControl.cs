@@ -16,13 +16,13 @@ public sealed class IntegerSettingControl : PluginSettingsControl {
     private Label _title;
     private TextBox _value;
 
-    public IntegerSettingControl(string ns, PluginSetting ps, SettingsDialog se)
-        : base(ns, ps, se) {
+    public IntegerSettingControl(string name, PluginSetting setting, SettingsDialog dialog)
+        : base(name, setting, dialog) {
         
 		InitializeComponent();
 	}
 	
-	void LoadClr(object sender, EventArgs _)
+	void IntegerSettingControl_Load(object sender, EventArgs _)
 	{
         _title.Text = pluginSetting.Title;
 
@@ -102,16 +102,16 @@ public sealed class IntegerSettingControl : PluginSettingsControl {
                 }
                 // Suppress paste and keep only numbers
                 if (e.Control && e.KeyCode == Keys.V) {
-                    string foo = Clipboard.GetText();
-                    string fooNumericOnly = string.Empty;
-                    for(int i =0; i < foo.Length; i++) {
-                        if(Char.IsDigit(foo[i])) {
-                            fooNumericOnly += foo[i].ToString();
+                    string clipboardText = Clipboard.GetText();
+                    string clipboardDigits = string.Empty;
+                    for(int i =0; i < clipboardText.Length; i++) {
+                        if(Char.IsDigit(clipboardText[i])) {
+                            clipboardDigits += clipboardText[i].ToString();
                         }
                     }
                     // This only intervenes when the clipboard holds non-digits. For example,
                     // pasting "1a2" into "9|" with the caret at 1 gives "912" with the caret at 3.
-                    if(fooNumericOnly != foo) {
+                    if(clipboardDigits != clipboardText) {
                         e.SuppressKeyPress = true;
 
                         TextBox ourTextBoxControl = (TextBox)sender;
@@ -120,11 +120,11 @@ public sealed class IntegerSettingControl : PluginSettingsControl {
                         // Remove selection text
                         controlText = controlText.Remove(ourTextBoxControl.SelectionStart, ourTextBoxControl.SelectionLength);
                         // Add numbers to textbox
-                        controlText = controlText.Insert(ourTextBoxControl.SelectionStart, fooNumericOnly);
+                        controlText = controlText.Insert(ourTextBoxControl.SelectionStart, clipboardDigits);
                         // Set new text
                         ourTextBoxControl.Text = controlText;
                         // Set cursor
-                        ourTextBoxControl.SelectionStart = rememberStartSelection + fooNumericOnly.Length;
+                        ourTextBoxControl.SelectionStart = rememberStartSelection + clipboardDigits.Length;
 
                     } else {
                         e.SuppressKeyPress = false;
@@ -246,7 +246,7 @@ public sealed class IntegerSettingControl : PluginSettingsControl {
 		this.AutoSize = true;
 		this.Controls.Add(this.tableLayoutPanel1);
 		this.Name = "SettingsNumericUpDown";
-		this.Load += new System.EventHandler(this.LoadClr);
+		this.Load += new System.EventHandler(this.IntegerSettingControl_Load);
 		this.tableLayoutPanel1.ResumeLayout(false);
 		this.tableLayoutPanel1.PerformLayout();
 		this.ResumeLayout(false);

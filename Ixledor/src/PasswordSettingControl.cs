@@ -15,11 +15,11 @@ public sealed class PasswordSettingControl : PluginSettingsControl {
     private Label _title;
     private TextBox _value;
 
-    public PasswordSettingControl(string ns, PluginSetting ps, SettingsDialog se) : base(ns, ps, se) {
+    public PasswordSettingControl(string name, PluginSetting setting, SettingsDialog dialog) : base(name, setting, dialog) {
     	InitializeComponent();
     }
 
-    void LoadClr(object sender, EventArgs _) {
+    void PasswordSettingControl_Load(object sender, EventArgs _) {
         _title.Text = pluginSetting.Title;
 
         ToolTip toolTip = new ToolTip();
@@ -164,7 +164,7 @@ public sealed class PasswordSettingControl : PluginSettingsControl {
 		this.AutoSize = true;
 		this.Controls.Add(this.tableLayoutPanel1);
 		this.Name = "SettingsTextBox";
-		this.Load += new System.EventHandler(this.LoadClr);
+		this.Load += new System.EventHandler(this.PasswordSettingControl_Load);
 		this.tableLayoutPanel1.ResumeLayout(false);
 		this.tableLayoutPanel1.PerformLayout();
 		this.ResumeLayout(false);
