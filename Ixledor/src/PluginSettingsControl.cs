@@ -31,14 +31,14 @@ public class PluginSettingsControl : UserControl
     /// <summary>
     /// Creates a new instance of PluginSettingsControl using the specified plugin name and PluginSetting
     /// </summary>
-    public PluginSettingsControl(String name, PluginSetting settings, SettingsDialog IUI)
+    public PluginSettingsControl(String name, PluginSetting settings, SettingsDialog dialog)
     {
         // Subclasses read and update this pair when the user confirms the dialog.
         this.pluginName = name;
         this.pluginSetting = settings;
 
-        //registers the user control with the IUI passed to this control's constructor
-        IUI.AddConfirmedHandler(new SettingsDialog.ConfirmHandler(this.OnSettingChanged));
+        //registers the user control with the dialog passed to this control's constructor
+        dialog.AddConfirmedHandler(new SettingsDialog.ConfirmHandler(this.OnSettingChanged));
     }
 
     /// <summary>
