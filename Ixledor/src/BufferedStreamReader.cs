@@ -25,23 +25,23 @@ internal sealed class BufferedStreamReader : IBufferWriter
         buffer = new byte[maxBufferSize];
     }
 
-    public void __nedb9537620832a3ae1e0dbac(byte[] seed)
+    public void Write(byte[] seed)
     {
         lock (this)
         {
             // Reseeding drops buffered bytes so nothing produced before the new seed is handed out
             // after it.
             available = 0;
-            source.__nedb9537620832a3ae1e0dbac(seed);
+            source.Write(seed);
         }
     }
 
-    public void __nedb9537620832a3ae1e0dbac(long seed)
+    public void Write(long seed)
     {
         lock (this)
         {
             available = 0;
-            source.__nedb9537620832a3ae1e0dbac(seed);
+            source.Write(seed);
         }
     }
 
@@ -53,14 +53,12 @@ internal sealed class BufferedStreamReader : IBufferWriter
             {
                 if (available < 1)
                 {
-                    source.__nedb9537620832a3ae1e0dbac(buffer, 0, buffer.Length);
+                    source.Write(buffer, 0, buffer.Length);
                     available = buffer.Length;
                 }
-                int current = i;
-                i = current + 1;
                 // Consumed from the top down. With a 4-byte buffer, a refill is served as
                 // buffer[3], [2], [1], then [0].
-                bytes[offset + current] = buffer[(available = available - 1)];
+                bytes[offset + i++] = buffer[--available];
             }
         }
     }
@@ -70,7 +68,7 @@ internal sealed class BufferedStreamReader : IBufferWriter
         FillBytes(bytes, 0, bytes.Length);
     }
 
-    public void __nedb9537620832a3ae1e0dbac(byte[] bytes, int offset, int count)
+    public void Write(byte[] bytes, int offset, int count)
     {
         this.FillBytes(bytes, offset, count);
     }
