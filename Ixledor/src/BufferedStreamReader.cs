@@ -25,23 +25,23 @@ internal sealed class BufferedStreamReader : IBufferWriter
         buffer = new byte[maxBufferSize];
     }
 
-    public void Write(byte[] seed)
+    public void AddSeedMaterial(byte[] seed)
     {
         lock (this)
         {
             // Reseeding drops buffered bytes so nothing produced before the new seed is handed out
             // after it.
             available = 0;
-            source.Write(seed);
+            source.AddSeedMaterial(seed);
         }
     }
 
-    public void Write(long seed)
+    public void AddSeedMaterial(long seed)
     {
         lock (this)
         {
             available = 0;
-            source.Write(seed);
+            source.AddSeedMaterial(seed);
         }
     }
 

@@ -14,12 +14,12 @@ internal interface IByteStream
 }
 
 /// <summary>
-/// Write and Append both take a whole buffer, and Write also has an offset-and-length form.
+/// AddSeedMaterial and Append both take a whole buffer, and Write takes an offset and length.
 /// </summary>
 internal interface IBufferWriter
 {
-    void Write(byte[] buffer);
-    void Write(long value);
+    void AddSeedMaterial(byte[] seed);
+    void AddSeedMaterial(long seed);
     void Append(byte[] buffer);
     void Write(byte[] buffer, int offset, int length);
 }
