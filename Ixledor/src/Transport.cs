@@ -64,23 +64,21 @@ internal class Transport : Random
 		return result;
 	}
 
-	public override Int32 Next(Int32 maxInclusive)
+	public override Int32 Next(Int32 maxExclusive)
 	{
-		if (maxInclusive < 2)
+		if (maxExclusive < 2)
 		{
-			if (maxInclusive < 0)
-				throw new ArgumentOutOfRangeException("maxInclusive");
+			if (maxExclusive < 0)
+				throw new ArgumentOutOfRangeException("maxExclusive");
 
 			return 0;
 		}
-		if ((maxInclusive & -maxInclusive) == maxInclusive)
+		if ((maxExclusive & -maxExclusive) == maxExclusive)
 		{
 			// Fast path for power of two
 			Int32 x = NextInt() & Int32.MaxValue;
 
-			Int64 cast = ((Int64)maxInclusive) * x >> 31;
-
-			return (Int32)cast;
+			return (Int32)(((Int64)maxExclusive) * x >> 31);
 		}
 
 		Int32 bits;
@@ -88,33 +86,33 @@ internal class Transport : Random
 		do
 		{
 			bits = NextInt() & Int32.MaxValue;
-			v = bits % maxInclusive;
+			v = bits % maxExclusive;
 		}
-		while ((bits - v + (maxInclusive - 1)) < 0);
+		while ((bits - v + (maxExclusive - 1)) < 0);
 
 		return v;
 	}
 
-	public override Int32 Next(Int32 minInclusive, Int32 maxInclusive)
+	public override Int32 Next(Int32 minInclusive, Int32 maxExclusive)
 	{
 		{
-			if (maxInclusive <= minInclusive)
+			if (maxExclusive <= minInclusive)
 			{
-				if (maxInclusive != minInclusive)
-					throw new ArgumentException("maxInclusive cannot be less than minInclusive");
+				if (maxExclusive != minInclusive)
+					throw new ArgumentException("maxExclusive cannot be less than minInclusive");
 
 				return minInclusive;
 			}
 
 			Int32 random;
-			Int32 difference = maxInclusive - minInclusive;
+			Int32 difference = maxExclusive - minInclusive;
 			if (difference > 0)
 				return minInclusive + Next(difference);
 
 			do
 			{
 				random = NextInt();
-			} while (random < minInclusive || random >= maxInclusive);
+			} while (random < minInclusive || random >= maxExclusive);
 
 			return random;
 		}
