@@ -27,15 +27,15 @@ internal abstract class ByteValue
 
     protected override Int32 NodeHashCode()
     {
-        byte[] hb = GetData();
-        Int32 hc = 0;
+        byte[] bytes = GetData();
+        Int32 hash = 0;
 
-        for (int i = 0; i != hb.Length; i++)
+        for (int i = 0; i != bytes.Length; i++)
         {
-            hc ^= (hb[i] & 0xFF) << (i % 4);
+            hash ^= (bytes[i] & 0xFF) << (i % 4);
         }
 
-        return hc;
+        return hash;
     }
 
 	public virtual byte[] GetData()
@@ -45,7 +45,7 @@ internal abstract class ByteValue
 
 	public override string ToString()
 	{
-		byte[] derEnc = HexEncoder.Encode(Data);
-		return "#" + Encoding.ASCII.GetString(derEnc, 0, derEnc.Length);
+		byte[] hex = HexEncoder.Encode(Data);
+		return "#" + Encoding.ASCII.GetString(hex, 0, hex.Length);
 	}
 }
