@@ -7,8 +7,7 @@ internal sealed partial class ByteGenerator
     public byte[] GenerateBytes(int numBytes, bool fast)
     {
         // A fresh state per call, so the counter and stop flag are never shared between calls.
-        ByteGenerator.GeneratorState state = new ByteGenerator.GeneratorState();
-        return state.aja(numBytes, fast);
+        return new GeneratorState().aja(numBytes, fast);
     }
 
     private sealed partial class GeneratorState
