@@ -42,8 +42,8 @@ internal class AsnWriter
 
 	protected void WriteNull()
 	{
-		WriteByte((byte)0x05);
-		WriteByte((byte)0x00);
+		WriteByte(0x05);
+		WriteByte(0x00);
 	}
 
 	public virtual void WriteObject(
