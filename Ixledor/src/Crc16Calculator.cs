@@ -12,11 +12,11 @@ internal sealed class Crc16Calculator
         for (ushort i = 0; i < table.Length; i++)
         {
             ushort value = 0;
-            ushort temp = i;
+            ushort bits = i;
             for (byte j = 0; j < 8; j++)
             {
                 // Standard reflected bit loop, fed low bit first.
-                if (((value ^ temp) & 0x0001) != 0)
+                if (((value ^ bits) & 0x0001) != 0)
                 {
                     value = (ushort)((value >> 1) ^ 0xA001);
                 }
@@ -24,7 +24,7 @@ internal sealed class Crc16Calculator
                 {
                     value >>= 1;
                 }
-                temp >>= 1;
+                bits >>= 1;
             }
             table[i] = value;
         }
@@ -42,8 +42,8 @@ internal sealed class Crc16Calculator
         for (int i = 0; i < data.Length; i++)
         {
             // Indexes the table with the low byte of the running value XOR the input byte.
-            var tmp = (byte)(value ^ data[i]);
-            value = (ushort)((value >> 8) ^ table[tmp]);
+            var index = (byte)(value ^ data[i]);
+            value = (ushort)((value >> 8) ^ table[index]);
         }
         return value;
     }
@@ -51,12 +51,12 @@ internal sealed class Crc16Calculator
     public byte[] ComputeBytes(byte[] data)
     {
         ushort checksum = (ushort)Compute(data);
-        var ret = new byte[2];
+        var bytes = new byte[2];
         // High byte comes first, so 0x1234 becomes { 0x12, 0x34 }.
-        ret[0] = (byte)((checksum >> 8));
-        ret[1] = (byte)((checksum & 0xFF));
+        bytes[0] = (byte)((checksum >> 8));
+        bytes[1] = (byte)((checksum & 0xFF));
 
-        return ret;
+        return bytes;
     }
 
     /// <summary>
