@@ -587,7 +587,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411631182);
-            error.errorCode = 3473956865u;
+            error.errorCode = (uint)Ixledor.ErrorNumbers.UI_STORE_LAUNCH;
             ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411631202), log, ex);
         }
     }
@@ -625,7 +625,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411607110);
-            error.errorCode = 3473944579u;
+            error.errorCode = (uint)Ixledor.ErrorNumbers.UI_CLONE_LAUNCH;
             ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607141), log, ex);
         }
     }
@@ -640,7 +640,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411607071);
-            error.errorCode = 3473977345u;
+            error.errorCode = (uint)Ixledor.ErrorNumbers.UI_UPDATE_CHECK;
             ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607073), log, ex);
         }
     }
@@ -688,7 +688,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411608036);
-            error.errorCode = 3473973250u;
+            error.errorCode = (uint)Ixledor.ErrorNumbers.UI_HELP_REMOTEASSISTANCE;
             ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607951), log, ex);
         }
     }
@@ -706,7 +706,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411607975);
-            error.errorCode = 3473973252u;
+            error.errorCode = (uint)Ixledor.ErrorNumbers.UI_HELP_CONFIGURATION;
             ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607951), log, ex);
         }
     }
@@ -723,7 +723,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411607881);
-            error.errorCode = 3473973251u;
+            error.errorCode = (uint)Ixledor.ErrorNumbers.UI_HELP_NETWORKADAPTERS;
             ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607951), log, ex);
         }
     }
@@ -802,7 +802,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411622768) + state.Url;
-            error.errorCode = 3473973249u;
+            error.errorCode = (uint)Ixledor.ErrorNumbers.UI_HELP_LAUNCH;
             ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411610141), log, ex);
         }
     }
@@ -826,7 +826,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411607110);
-            error.errorCode = 3473944579u;
+            error.errorCode = (uint)Ixledor.ErrorNumbers.UI_CLONE_LAUNCH;
             ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607141), log, ex);
         }
     }
@@ -841,7 +841,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411608036);
-            error.errorCode = 3473973250u;
+            error.errorCode = (uint)Ixledor.ErrorNumbers.UI_HELP_REMOTEASSISTANCE;
             ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607951), log, ex);
         }
     }
@@ -856,7 +856,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411607975);
-            error.errorCode = 3473973252u;
+            error.errorCode = (uint)Ixledor.ErrorNumbers.UI_HELP_CONFIGURATION;
             ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607951), log, ex);
         }
     }
@@ -871,7 +871,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         {
             Ixledor.Errors error = new Ixledor.Errors();
             error.errorText = StringTable.GetString(411607881);
-            error.errorCode = 3473973251u;
+            error.errorCode = (uint)Ixledor.ErrorNumbers.UI_HELP_NETWORKADAPTERS;
             ErrorDialogs.ShowErrorDialog(error, StringTable.GetString(411607951), log, ex);
         }
     }
