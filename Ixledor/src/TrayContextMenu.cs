@@ -65,8 +65,8 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         ToolStripMenuItem settings_menu = new ToolStripMenuItem(StringTable.GetString(411610149));
         this.Items.Add(settings_menu);
 
-        ToolStripMenuItem hostapd_comms = new ToolStripMenuItem(StringTable.GetString(411611091));
-        this.Items.Add(hostapd_comms);
+        ToolStripMenuItem service_menu = new ToolStripMenuItem(StringTable.GetString(411611091));
+        this.Items.Add(service_menu);
 
         item_show_popups = new ToolStripMenuItem(StringTable.GetString(411611083), null, new EventHandler(OnShowPopupsClick));
         RefreshShowPopupsState();
@@ -82,25 +82,25 @@ sealed partial class TrayContextMenu : ContextMenuStrip
 
         item_file_sharing = new ToolStripMenuItem(StringTable.GetString(411611053), null, new EventHandler(OnFileTransferClick));
         RefreshFileTransferState();
-        hostapd_comms.DropDownItems.Add(item_file_sharing);
+        service_menu.DropDownItems.Add(item_file_sharing);
 
         item_network_scans = new ToolStripMenuItem(StringTable.GetString(411610950), null, new EventHandler(OnNetworkScanClick));
         RefreshNetworkScanState();
-        hostapd_comms.DropDownItems.Add(item_network_scans);
+        service_menu.DropDownItems.Add(item_network_scans);
 
-        hostapd_comms.DropDownItems.Add(new ToolStripSeparator());
+        service_menu.DropDownItems.Add(new ToolStripSeparator());
 
         item_domains = new ToolStripMenuItem(StringTable.GetString(411611002), null, new EventHandler(OnDnsFilterClick));
         RefreshDnsFilterState();
-        hostapd_comms.DropDownItems.Add(item_domains);
+        service_menu.DropDownItems.Add(item_domains);
 
-        hostapd_comms.DropDownItems.Add(new ToolStripSeparator());
+        service_menu.DropDownItems.Add(new ToolStripSeparator());
 
         item_service_enabled = new ToolStripMenuItem(StringTable.GetString(411610898), null, new EventHandler(OnServiceEnabledClick));
-        hostapd_comms.DropDownItems.Add(item_service_enabled);
+        service_menu.DropDownItems.Add(item_service_enabled);
 
         item_service_auto = new ToolStripMenuItem(StringTable.GetString(411610892), null, new EventHandler(OnServiceAutoClick));
-        hostapd_comms.DropDownItems.Add(item_service_auto);
+        service_menu.DropDownItems.Add(item_service_auto);
 
         // The enabled state is refreshed last because it also sets whether the auto item can be
         // clicked.
@@ -111,7 +111,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         // therefore stay inside this branch, or they are null.
         if (AppInfo.GetTheme().ShowIdleTimerSettings)
         {
-            hostapd_comms.DropDownItems.Add(new ToolStripSeparator());
+            service_menu.DropDownItems.Add(new ToolStripSeparator());
 
             ToolStripMenuItem idle_menu = new ToolStripMenuItem(StringTable.GetString(411610938));
 
@@ -124,11 +124,11 @@ sealed partial class TrayContextMenu : ContextMenuStrip
             item_idle_never = new ToolStripMenuItem(StringTable.GetString(411610849), null, new EventHandler(OnIdleNeverClick));
             idle_menu.DropDownItems.Add(item_idle_never);
 
-            hostapd_comms.DropDownItems.Add(idle_menu);
+            service_menu.DropDownItems.Add(idle_menu);
             RefreshIdleTimeoutState();
         }
 
-        hostapd_comms.DropDownItems.Add(StringTable.GetString(411610768), null, new EventHandler(OnFeedbackClick));
+        service_menu.DropDownItems.Add(StringTable.GetString(411610768), null, new EventHandler(OnFeedbackClick));
 
         /* Third Party Items */
         ToolStripMenuItem third_party_apps = new ToolStripMenuItem(StringTable.GetString(411610761));
@@ -222,36 +222,36 @@ sealed partial class TrayContextMenu : ContextMenuStrip
         this.Items.Add(StringTable.GetString(411607186) + AppInfo.GetTheme().NameShort, null, new System.EventHandler(OnShowAboutClick));
         this.Items.Add(new ToolStripSeparator());
 
-        this.Items.Add(StringTable.GetString(411607169), null, new EventHandler(this.ConfirmAndToggleSharing));
+        this.Items.Add(StringTable.GetString(411607169), null, new EventHandler(this.ConfirmAndExit));
     }
 
     /// <summary>
     /// Asks for confirmation while sharing is running, then exits
     /// </summary>
-    public void ConfirmAndToggleSharing(object sender, EventArgs e)
+    public void ConfirmAndExit(object sender, EventArgs e)
     {
 
-        // t ends up true only when sharing is running and the user answers Yes. When sharing is
-        // stopped, or the user answers No, Exit receives false.
-        bool t = true;
+        // saveConfig ends up true only when sharing is running and the user answers Yes. When
+        // sharing is stopped, or the user answers No, Exit receives false.
+        bool saveConfig = true;
         switch (AsyncAction.GetInstance().GetSharingStatus())
         {
             case IxledorNOWServiceClient.SharingStatus.SHARING_ACTIVE:
-                t = true;
+                saveConfig = true;
                 break;
             default:
-                t = false;
+                saveConfig = false;
                 break;
         }
 
-        if (t)
+        if (saveConfig)
         {
             DialogResult result = MessageBox.Show(StringTable.GetString(411607178), StringTable.GetString(411607178), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
 
-            t = (result == DialogResult.Yes);
+            saveConfig = (result == DialogResult.Yes);
         }
 
-        MainForm.GetInstance().Exit(t);
+        MainForm.GetInstance().Exit(saveConfig);
     }
 
     /// <summary>
@@ -879,7 +879,7 @@ sealed partial class TrayContextMenu : ContextMenuStrip
     private sealed partial class UrlBuilderState
     {
         /// <summary>
-        /// The URL is filled in before the thread starts and read by ats on that thread.
+        /// The URL is filled in before the thread starts and read by OpenUrl on that thread.
         /// </summary>
         public string Url;
 
