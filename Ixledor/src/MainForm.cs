@@ -652,11 +652,11 @@ internal sealed partial class MainForm : Form
 
         // The current image is kept, so the rebuilt icon keeps its status look; the resource icon
         // is used only when none is set.
-        System.Drawing.Icon sdi = trayIcon.Icon;
+        System.Drawing.Icon icon = trayIcon.Icon;
 
-        if (sdi == null)
+        if (icon == null)
         {
-            sdi = ((System.Drawing.Icon)(resources.GetObject(StringTable.GetString(411570899))));
+            icon = ((System.Drawing.Icon)(resources.GetObject(StringTable.GetString(411570899))));
         }
 
         trayIcon.Visible = false;
@@ -668,7 +668,7 @@ internal sealed partial class MainForm : Form
 
         trayIcon.ContextMenuStrip = this.trayMenu;
 
-        trayIcon.Icon = sdi;
+        trayIcon.Icon = icon;
         // Click and balloon handlers were attached to the disposed instance, so they must be
         // attached again here.
         AttachClickHandler();
@@ -713,8 +713,8 @@ internal sealed partial class MainForm : Form
             // do not block on the UI.
             if (this.InvokeRequired)
             {
-                StatusChangedCallback aATIDel = new StatusChangedCallback(UpdateStatus);
-                this.BeginInvoke(aATIDel, new object[] { ss, hp, unprotected, clientCount, unAckWarningCount });
+                StatusChangedCallback callback = new StatusChangedCallback(UpdateStatus);
+                this.BeginInvoke(callback, new object[] { ss, hp, unprotected, clientCount, unAckWarningCount });
             }
             else
             {
@@ -926,11 +926,11 @@ internal sealed partial class MainForm : Form
         if (showWelcomeTip && !dashboard.Visible)
         {
 
-            string bt = trayIcon.BalloonTipTitle;
+            string balloonTitle = trayIcon.BalloonTipTitle;
 
             // The welcome balloon is shown only if no other balloon title has been set on the icon
             // yet.
-            if (bt == null || bt.Equals(string.Empty))
+            if (balloonTitle == null || balloonTitle.Equals(string.Empty))
             {
                 this.ShowBalloon(1000, AppInfo.GetTheme().NameShort + StringTable.GetString(411691975), StringTable.GetString(411692003), ToolTipIcon.Info);
                 showWelcomeTip = false;
@@ -958,16 +958,16 @@ internal sealed partial class MainForm : Form
 
         int strLength = 127;
 
-        string empty = AppInfo.GetTheme().NameShort + StringTable.GetString(411691949);
+        string header = AppInfo.GetTheme().NameShort + StringTable.GetString(411691949);
         string name = StringTable.GetString(411621056);
-        string ip = StringTable.GetString(411691869);
+        string source = StringTable.GetString(411691869);
 
         string clients = string.Empty;
         string upTimeTxt = StringTable.GetString(411691853);
 
         // Budget starts at 127, the tooltip length this method aims to fit, minus the fixed label
         // texts; each label that ends a line counts one extra character for its newline.
-        strLength = strLength - empty.Length - (name.Length + 1) - (ip.Length + 1) - (clients.Length) - upTimeTxt.Length;
+        strLength = strLength - header.Length - (name.Length + 1) - (source.Length + 1) - (clients.Length) - upTimeTxt.Length;
         string upTime;
         TimeSpan ts = new TimeSpan(dashboard.GetHotspotInfo().upTime);
 
@@ -1077,47 +1077,47 @@ internal sealed partial class MainForm : Form
             {
                 sourceDescription = dashboard.GetHotspotInfo().upstreamInterface.Name;
             }
-            ip = ip + sourceDescription + '\n';
+            source = source + sourceDescription + '\n';
         }
 
         if (usemulti)
         {
             // With usemulti the client count and uptime are added; without it, balloons get only
             // the header, the source and the name line.
-            return empty + ip + name + clients + upTimeTxt;
+            return header + source + name + clients + upTimeTxt;
         }
-        return empty + ip + name;
+        return header + source + name;
     }
 
 
-    private void forceTooltip(NotifyIcon ni, string tt)
+    private void forceTooltip(NotifyIcon icon, string tooltip)
     {
         // We must force tool tips greater than 64 characters which isn't properly
         // handled by the NotifyIcon class by using reflection to set the protected
         // value
-        if (tt.Length >= 128)
+        if (tooltip.Length >= 128)
         {
-            tt = tt.Substring(0, 124) + StringTable.GetString(411625442);
+            tooltip = tooltip.Substring(0, 124) + StringTable.GetString(411625442);
         }
 
-        Type ni_type = typeof(NotifyIcon);
+        Type iconType = typeof(NotifyIcon);
 
         BindingFlags nonPublicInstance = BindingFlags.Instance | BindingFlags.NonPublic;
         // These reflection lookups depend on private member names of the framework's NotifyIcon.
         // If a name is not found, GetField returns null and the next call throws.
-        FieldInfo toolTipText = ni_type.GetField(StringTable.GetString(411615320), nonPublicInstance);
+        FieldInfo toolTipText = iconType.GetField(StringTable.GetString(411615320), nonPublicInstance);
 
         // SET the value
-        toolTipText.SetValue(ni, tt);
+        toolTipText.SetValue(icon, tooltip);
 
         // repopulate the tooltip text on the targeted instance.
-        FieldInfo added = ni_type.GetField(StringTable.GetString(411691659), nonPublicInstance);
+        FieldInfo added = iconType.GetField(StringTable.GetString(411691659), nonPublicInstance);
         // Read the value.
-        bool tipAdded = (bool)added.GetValue(ni);
+        bool tipAdded = (bool)added.GetValue(icon);
         // Call a nonpublic instance method signature
         if (tipAdded)
         {
-            ni_type.GetMethod(StringTable.GetString(411691711), nonPublicInstance).Invoke(ni, new object[] { true });
+            iconType.GetMethod(StringTable.GetString(411691711), nonPublicInstance).Invoke(icon, new object[] { true });
         }
     }
 
@@ -1170,13 +1170,13 @@ internal sealed partial class MainForm : Form
         catch (Exception) { }
     }
 
-    public void SetMenuDropDownDirection(ToolStripDropDownDirection xDropDirection)
+    public void SetMenuDropDownDirection(ToolStripDropDownDirection direction)
     {
-        foreach (ToolStripItem cmi in trayMenu.Items)
+        foreach (ToolStripItem item in trayMenu.Items)
         {
-            if (cmi is ToolStripMenuItem)
+            if (item is ToolStripMenuItem)
             {
-                ((ToolStripMenuItem)cmi).DropDownDirection = xDropDirection;
+                ((ToolStripMenuItem)item).DropDownDirection = direction;
             }
         }
     }
