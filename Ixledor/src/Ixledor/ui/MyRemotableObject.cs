@@ -12,36 +12,36 @@ namespace Ixledor.ui {
         private static readonly ILog _log = LogManager.GetLogger(typeof (MyRemotableObject));
         public void Show(string[] args) {
             _log.Debug("Got inside Show");
-            AsyncAction _frmMainInstance = MainForm.dashboard;
-            MainForm _adapterListForm = MainForm.GetInstance();
+            AsyncAction _dashboard = MainForm.dashboard;
+            MainForm _mainForm = MainForm.GetInstance();
             // No arguments shows the dashboard; "access", "device" and "dialog" pick other views,
             // and any other first argument does nothing.
             if (args.Length == 0) {
-                if (_frmMainInstance != null) {
-                    _frmMainInstance.BeginInvoke(new ShowCallback(_frmMainInstance.showFromCcv));
+                if (_dashboard != null) {
+                    _dashboard.BeginInvoke(new ShowCallback(_dashboard.showFromCcv));
                 }
             }
             else if (args[0].Equals("access")) {
-                if (_adapterListForm != null) {
-                    _adapterListForm.BeginInvoke(new ShowCallback(_adapterListForm.ShowFromCCV));
+                if (_mainForm != null) {
+                    _mainForm.BeginInvoke(new ShowCallback(_mainForm.ShowFromCCV));
                 }
             }
             else if (args[0].Equals("device")) {
-                if (_adapterListForm != null) {
-                    _adapterListForm.BeginInvoke(new ShowCallback(_adapterListForm.ShowDevicesFromCCV));
+                if (_mainForm != null) {
+                    _mainForm.BeginInvoke(new ShowCallback(_mainForm.ShowDevicesFromCCV));
                 }
             }
             else if (args[0].Equals("dialog")) {
                 // A lone "dialog" shows the this-computer dialog; any extra argument switches to
                 // the max-users dialog.
                 if (args.Length <= 1) {
-                    if (_frmMainInstance != null) {
-                        _frmMainInstance.BeginInvoke(new ShowCallback(_frmMainInstance.ShowInvalidThisComputerDialogFromCCV));
+                    if (_dashboard != null) {
+                        _dashboard.BeginInvoke(new ShowCallback(_dashboard.ShowInvalidThisComputerDialogFromCCV));
                     }
                 }
                 else {
-                    if (_frmMainInstance != null) {
-                        _frmMainInstance.BeginInvoke(new ShowCallback(_frmMainInstance.ShowMaxUsersDialogFromCCV));
+                    if (_dashboard != null) {
+                        _dashboard.BeginInvoke(new ShowCallback(_dashboard.ShowMaxUsersDialogFromCCV));
                     }
                 }
             }
