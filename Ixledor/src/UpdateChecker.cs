@@ -43,11 +43,11 @@ internal sealed partial class UpdateChecker
             {
                 if (manual)
                 {
-                    Ixledor.Errors e = new Ixledor.Errors();
-                    e.errorText = "Failed to press download version check information. Check for internet connection.";
-                    e.errorCode = 0xCF10B001;
+                    Ixledor.Errors error = new Ixledor.Errors();
+                    error.errorText = "Failed to press download version check information. Check for internet connection.";
+                    error.errorCode = (uint)Ixledor.ErrorNumbers.UI_UPDATE_CHECK;
 
-                    ErrorDialogs.ShowErrorDialog(e, "", log);
+                    ErrorDialogs.ShowErrorDialog(error, "", log);
                 }
                 return;
             }
@@ -97,10 +97,10 @@ internal sealed partial class UpdateChecker
         {
             if (manual)
             {
-                Ixledor.Errors e = new Ixledor.Errors();
-                e.errorText = StringTable.GetString(411692726);
-                e.errorCode = 0xCF10B001;
-                ErrorDialogs.ShowErrorDialog(e, "", log, ex);
+                Ixledor.Errors error = new Ixledor.Errors();
+                error.errorText = StringTable.GetString(411692726);
+                error.errorCode = (uint)Ixledor.ErrorNumbers.UI_UPDATE_CHECK;
+                ErrorDialogs.ShowErrorDialog(error, "", log, ex);
             }
             else
                 log.Error("Unknown error when doing initial version check.", ex);
@@ -114,13 +114,13 @@ internal sealed partial class UpdateChecker
             {
                 using (System.IO.StreamReader streamReader = new System.IO.StreamReader(responseStream))
                 {
-                    string resultString = streamReader.ReadToEnd();
+                    string extensionsText = streamReader.ReadToEnd();
 
                     string cachedAllextens = Ixledor.Library.Directories.Cache + "cached_allextens.txt";
                     if (!System.IO.Directory.Exists(Ixledor.Library.Directories.Cache))
                         System.IO.Directory.CreateDirectory(Ixledor.Library.Directories.Cache);
 
-                    System.IO.File.WriteAllText(cachedAllextens, resultString);
+                    System.IO.File.WriteAllText(cachedAllextens, extensionsText);
 
                     System.Security.AccessControl.FileSecurity fileSecurity = System.IO.File.GetAccessControl(cachedAllextens);
 
