@@ -29,14 +29,13 @@ internal sealed class UpdateCheckTimestamp
 
     public static void LoadLastCheck()
     {
-        string aString = Ixledor.Library.Directories.Cache + "lastCheck.txt";
-        if (System.IO.File.Exists(aString))
+        string lastCheckFile = Ixledor.Library.Directories.Cache + "lastCheck.txt";
+        if (System.IO.File.Exists(lastCheckFile))
         {
-            string str = System.IO.File.ReadAllText(aString);
+            string storedTime = System.IO.File.ReadAllText(lastCheckFile);
             try
             {
-                DateTime time = DateTime.Parse(str);
-                UpdateCheckTimestamp.lastCheck = time;
+                UpdateCheckTimestamp.lastCheck = DateTime.Parse(storedTime);
                 return;
             }
             catch (Exception)
@@ -51,20 +50,20 @@ internal sealed class UpdateCheckTimestamp
     {
         try
         {
-            string aString = Ixledor.Library.Directories.Cache + "lastCheck.txt";
+            string lastCheckFile = Ixledor.Library.Directories.Cache + "lastCheck.txt";
             System.DateTime time = System.DateTime.Now;
 
             if (!System.IO.Directory.Exists(Ixledor.Library.Directories.Cache))
                 System.IO.Directory.CreateDirectory(Ixledor.Library.Directories.Cache);
 
-            System.IO.File.WriteAllText(aString, time.ToString());
+            System.IO.File.WriteAllText(lastCheckFile, time.ToString());
             UpdateCheckTimestamp.lastCheck = time;
 
-            System.Security.AccessControl.FileSecurity fileSecurity = System.IO.File.GetAccessControl(aString);
+            System.Security.AccessControl.FileSecurity fileSecurity = System.IO.File.GetAccessControl(lastCheckFile);
 
             fileSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null), System.Security.AccessControl.FileSystemRights.Read, System.Security.AccessControl.AccessControlType.Allow));
 
-            System.IO.File.SetAccessControl(aString, fileSecurity);
+            System.IO.File.SetAccessControl(lastCheckFile, fileSecurity);
         }
         catch (System.Exception ex)
         {
