@@ -136,7 +136,7 @@ internal sealed class HtmlMessageForm : Form
         {
             Errors error = new Errors();
             error.errorText = "This feature is only available to Enterprise admins. And there was a problem using this feature. Please contact support for more information on activating this license in purchase mode.";
-            error.errorCode = 3473956865u;
+            error.errorCode = (uint)ErrorNumbers.UI_STORE_LAUNCH;
             ErrorDialogs.ShowErrorDialog(error, "Please Enter License", HtmlMessageForm.Log, exception);
         }
     }
