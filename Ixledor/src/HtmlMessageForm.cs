@@ -71,14 +71,14 @@ internal sealed class HtmlMessageForm : Form
     /// </summary>
     public void WriteHtml(string html)
     {
-        int height = browser.Height;
+        int browserHeight = browser.Height;
         HtmlDocument document = browser.Document;
         // browser.Document is used without a null check, so a document must already be loaded.
         document.OpenNew(true);
         // The fragment is inserted as-is, so markup in it is rendered.
         document.Write("<html><body>" + html + "</body></html>");
-        int scrollRectangle = browser.Document.Body.ScrollRectangle.Height;
-        base.Height = base.Height + (scrollRectangle - height);
+        int contentHeight = browser.Document.Body.ScrollRectangle.Height;
+        base.Height = base.Height + (contentHeight - browserHeight);
     }
 
     private void OnCloseClicked(object sender, EventArgs e)
@@ -149,8 +149,7 @@ internal sealed class HtmlMessageForm : Form
 
     private void OnBrowserNavigating(object sender, WebBrowserNavigatingEventArgs e)
     {
-        Uri url = e.Url;
-        HtmlMessageForm.Log.Debug("Navigating to " + url);
+        HtmlMessageForm.Log.Debug("Navigating to " + e.Url);
         // Every navigation is cancelled and only logged, so links in the HTML do nothing.
         e.Cancel = true;
     }
