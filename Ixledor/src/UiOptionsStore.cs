@@ -66,10 +66,10 @@ sealed class UiOptionsStore
             {
                 // The per-user file comes first. Its name includes the Windows user name, so each
                 // account keeps separate options.
-                IxledorUIOptions settings = readUIOptions(Ixledor.Library.Directories.Settings + StringTable.GetString(411629626) + Environment.UserName + StringTable.GetString(411607776));
-                if (settings != null)
+                IxledorUIOptions userOptions = readUIOptions(Ixledor.Library.Directories.Settings + StringTable.GetString(411629626) + Environment.UserName + StringTable.GetString(411607776));
+                if (userOptions != null)
                 {
-                    return settings;
+                    return userOptions;
                 }
             }
             catch (Exception)
@@ -82,10 +82,10 @@ sealed class UiOptionsStore
                 // The legacy path is read only when the per-user file gives nothing. Saves always
                 // write the per-user file, so the first save after a legacy read moves the options
                 // there.
-                IxledorUIOptions ret = readUIOptions(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + StringTable.GetString(411607702));
-                if (ret != null)
+                IxledorUIOptions legacyOptions = readUIOptions(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + StringTable.GetString(411607702));
+                if (legacyOptions != null)
                 {
-                    return ret;
+                    return legacyOptions;
                 }
             }
             catch (Exception)
@@ -95,29 +95,29 @@ sealed class UiOptionsStore
         return null;
     }
 
-    private static IxledorUIOptions readUIOptions(string f)
+    private static IxledorUIOptions readUIOptions(string path)
     {
         lock (locker)
         {
-            if (File.Exists(f))
+            if (File.Exists(path))
             {
                 try
                 {
-                    XmlSerializer xs = new XmlSerializer(typeof(IxledorUIOptions));
+                    XmlSerializer serializer = new XmlSerializer(typeof(IxledorUIOptions));
 
-                    using (TextReader tr = new StreamReader(f))
+                    using (TextReader reader = new StreamReader(path))
                     {
                         log.Debug(StringTable.GetString(411628450));
-                        IxledorUIOptions c = (IxledorUIOptions)xs.Deserialize(tr);
+                        IxledorUIOptions loaded = (IxledorUIOptions)serializer.Deserialize(reader);
 
                         // Null from the deserializer is treated like a missing file, so the caller
                         // falls back to the next location or to defaults.
-                        if (c == null)
+                        if (loaded == null)
                         {
                             log.Debug(StringTable.GetString(411607729));
                             return null;
                         }
-                        return c;
+                        return loaded;
                     }
                 }
                 catch (Exception e)
@@ -132,13 +132,13 @@ sealed class UiOptionsStore
     /// <summary>
     /// Serializes the IxledorUIOptions instance and writes it to file
     /// </summary>
-    public static void SaveOptionsToFile(IxledorUIOptions o)
+    public static void SaveOptionsToFile(IxledorUIOptions uiOptions)
     {
         lock (locker)
         {
             try
             {
-                XmlSerializer xs = new XmlSerializer(typeof(IxledorUIOptions));
+                XmlSerializer serializer = new XmlSerializer(typeof(IxledorUIOptions));
 
                 // The settings directory may not exist on first save, and the writer would fail
                 // without it.
@@ -147,9 +147,9 @@ sealed class UiOptionsStore
 
                 // The whole file is rewritten on each save. Errors are only logged, and the
                 // options in memory stay as they are.
-                TextWriter tw = new StreamWriter(Ixledor.Library.Directories.Settings + StringTable.GetString(411629626) + Environment.UserName + StringTable.GetString(411607776));
-                xs.Serialize(tw, o);
-                tw.Close();
+                TextWriter writer = new StreamWriter(Ixledor.Library.Directories.Settings + StringTable.GetString(411629626) + Environment.UserName + StringTable.GetString(411607776));
+                serializer.Serialize(writer, uiOptions);
+                writer.Close();
             }
             catch (Exception e)
             {
