@@ -15,7 +15,7 @@ public sealed class AutoSizeLabel : Label
         this.AutoSize = false;
     }
 
-    private void inval()
+    private void fitHeightToText()
     {
         if (isResizing)
         {
@@ -42,18 +42,18 @@ public sealed class AutoSizeLabel : Label
     protected override void OnTextChanged(System.EventArgs e)
     {
         base.OnTextChanged(e);
-        inval();
+        fitHeightToText();
     }
 
     protected override void OnFontChanged(System.EventArgs e)
     {
         base.OnFontChanged(e);
-        inval();
+        fitHeightToText();
     }
 
     protected override void OnSizeChanged(System.EventArgs e)
     {
         base.OnSizeChanged(e);
-        inval();
+        fitHeightToText();
     }
 }
