@@ -48,16 +48,16 @@ private static extern int UrlMkGetSessionOption(
 
 
     public BrowserControl()
-      : this((string)null)
+      : this(null)
     {
       try      {
-        StringBuilder sVersion = new StringBuilder(255);
-        int iMense = 0;
+        StringBuilder sUserAgent = new StringBuilder(255);
+        int iLength = 0;
 
         // Reads the session option's current string so it can be kept at the end of the new one.
-        UrlMkGetSessionOption(0x10000001, sVersion, sVersion.Capacity, ref iMense, 0);
+        UrlMkGetSessionOption(0x10000001, sUserAgent, sUserAgent.Capacity, ref iLength, 0);
 
-        String userString = @"Connectifier v" + Props.FullVersionStr + @" (.NET; Embedded Browser) " + sVersion.ToString();
+        String userString = @"Connectifier v" + Props.FullVersionStr + @" (.NET; Embedded Browser) " + sUserAgent.ToString();
         // The new value replaces the old one for the whole process, so every browser in it sends
         // the new string.
         UrlMkSetSessionOption(0x10000001, userString, userString.Length, 0);
@@ -86,18 +86,18 @@ private static extern int UrlMkGetSessionOption(
 
         cancel = true;
 
-        BrowserWindow m = new BrowserWindow();
+        BrowserWindow window = new BrowserWindow();
 
         // Subscribers get the window before it is shown, so they can set it up first.
         if (_openingNewWindow != null)
         {
-          _openingNewWindow(m, url);
+          _openingNewWindow(window, url);
         }
 
-        if (m != null)
+        if (window != null)
         {
-          m.Show();
-          m.goTo(url);
+          window.Show();
+          window.goTo(url);
         }
       }
       catch (System.Exception ex)
