@@ -10,7 +10,7 @@ namespace Ixledor.UiElements.web
     {
         private IContainer components;
         private TableLayoutPanel tableLayoutPanel1;
-        private BrowserControl tbsurf;
+        private BrowserControl browser;
         private ProgressBar progressBar;
         private PictureButton backClick;
         private ToolTip toolTip;
@@ -20,12 +20,12 @@ namespace Ixledor.UiElements.web
         {
             InitializeComponent();
             toolTip.SetToolTip(backClick, Helpers.StringResources.BackToTabs);
-            // Handlers are attached after InitializeComponent because tbsurf and toolTip are
+            // Handlers are attached after InitializeComponent because browser and toolTip are
             // created there.
-            tbsurf.Navigating += new WebBrowserNavigatingEventHandler(browserControl1_Navigating);
-            tbsurf.Navigated += new WebBrowserNavigatedEventHandler(browserControl1_Navigated);
-            tbsurf.DocumentTitleChanged += new EventHandler(browserControl1_DocumentTitleChanged);
-            tbsurf.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(browserControl1_DocumentCompleted);
+            browser.Navigating += new WebBrowserNavigatingEventHandler(browserControl1_Navigating);
+            browser.Navigated += new WebBrowserNavigatedEventHandler(browserControl1_Navigated);
+            browser.DocumentTitleChanged += new EventHandler(browserControl1_DocumentTitleChanged);
+            browser.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(browserControl1_DocumentCompleted);
         }
 
         public delegate void ShowPageHandler(BrowserWindow bw, string url);
@@ -90,20 +90,20 @@ namespace Ixledor.UiElements.web
         {
             // The back button is refreshed only here, so it reflects history as of the last
             // completed load.
-            backClick.Visible = tbsurf.CanGoBack;
+            backClick.Visible = browser.CanGoBack;
             // These two lines undo what the Navigating handler set; a navigation that never
             // completes leaves the panel hidden and the bar running.
             progressBar.Visible = false;
             ExtraPanel.Visible = true;
             if (loadedPageEvt != null)
             {
-                loadedPageEvt(this, e.Url.AbsoluteUri, tbsurf.Document);
+                loadedPageEvt(this, e.Url.AbsoluteUri, browser.Document);
             }
         }
 
         protected virtual void browserControl1_DocumentTitleChanged(object sender, System.EventArgs e)
         {
-            this.Text = tbsurf.Document.Title;
+            this.Text = browser.Document.Title;
         }
 
         protected virtual void browserControl1_Navigated(object sender, WebBrowserNavigatedEventArgs e)
@@ -129,12 +129,12 @@ namespace Ixledor.UiElements.web
         /// </summary>
         public void goTo(String bstrUrl)
         {
-            tbsurf.Navigate(bstrUrl);
+            browser.Navigate(bstrUrl);
         }
 
         public UiElements.web.BrowserControl getBrowserReference()
         {
-            return tbsurf;
+            return browser;
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace Ixledor.UiElements.web
 
         private void backClick_Click(object sender, EventArgs e)
         {
-            tbsurf.GoBack();
+            browser.GoBack();
         }
 
         protected override void Dispose(bool disposing)
@@ -171,7 +171,7 @@ namespace Ixledor.UiElements.web
             this.progressBar = new ProgressBar();
             this.toolTip = new ToolTip(this.components);
             this.ExtraPanel = new Panel();
-            this.tbsurf = new BrowserControl();
+            this.browser = new BrowserControl();
             this.backClick = new PictureButton();
             this.tableLayoutPanel1.SuspendLayout();
             ((ISupportInitialize)(this.backClick)).BeginInit();
@@ -183,7 +183,7 @@ namespace Ixledor.UiElements.web
             this.tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
             this.tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle());
             this.tableLayoutPanel1.Controls.Add(this.progressBar, 0, 1);
-            this.tableLayoutPanel1.Controls.Add(this.tbsurf, 0, 0);
+            this.tableLayoutPanel1.Controls.Add(this.browser, 0, 0);
             this.tableLayoutPanel1.Controls.Add(this.backClick, 1, 1);
             this.tableLayoutPanel1.Controls.Add(this.ExtraPanel, 0, 2);
             this.tableLayoutPanel1.Dock = DockStyle.Fill;
@@ -216,18 +216,18 @@ namespace Ixledor.UiElements.web
             this.ExtraPanel.Size = new Size(263, 1);
             this.ExtraPanel.TabIndex = 10;
             // 
-            // tbsurf
+            // browser
             // 
-            this.tbsurf.AllowWebBrowserDrop = false;
-            this.tableLayoutPanel1.SetColumnSpan(this.tbsurf, 2);
-            this.tbsurf.Dock = DockStyle.Fill;
-            this.tbsurf.IsWebBrowserContextMenuEnabled = false;
-            this.tbsurf.Location = new Point(3, 3);
-            this.tbsurf.MinimumSize = new Size(20, 20);
-            this.tbsurf.Name = "tbsurf";
-            this.tbsurf.ScriptErrorsSuppressed = true;
-            this.tbsurf.Size = new Size(286, 238);
-            this.tbsurf.TabIndex = 1;
+            this.browser.AllowWebBrowserDrop = false;
+            this.tableLayoutPanel1.SetColumnSpan(this.browser, 2);
+            this.browser.Dock = DockStyle.Fill;
+            this.browser.IsWebBrowserContextMenuEnabled = false;
+            this.browser.Location = new Point(3, 3);
+            this.browser.MinimumSize = new Size(20, 20);
+            this.browser.Name = "browser";
+            this.browser.ScriptErrorsSuppressed = true;
+            this.browser.Size = new Size(286, 238);
+            this.browser.TabIndex = 1;
             // 
             // backClick
             // 
