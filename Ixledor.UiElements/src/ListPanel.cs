@@ -68,11 +68,11 @@ namespace Ixledor.UiElements
                 {
 
                     Control neighbour = GetAnyControlAt(this, 0, insertAt);
-                    IComparable comp = neighbour as IComparable;
-                    IComparable comp1 = c as IComparable;
+                    IComparable neighbourComparable = neighbour as IComparable;
+                    IComparable comparable = c as IComparable;
                     // CompareTo(...) < 1 means c is less than or equal to the neighbour, so an
                     // equal item goes before the existing one.
-                    if(comp != null && comp1 != null && comp1.CompareTo(comp) < 1)
+                    if(neighbourComparable != null && comparable != null && comparable.CompareTo(neighbourComparable) < 1)
                         {
                             break;
                         }
@@ -109,18 +109,18 @@ namespace Ixledor.UiElements
         /// <summary>
         /// Linear scan; returns null when the cell is empty.
         /// </summary>
-        public static Control GetAnyControlAt(TableLayoutPanel pp, int col, int row) 
+        public static Control GetAnyControlAt(TableLayoutPanel panel, int col, int row) 
         {
             bool found = false;
             Control c = null ;
-            foreach (Control cc in pp.Controls) 
+            foreach (Control control in panel.Controls) 
             {
-                TableLayoutPanelCellPosition po = pp.GetCellPosition(cc);
-                if (po.Column == col) 
+                TableLayoutPanelCellPosition position = panel.GetCellPosition(control);
+                if (position.Column == col) 
                 {
-                    if (pp.GetCellPosition(cc).Row == row) 
+                    if (panel.GetCellPosition(control).Row == row) 
                     {
-                        c = cc;
+                        c = control;
                         found = true;
                         break;
                     }
@@ -175,9 +175,9 @@ namespace Ixledor.UiElements
                         for (int i = row - 1; i >= 0; i--)
                         {
                             Control neighbour = GetAnyControlAt(this, 0, i);
-                            IComparable comp = neighbour as IComparable;
-                            IComparable comp1 = c as IComparable;
-                            if (comp != null && comp1 != null && comp1.CompareTo(comp) < 0)
+                            IComparable neighbourComparable = neighbour as IComparable;
+                            IComparable comparable = c as IComparable;
+                            if (neighbourComparable != null && comparable != null && comparable.CompareTo(neighbourComparable) < 0)
                             {
                                 this.SetCellPosition(neighbour, new TableLayoutPanelCellPosition(0, i + 1));
                                 this.SetCellPosition(c, new TableLayoutPanelCellPosition(0, i));
@@ -191,10 +191,10 @@ namespace Ixledor.UiElements
                         for (int i = row + 1; i < RowCount; i++)
                         {
                             Control neighbour = GetAnyControlAt(this, 0, i);
-                            IComparable comp = neighbour as IComparable;
-                            IComparable comp1 = c as IComparable;
+                            IComparable neighbourComparable = neighbour as IComparable;
+                            IComparable comparable = c as IComparable;
 
-                            if (comp != null && comp1 != null && comp1.CompareTo(comp) > 0)
+                            if (neighbourComparable != null && comparable != null && comparable.CompareTo(neighbourComparable) > 0)
                             {
                                 this.SetCellPosition(neighbour, new TableLayoutPanelCellPosition(0, i - 1));
                                 this.SetCellPosition(c, new TableLayoutPanelCellPosition(0, i));
