@@ -82,10 +82,10 @@ namespace Ixledor.UiElements
                             }
                         }
 
-                        String val = this.Text.Substring(i);
+                        String kept = this.Text.Substring(i);
                         // Setting Text raises OnTextChanged again, which calls back into this
                         // method; the second pass finds the extension in place and stops.
-                        this.Text = extension + val;
+                        this.Text = extension + kept;
                     }
                 }
                 else
@@ -104,8 +104,8 @@ namespace Ixledor.UiElements
                             }
                         }
 
-                        String val = this.Text.Substring(0, this.Text.Length - i);
-                        this.Text = val + extension;
+                        String kept = this.Text.Substring(0, this.Text.Length - i);
+                        this.Text = kept + extension;
 
 
                     }
