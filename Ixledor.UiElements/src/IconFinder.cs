@@ -68,18 +68,18 @@ namespace Ixledor.UiElements
                 iconPath = regIconKey.OpenSubKey("DefaultIcon").GetValue(string.Empty).ToString().Replace("\"", string.Empty);
                 // DefaultIcon has the form "path,index" with any quotes removed. When only a path
                 // is given, index 0 is used.
-                string[] array = iconPath.Split(',');
+                string[] iconPathParts = iconPath.Split(',');
 
-                if (array == null || array.Length == 0)
+                if (iconPathParts == null || iconPathParts.Length == 0)
                     return null;
 
-                if (array.Length == 1)
+                if (iconPathParts.Length == 1)
                 {
-                    array = new String[] { array[0], "0" };
+                    iconPathParts = new String[] { iconPathParts[0], "0" };
                 }
 
-                int iconIndex = Convert.ToInt16(array[1]);
-                ExtractIconEx(array[0], iconIndex, largeIcon, smallIcon, 1);
+                int iconIndex = Convert.ToInt16(iconPathParts[1]);
+                ExtractIconEx(iconPathParts[0], iconIndex, largeIcon, smallIcon, 1);
                 // The icon is cloned because the native handles are destroyed in the finally
                 // block.
                 icon = (Icon)((size == SystemIconSize.Large ? Icon.FromHandle(largeIcon[0]) : Icon.FromHandle(smallIcon[0])).Clone());
