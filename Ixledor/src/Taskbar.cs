@@ -81,10 +81,10 @@ public static partial class Taskbar
         // get taskbar auto hide or always on top state
         abd = new AppBarData();
         abd.Size = Marshal.SizeOf(abd);
-        uint ret = SHAppBarMessage(ABM_GETSTATE, ref abd);
+        uint state = SHAppBarMessage(ABM_GETSTATE, ref abd);
         // The result holds flags, so auto-hide is reported whether or not always-on-top is also
         // set. Any other value leaves isAutoHide false.
-        switch (ret)
+        switch (state)
         {
             case ABS_ALWAYSONTOP:
                 isAutoHide = false; break;
