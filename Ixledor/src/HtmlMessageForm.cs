@@ -90,7 +90,7 @@ internal sealed class HtmlMessageForm : Form
         catch (Exception exception)
         {
             Errors error = new Errors();
-            error.errorCode = 3473948672u;
+            error.errorCode = (uint)ErrorNumbers.UI_LICENSE_GENERIC;
             error.errorText = "There was an error communicating with the product server. This message can usually be ignored.";
             ErrorDialogs.ShowErrorDialog(error, "No Connection", HtmlMessageForm.Log, exception);
         }
